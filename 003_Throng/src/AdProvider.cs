@@ -1,0 +1,17 @@
+using System.Security.Cryptography;
+using System.Xml.Serialization;
+using System.Runtime.Serialization.Json;
+
+namespace Throng {
+/// <summary>
+/// Identifiers for the ad networks the game can select.
+/// </summary>
+public enum AdProvider
+{
+    AdMob,
+    RevMob,
+    Inneractive,
+    AdBuddiz,
+    House
+}
+}

@@ -1,0 +1,14 @@
+using Microsoft.Xna.Framework;
+
+namespace Throng
+{
+    /// <summary>
+    /// Credits fade in, scroll, then fade out.
+    /// </summary>
+    enum CreditState
+    {
+        FadeIn,
+        Scroll,
+        FadeOut
+    }
+}

@@ -1,0 +1,268 @@
+using Microsoft.Xna.Framework;
+using Arands.Core;
+using Arands.Util;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace Throng
+{
+    public class DeathMatchModeScreen : Arands.GameState.MenuScreen
+    {
+        /// <summary>
+        /// Option values cycle through the range minOptionValue to maxOptionValue (1 to 20);
+        /// HandleOptionChanged depends on both.
+        /// </summary>
+        private int maxOptionValue = 20;
+        private int minOptionValue = 1;
+
+        public DeathMatchModeScreen()
+            :base()
+        {
+            // Screens beneath this menu are neither updated nor drawn while it is shown.
+            PassUpdate = false;
+            PassDraw = false;
+            SfxItemChanged = "menu_up_down";
+            SfxOptionChanged = "menu_left_right";
+            SfxScreenForward = "menu_forward";
+            SfxScreenBack = "menu_back";
+        }
+
+        public override void Initialize()
+        {
+            ContentManager c = Engine.Instance.Content;
+            SpriteFont fontScott = c.Load<SpriteFont>(@"UI\ScottsFont");
+
+            // Positions and sizes are fractions of the screen height. The background spans 16/9 by
+            // 1, so x runs from about -0.89 to 0.89.
+            float optionMenuFontSize = 0.07f;
+            Vector2 colOnePos = new Vector2(-0.4f, -0.2f); // this is the column with the text "Description"
+            Vector2 colTwoPos = new Vector2(0.15f, -0.2f); // this is the column with the number value
+            Vector2 paddingBetweenItems = new Vector2(0f, 0.1f);
+
+            OverlayImageSettings overlayBackground = new OverlayImageSettings();
+            overlayBackground.TextureName = @"UI/menu_background";
+            overlayBackground.Size = new Vector2(16f / 9, 1f);
+            AddComponent(overlayBackground.CreateComponent(this) as Arands.Core.Component2DSprite);
+
+            // Title
+            OverlayTextSettings title = new OverlayTextSettings();
+            title.Text = "Death Match Mode";
+            title.FontName = @"UI\ScottsFont";
+            title.Tint = Color.Gold;
+            title.Position = new Vector2(-0.4f, -0.4f);
+            title.Size = new Vector2(0.8f, 0.12f);
+            title.FontScreenHeight = new Vector2(0.1f);
+            Component2DText titleObj = title.CreateComponent(this) as Arands.Core.Component2DText;
+            AddComponent(titleObj);
+
+            // select text (at the bottom, clickable to forward as well)
+            OverlayTextSettings selectText = new OverlayTextSettings();
+            selectText.ClassName = typeof(ClickableAnimatedText).FullName;
+            selectText.Text = "[A] Select";
+            selectText.Position = new Vector2(0f, 0.33f);
+            selectText.Size = new Vector2(0.53f, 0.1f);
+            selectText.FontScreenHeight = new Vector2(0.045f);
+            selectText.FontName = @"UI\ScottsFont";
+            selectText.AlignH = Arands.Util.HorizontalAlignment.Right;
+            ClickableAnimatedText selectTextObj = selectText.CreateComponent(this) as ClickableAnimatedText;
+            selectTextObj.ClickedAction = ForwardClicked;
+            selectTextObj.DrawButtonBorder = false;
+            AddComponent(selectTextObj);
+
+            // arrows for select text
+            AddSprite(@"UI/Arrows", new Vector2(0.0858f, 0.046f), new Vector2(-0.066f, 0.358f), new Vector2(0.5f, 0.5f));
+
+            // change text (part of the select...)
+            AddText(@"UI\ScottsFont", "Change", Color.White, new Vector2(0.045f), new Vector2(0f, 0.333f));
+
+            // back text
+            selectText = new OverlayTextSettings();
+            selectText.Text = "[B] Back";
+            selectText.Position = new Vector2(-0.53f, 0.33f);
+            selectText.Size = new Vector2(0.4f, 0.1f);
+            selectText.FontScreenHeight = new Vector2(0.045f);
+            selectText.FontName = @"UI\ScottsFont";
+            selectText.AlignH = Arands.Util.HorizontalAlignment.Left;
+            Component2DText backText = selectText.CreateComponent(this) as Component2DText;
+            AddComponent(backText);
+
+            // Create each option type
+            Vector2 pos1 = colOnePos;
+            Vector2 pos2 = colTwoPos;
+
+            OverlayTextSettings item1 = new OverlayTextSettings();
+            item1.ClassName = typeof(ClickableAnimatedText).FullName;
+            item1.FontName = @"UI\ScottsFont";
+            item1.Text = "To the Death";
+            item1.Position = pos1;
+            item1.FontScreenHeight = new Vector2(optionMenuFontSize);
+
+            OverlayTextSettings item2 = new OverlayTextSettings();
+            item2.ClassName = typeof(ClickableAnimatedText).FullName;
+            item2.FontName = @"UI\ScottsFont";
+            // The initial text always uses the plural. HandleOptionChanged applies the singular
+            // form once the value is changed.
+            item2.Text = string.Format("{0} rounds", GameSettings.Instance.Status.DeathMatchRounds);
+            item2.Position = pos2;
+            item2.Tint = Color.Gold;
+            item2.FontScreenHeight = new Vector2(optionMenuFontSize);
+
+            // Each Item pairs a label with its value text. Left/right calls OnOptionChanged to
+            // adjust the limit, and selecting calls OnItemSelected and then moves to TargetState.
+            Item item = new Item();
+            item.Text = item1.Text;
+            item.Data = DeathMatchScenarioType.Rounds;
+            item.TextObj = item1.CreateComponent(this) as Component2DText;
+            item.OptionObj = item2.CreateComponent(this) as Component2DText;
+            (item.TextObj as ClickableAnimatedText).DrawButtonBorder = false;
+            (item.OptionObj as ClickableAnimatedText).DrawButtonBorder = false;
+            item.OnOptionChanged = (i, increment) =>
+            {
+                // The limit is passed by ref, so the stored setting changes directly and is saved
+                // when the screen deactivates.
+                HandleOptionChanged(ref GameSettings.Instance.Status.DeathMatchRounds, i, increment, "{0} round{1}");
+            };
+            item.OnItemSelected = (i) =>
+            {
+                // Only the chosen scenario is recorded here. All three items lead to the same
+                // level select screen.
+                GameSettings.Instance.DeathMatchScenario = DeathMatchScenarioType.Rounds;
+            };
+            // All three items share the "LevelSelectDM" screen instance, so the scenario must be
+            // set before moving there.
+            item.TargetState = Engine.Instance.GameScreens.GetScreen<LevelSelectScreen>("LevelSelectDM");
+            Items.Add(item);
+
+            pos1 += paddingBetweenItems;
+            pos2 += paddingBetweenItems;
+
+            OverlayTextSettings item4 = new OverlayTextSettings();
+            item4.ClassName = typeof(ClickableAnimatedText).FullName;
+            item4.FontName = @"UI\ScottsFont";
+            item4.Text = "Frag Race";
+            item4.Position = pos1;
+            item4.FontScreenHeight = new Vector2(optionMenuFontSize);
+
+            OverlayTextSettings item5 = new OverlayTextSettings();
+            item5.ClassName = typeof(ClickableAnimatedText).FullName;
+            item5.FontName = @"UI\ScottsFont";
+            item5.Text = string.Format("{0} kills", GameSettings.Instance.Status.DeathMatchKillLimit);
+            item5.Position = pos2;
+            item5.Tint = Color.Gold;
+            item5.FontScreenHeight = new Vector2(optionMenuFontSize);
+
+            item = new Item();
+            item.Text = item4.Text;
+            item.Data = DeathMatchScenarioType.Rounds;
+            item.TextObj = item4.CreateComponent(this) as Component2DText;
+            item.OptionObj = item5.CreateComponent(this) as Component2DText;
+            (item.TextObj as ClickableAnimatedText).DrawButtonBorder = false;
+            (item.OptionObj as ClickableAnimatedText).DrawButtonBorder = false;
+            item.OnOptionChanged = (i, increment) =>
+            {
+                HandleOptionChanged(ref GameSettings.Instance.Status.DeathMatchKillLimit, i, increment, "{0} kill{1}");
+            };
+            item.OnItemSelected = (i) =>
+            {
+                GameSettings.Instance.DeathMatchScenario = DeathMatchScenarioType.KillLimit;
+            };
+            item.TargetState = Engine.Instance.GameScreens.GetScreen<LevelSelectScreen>("LevelSelectDM");
+            Items.Add(item);
+
+            pos1 += paddingBetweenItems;
+            pos2 += paddingBetweenItems;
+
+            OverlayTextSettings item3 = new OverlayTextSettings();
+            item3.ClassName = typeof(ClickableAnimatedText).FullName;
+            item3.FontName = @"UI\ScottsFont";
+            item3.Text = "Time Limit";
+            item3.Position = pos1;
+            item3.FontScreenHeight = new Vector2(optionMenuFontSize);
+
+            OverlayTextSettings item6 = new OverlayTextSettings();
+            item6.ClassName = typeof(ClickableAnimatedText).FullName;
+            item6.FontName = @"UI\ScottsFont";
+            // Unlike rounds and kills, this text is already singular or plural at build time.
+            item6.Text = string.Format("{0} min{1}", GameSettings.Instance.Status.DeathMatchTimeLimit, GameSettings.Instance.Status.DeathMatchTimeLimit == 1 ? "" : "s");
+            item6.Position = pos2;
+            item6.Tint = Color.Gold;
+            item6.FontScreenHeight = new Vector2(optionMenuFontSize);
+
+            item = new Item();
+            item.Text = item3.Text;
+            item.Data = DeathMatchScenarioType.Rounds;
+            item.TextObj = item3.CreateComponent(this) as Component2DText;
+            item.OptionObj = item6.CreateComponent(this) as Component2DText;
+            (item.TextObj as ClickableAnimatedText).DrawButtonBorder = false;
+            (item.OptionObj as ClickableAnimatedText).DrawButtonBorder = false;
+            item.OnOptionChanged = (i, increment) =>
+            {
+                HandleOptionChanged(ref GameSettings.Instance.Status.DeathMatchTimeLimit, i, increment, "{0} min{1}");
+            };
+            item.OnItemSelected = (i) =>
+            {
+                GameSettings.Instance.DeathMatchScenario = DeathMatchScenarioType.TimeLimit;
+            };
+            item.TargetState = Engine.Instance.GameScreens.GetScreen<LevelSelectScreen>("LevelSelectDM");
+            Items.Add(item);
+
+            pos1 += paddingBetweenItems;
+            pos2 += paddingBetweenItems;
+
+            // The base initializer runs last, after Items is filled, so it sees all three entries.
+            base.Initialize();
+        }
+
+        /// <summary>
+        /// Wraps optionValue within 1..maxOptionValue and refreshes the item's value text.
+        /// formatText takes the number and an "s" suffix that is empty only for 1.
+        /// </summary>
+        private void HandleOptionChanged(ref int optionValue, Arands.GameState.MenuScreen.Item item, bool increment, string formatText)
+        {
+            // Offsets by maxOptionValue so a decrement never goes negative before the modulo. With
+            // max 20, increment adds 20 and decrement adds 18.
+            optionValue = optionValue + (maxOptionValue + (increment ? 1 : -1) - 1);
+            // Worked numbers for max 20. Increment from 7 gives 27 % 20 = 7, then 8. Increment
+            // from 20 gives 0, then 1. Decrement from 1 gives 19, then 20. Decrement from 5 gives
+            // 3, then 4.
+            optionValue = optionValue % maxOptionValue;
+            // The modulo yields 0..19; adding 1 shifts it to 1..20.
+            optionValue = optionValue + 1;
+
+            // C# % keeps the sign of the dividend, so a stored value far below zero could still
+            // come out under 1. This clamp catches that case.
+            if (optionValue < minOptionValue)
+            {
+                optionValue = minOptionValue;
+            }
+
+            item.OptionObj.Text = string.Format(formatText, optionValue, optionValue == 1 ? "" : "s");
+        }
+
+        /// <summary>
+        /// The screen tears itself down on leaving so the next activation runs Initialize again and
+        /// rebuilds its text from the current settings.
+        /// </summary>
+        protected override void OnDeactivate()
+        {
+            // clear the screen state for the next time the menu is activated...
+            Components.Clear();
+            Items.Clear();
+            StateMachine.Clear();
+            // Resetting IsInitialized makes the engine run Initialize again. SelectedId = 0 starts
+            // the cursor on the first item.
+            IsInitialized = false;
+            SelectedId = 0;
+            
+            base.OnDeactivate();
+            // Saves after the base deactivation, so the rounds, kill and time limits changed here
+            // persist.
+            MainMenuScreen.SaveOptions();
+
+        }
+
+        private void ForwardClicked(Microsoft.Xna.Framework.Vector2 pos)
+        {
+        }
+    }
+}

@@ -1,0 +1,25 @@
+namespace Throng
+{
+    using Arands.Core;
+    using Arands.Diagnostics;
+    using Arands.Editor;
+    using FarseerGames.FarseerPhysics.Collisions;
+    using FarseerGames.FarseerPhysics.Controllers;
+    using FarseerGames.FarseerPhysics.Dynamics;
+    using FarseerGames.FarseerPhysics.Events;
+    using FarseerGames.FarseerPhysics.Factories;
+    using FarseerGames.FarseerPhysics.Joints;
+    using Microsoft.Xna.Framework;
+    using Microsoft.Xna.Framework.Graphics;
+
+    /// <summary>
+    /// Gameplay settings for a generic entity, whether player, npc or enemy.
+    /// </summary>
+    public class ThrongEntitySettings
+    {
+        /// <summary>
+        /// Not read anywhere in this class.
+        /// </summary>
+        private string CharacterName;
+    }
+}

@@ -1,0 +1,16 @@
+using Microsoft.Xna.Framework;
+
+namespace Throng
+{
+    /// <summary>
+    /// Tutorial steps in the order they are listed, ending at EndTute.
+    /// </summary>
+    public enum TuteState
+    {
+        Move,
+        Shoot,
+        SwitchToBomb,
+        ShootBomb,
+        EndTute
+    }
+}

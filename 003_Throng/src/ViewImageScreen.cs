@@ -1,0 +1,57 @@
+using Arands.Core;
+using Arands.Gamer;
+using Arands.GameState;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Arands.Input;
+using Arands.Ui;
+
+namespace Throng
+{
+    public class ViewImageScreen : GameScreen
+    {
+        public Texture2D ImageToView;
+
+        public ViewImageScreen()
+        {
+        }
+
+        public override void Initialize()
+        {
+            ObjectSettingsFile = "Screens/ViewImageScreen";
+
+            base.Initialize();
+
+            ClickableSprite btn = Get<ClickableSprite>("BtnClose");
+            btn.ClickedAction = CloseClicked;
+        }
+
+        private void CloseClicked(Vector2 pos)
+        {
+            NavigateBack();
+        }
+
+        protected override void OnActivate()
+        {
+            base.OnActivate();
+
+            Component2DSprite main = Get<Component2DSprite>("ImgMain");
+            main.Texture = ImageToView;
+
+            // Portrait images are rotated a quarter turn so they fill the landscape view.
+            if (main.Texture.Width < main.Texture.Height)
+                main.RotRadians = -MathHelper.PiOver2;
+        }
+
+        public override void Update()
+        {
+            base.Update();
+
+            // ButtonDownMapped is true for every frame the button is held, not just the first.
+            if (Input.ButtonDownMapped(InputButton.Back))
+            {
+                NavigateBack();
+            }
+        }
+    }
+}

@@ -8,12 +8,8 @@
 using System;
 using System.Collections.Generic;
 using Android.App;
-using Android.Graphics;
-using Android.Views.InputMethods;
-using Android.Text;
 using Arands.Core;
 using Java.Lang;
-using ClassLibrary;
 
 namespace Throng
 {

@@ -1,4 +1,3 @@
-using Android.Preferences;
 
 namespace Throng
 {

@@ -38,7 +38,7 @@ namespace Throng
 
         public override void HandleCommand(ComponentCommand command)
         {
-            if (command.CommandTypeCustom == (int)AnimCommressiveTypes.PlayAnim)
+            if (command.CommandTypeCustom == (int)CustomCommandType.PlayAnim)
             {
                 // PlayAnim commands carry an object array whose first item is the animation name.
                 // An unknown name is ignored.

@@ -534,14 +534,14 @@ namespace Throng {
 		}
 
 		/// <summary>
-		/// In deathmatch, apart from the short-range scenario, death sends a tracker particle to
+		/// In deathmatch, apart from the rounds scenario, death sends a tracker particle to
 		/// the next spawn point, and ParticlesArrived respawns the player there.
 		/// </summary>
 		protected override void OnDeactivate()
 		{
 			if (GameSettings.Instance.Mode == ThrongGameMode.DeathMatch)
 			{
-				if (GameSettings.Instance.DeathMatchScenario == DeathMatchScenarioType.ShortRange)
+				if (GameSettings.Instance.DeathMatchScenario == DeathMatchScenarioType.Rounds)
 				{
 					base.OnDeactivate();
 				}
@@ -1368,7 +1368,7 @@ namespace Throng {
 						}
 					}
 
-					if (enemy.Settings.BehaviourType == EnemyBehaviourType.ExplodingBall)
+					if (enemy.Settings.BehaviourType == EnemyBehaviourType.Bomb)
 					{
 						var pos = enemy.bodyBody.position;
 						

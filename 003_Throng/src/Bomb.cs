@@ -2,7 +2,6 @@ using System;
 using FarseerGames.FarseerPhysics.Dynamics;
 using FarseerGames.FarseerPhysics.Factories;
 using FarseerGames.FarseerPhysics.Collisions;
-using FarseerGames.FarseerPhysics.Controllers;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Arands;
@@ -148,9 +147,9 @@ namespace Throng
             Screen.VisiblePoints.Add(new LevelScreen.VisiblePoint(body.Position, Screen.TotalTimeInLevel + 2.0));
 
             float dealtDmg = (float)Settings.Damage;
-            if (GameSettings.Instance.Mode == ThrongGameMode.Versus)
+            if (GameSettings.Instance.Mode == ThrongGameMode.DeathMatch)
             {
-                // Versus mode reduces bomb damage to 65%.
+                // Death-match mode reduces bomb damage to 65%.
                 dealtDmg *= 0.65f;
             }
 

@@ -12,7 +12,6 @@ namespace Throng
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework.Input;
-    using ThrongSettings;
 
     /// <summary>
     /// A breakable prop that CrateSpawner reuses. It is deactivated when killed and activated again
@@ -109,7 +108,7 @@ namespace Throng
             // 60%, 150 gives 15%, and 0 means no revive at all.
             if (GameSettings.Instance.Mode == ThrongGameMode.DeathMatch)
             {
-                if (GameSettings.Instance.DeathMatchScenario == DeathMatchScenarioType.Standard)
+                if (GameSettings.Instance.DeathMatchScenario == DeathMatchScenarioType.Rounds)
                 {
                     randomReviveChance = 150;
                 }

@@ -6,7 +6,6 @@ namespace Throng
     using System.Collections.Generic;
     using System.Linq;
     #if PSM
-    using Sce.PlayStation.Core;
     #endif
     using Microsoft.Xna.Framework;
 

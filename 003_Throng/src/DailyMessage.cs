@@ -1,7 +1,5 @@
 using System;
 using Arands.Core;
-using Microsoft.Devices;
-using Microsoft.Phone.Info;
 
 namespace Throng
 {
@@ -21,9 +19,9 @@ namespace Throng
     	{
     		get
     		{
-    			// Free or trial builds count as the free version; the two Enabled statuses are
-    			// mutually exclusive, and Always shows in both.
-    			return (Status == MessageStatus.Always) ||
+    			// Free or trial builds count as the free version; the free-only and full-only
+    			// statuses are mutually exclusive, and Enabled shows in both.
+    			return (Status == MessageStatus.Enabled) ||
     				   (Status == MessageStatus.EnabledInFreeVersion && 
     				   (MainMenuScreen.IsFreeVersion || Engine.Instance.IsTrialMode)) ||
     				   (Status == MessageStatus.EnabledInFullVersion &&

@@ -8,9 +8,6 @@ namespace Throng
     using FarseerGames.FarseerPhysics.Dynamics;
     using Arands.Diagnostics;
     using FarseerGames.FarseerPhysics.Factories;
-    using FarseerGames.FarseerPhysics.Controllers;
-    using FarseerGames.FarseerPhysics.Events;
-    using FarseerGames.FarseerPhysics.Joints;
     using Microsoft.Xna.Framework.Graphics;
 
     /// <summary>

@@ -158,8 +158,8 @@ namespace Throng
             // same settings object also loses these pickups.
             if (Engine.Instance.IsTrialMode)
             {
-                Settings.PossiblePickups.Remove(PickupType.RocketBox);
-                Settings.PossiblePickups.Remove(PickupType.HeartFull);
+                Settings.PossiblePickups.Remove(PickupType.ThrusterBoost);
+                Settings.PossiblePickups.Remove(PickupType.HitPoints);
             }
         }
 
@@ -521,7 +521,7 @@ namespace Throng
             #region Propulsion and steering
 
             float maxSpeed = settings.MaxSpeed;
-            if (GameSettings.Instance.Mode == ThrongGameMode.Challenge)
+            if (GameSettings.Instance.Mode == ThrongGameMode.Campaign)
                 maxSpeed += 0.15f * (screen.CurrentRound - 1);
 
             currentMaxSpeed = Math.Min(settings.MaxSpeedAbsolute, maxSpeed);

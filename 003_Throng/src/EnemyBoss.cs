@@ -133,7 +133,7 @@ namespace Throng
 			drawType = DrawType.DrawEntities;
 			base.Initialize();
 			
-			((EnemyShip.StateFly)StateMachine.States[(int)EnemyStates.Fly]).hoverForce *= 2f;
+			((EnemyShip.StateFly)StateMachine.States[STATE_FLY]).hoverForce *= 2f;
 			
 			boneEye = character.FindBone("Eye");
 			boneBase = character.FindBone("Base");

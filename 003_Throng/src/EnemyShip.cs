@@ -66,8 +66,8 @@ namespace Throng
 			{
 				// This edits the settings' own pickup list in place; removing a type that is
 				// absent leaves the list unchanged.
-				Settings.PossiblePickups.Remove(PickupType.HealthPack);
-				Settings.PossiblePickups.Remove(PickupType.PowerUp);
+				Settings.PossiblePickups.Remove(PickupType.HitPoints);
+				Settings.PossiblePickups.Remove(PickupType.ThrusterBoost);
 			}
 		}
 

@@ -70,7 +70,7 @@ namespace Throng
 				
 				if (GameSettings.Instance.Status.UnlockNextLevel(GameSettings.Instance.CurrentLevelId))
 				{
-					LevelStatus nextLevelStatus = GameSettings.Instance.Status.LevelLists[ThrongGameMode.Classic][GameSettings.Instance.CurrentLevelId + 1];
+					LevelStatus nextLevelStatus = GameSettings.Instance.Status.LevelLists[ThrongGameMode.Campaign][GameSettings.Instance.CurrentLevelId + 1];
 					
 					Screen.Hud.DoUnlockMessage(nextLevelStatus);
 				}

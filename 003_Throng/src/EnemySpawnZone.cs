@@ -7,7 +7,6 @@ using Arands.GameState;
 using Arands.Content;
 using Arands.Diagnostics;
 
-using Throng.Components.Physics;
 
 namespace Throng
 {

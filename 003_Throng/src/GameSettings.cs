@@ -72,8 +72,8 @@ namespace Throng
 
         public bool NoBloom;
 
-        public ThrongGameMode Mode = ThrongGameMode.FsmRace;
-        public DeathMatchScenarioType DeathMatchScenario = DeathMatchScenarioType.FreeForAll;
+        public ThrongGameMode Mode = ThrongGameMode.Campaign;
+        public DeathMatchScenarioType DeathMatchScenario = DeathMatchScenarioType.Rounds;
 
         //for playerproperties
         public List<PlayerInstanceSettings> Players = new List<PlayerInstanceSettings>();
@@ -369,7 +369,7 @@ namespace Throng
 
         public bool UnlockNextLevel(int currentLevelId)
         {
-            List<LevelStatus> status = LevelLists[ThrongGameMode.FsmRace];
+            List<LevelStatus> status = LevelLists[ThrongGameMode.Campaign];
 
             bool unlocked = false;
 
@@ -391,7 +391,7 @@ namespace Throng
 
         public bool IsNextLevelUnlocked(int currentLevelId)
         {
-            List<LevelStatus> status = LevelLists[ThrongGameMode.FsmRace];
+            List<LevelStatus> status = LevelLists[ThrongGameMode.Campaign];
 
             if (currentLevelId >= (status.Count - 1))
                 return false;

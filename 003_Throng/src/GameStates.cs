@@ -1,9 +1,9 @@
 using System;
 using Microsoft.Xna.Framework;
 using System.Collections.Generic;
-using Gardeto.GameState;
-using Gardeto.Core;
-using Gardeto.Util;
+using Arands.GameState;
+using Arands.Core;
+using Arands.Util;
 using System.IO;
 
 namespace Throng

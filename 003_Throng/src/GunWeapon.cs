@@ -12,7 +12,6 @@ namespace Throng
 	using Microsoft.Xna.Framework.Input.Touch;
 	using FarseerGames.FarseerPhysics;
 	using FarseerGames.FarseerPhysics.Dynamics;
-	using FarseerGames.FarseerPhysics.Mathematics;
 
 	/// <summary>
 	/// Fires either one shot or a spread of FireCount pellets per trigger, taking bullets from the

@@ -291,7 +291,7 @@ namespace Throng
 		{
 			base.OnActivate ();
 
-			levels = GameSettings.Instance.Status.LevelLists[ThrongGameMode.Arcade];
+			levels = GameSettings.Instance.Status.LevelLists[ThrongGameMode.Campaign];
 
 			// Offline activation always starts on the local table.
 			if (!ConnectionStatus.IsConnected)

@@ -235,7 +235,7 @@ namespace Throng
             {
                 case ThrongGameMode.DeathMatch:
                     {
-                        if (GameSettings.Instance.DeathMatchScenario != DeathMatchScenarioType.Classic)
+                        if (GameSettings.Instance.DeathMatchScenario != DeathMatchScenarioType.KillLimit)
                         {
                             OverlayTextSettings TxtCounterSettings = new OverlayTextSettings
                             {
@@ -285,7 +285,7 @@ namespace Throng
                         TxtProgressCounter.Initialize();
                         this.AddComponent(TxtProgressCounter);
 
-                        if (GameSettings.Instance.Mode == ThrongGameMode.Arcade)
+                        if (GameSettings.Instance.Mode == ThrongGameMode.Campaign)
                         {
                             LevelBarSettings enemyCountBarSettings = new LevelBarSettings
                             {
@@ -777,7 +777,7 @@ namespace Throng
                     break;
                 default:
                     {
-                        // In Classic mode the message counts down once 4 or fewer frags are left,
+                        // In kill-limit mode the message counts down once 4 or fewer frags are left,
                         // and otherwise shows progress such as "3 of 10 frags". Nothing is
                         // appended when the limit is reached, but the empty message is still
                         // activated.
@@ -1177,7 +1177,7 @@ namespace Throng
                     }
                 }
                 break;
-                case ThrongGameMode.Arcade:
+                case ThrongGameMode.Campaign:
                 {
                     #region Progress Bar and Counter
                     float progress = 0;
@@ -1247,8 +1247,8 @@ namespace Throng
                         TxtProgressCounter.Position = roundCounterPos1Digit;
                     }
 
-                    // The progress HUD is hidden on level 0 in Arcade mode.
-                    bool roundCounterIsProgress = GameSettings.Instance.CurrentLevelId == 0 && GameSettings.Instance.Mode == ThrongGameMode.Arcade;
+                    // The progress HUD is hidden on level 0 in campaign mode.
+                    bool roundCounterIsProgress = GameSettings.Instance.CurrentLevelId == 0 && GameSettings.Instance.Mode == ThrongGameMode.Campaign;
 
                     TxtProgressCounter.Visible = !roundCounterIsProgress;
                     TxtProgressCircle.Visible = !roundCounterIsProgress;

@@ -2,7 +2,6 @@ using Arands.Core;
 using Arands.GameState;
 using Microsoft.Xna.Framework;
 using System;
-using ThrongGame;
 
 namespace Throng
 {

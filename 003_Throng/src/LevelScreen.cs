@@ -294,7 +294,7 @@ namespace Throng
             for (int playerNum = 0; playerNum < playerSettingsList.Count; playerNum++)
             {
                 {
-                    Player player = new BallsPlayer();
+                    BallsPlayer player = new BallsPlayer();
                     player.ParentScreen = this;
                     player.Screen = this;
                     player.settings = playerSettingsList[playerNum].Settings;
@@ -699,7 +699,7 @@ namespace Throng
         {
             // In coop mode, a positive wave cap stops spawning. A cap of zero or less means no
             // limit.
-            if (GameSettings.Instance.Mode == ThrongGameMode.Coop &&
+            if (GameSettings.Instance.Mode == ThrongGameMode.Campaign &&
                 this.EnemiesSpawnedInWaveMax > 0 &&
                 this.EnemiesSpawnedInWave >= this.EnemiesSpawnedInWaveMax)
             {

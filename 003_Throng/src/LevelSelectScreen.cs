@@ -575,7 +575,7 @@ namespace Throng
             }
 
             // if in coop mode and there is a level in progress of the same num as current, then set current to that level id
-            if (GameMode == ThrongGameMode.Coop)
+            if (GameMode == ThrongGameMode.Campaign)
             {
                 if (CanResumeLevel)
                 {
@@ -706,7 +706,7 @@ namespace Throng
                 // A fresh start discards any saved co-op progress.
                 GameSettings.Instance.Status.InProgressLevel = null;
                 // Co-op and the other modes remember their last level separately.
-                if (GameMode == ThrongGameMode.Coop)
+                if (GameMode == ThrongGameMode.Campaign)
                 {
                     GameSettings.Instance.CurrentLevelId = currentLevelId;
                 }
@@ -737,7 +737,7 @@ namespace Throng
             {
                 // Resume needs co-op mode, a saved level with the same player count as now, and
                 // the current index equal to the saved one. Index 0 never qualifies.
-                return GameMode == ThrongGameMode.Coop && GameSettings.Instance.Status.InProgressLevel != null && GameSettings.Instance.Status.InProgressLevel.PlayerStates.Count == GameSettings.Instance.Players.Count && currentLevelId > 0 && currentLevelId == GameSettings.Instance.Status.InProgressLevel.LevelId;
+                return GameMode == ThrongGameMode.Campaign && GameSettings.Instance.Status.InProgressLevel != null && GameSettings.Instance.Status.InProgressLevel.PlayerStates.Count == GameSettings.Instance.Players.Count && currentLevelId > 0 && currentLevelId == GameSettings.Instance.Status.InProgressLevel.LevelId;
             }
         }
     }

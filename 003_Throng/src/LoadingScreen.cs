@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Arands.Core;
 using Arands.GameState;
 using Arands.Util;
-using Throng.GameServices;
 namespace Throng
 {
 	/// <summary>
@@ -96,9 +95,9 @@ namespace Throng
 			base.OnActivate();
 			
 			ThrongGameMode mode = GameSettings.Instance.Mode;
-			// Detonation Mayhem keeps its own current level index, so the id must match the mode
+			// Death match keeps its own current level index, so the id must match the mode
 			// used to index LevelLists.
-			int levelID = mode == ThrongGameMode.DetonationMayhem ? GameSettings.Instance.CurrentLevelIdDM : GameSettings.Instance.CurrentLevelId;
+			int levelID = mode == ThrongGameMode.DeathMatch ? GameSettings.Instance.CurrentLevelIdDM : GameSettings.Instance.CurrentLevelId;
 			
 			LevelStatus level = GameSettings.Instance.Status.LevelLists[mode][levelID];
 			
@@ -116,7 +115,7 @@ namespace Throng
 		/// </summary>
 		public string GetNextTip()
 		{
-			if (GameSettings.Instance.Mode == ThrongGameMode.DetonationMayhem)
+			if (GameSettings.Instance.Mode == ThrongGameMode.DeathMatch)
 			{
 				currentTipId %= tipsDM.Length;
 				return tipsDM[currentTipId++];

@@ -363,10 +363,10 @@ namespace Throng
                     !String.IsNullOrEmpty(asset.Key))
                 {
                     var dailyMsg = new DailyMessage(asset.Key, asset.Value);
-                    // A message is kept when its status is Disabled, when it is free-only and the
+                    // A message is kept when its status is Enabled, when it is free-only and the
                     // game runs as free or trial, or when it is full-only and the game runs as
                     // neither.
-                    if (dailyMsg.Status == MessageStatus.Disabled ||
+                    if (dailyMsg.Status == MessageStatus.Enabled ||
                         (dailyMsg.Status == MessageStatus.EnabledInFreeVersion && (IsFreeVersion || Engine.Instance.IsTrialMode)) ||
                         (dailyMsg.Status == MessageStatus.EnabledInFullVersion && !IsFreeVersion && !Engine.Instance.IsTrialMode))
                     {
@@ -434,7 +434,7 @@ namespace Throng
 
         private void PlayDMClicked(MenuScreen.Item itm)
         {
-            GameSettings.Instance.Mode = ThrongGameMode.DailyMessage;
+            GameSettings.Instance.Mode = ThrongGameMode.DeathMatch;
             Engine.Instance.GameScreens.GetScreen<GameScreen>("PlayerSelect").Activate();
         }
         #region Update and Draw methods
@@ -882,7 +882,7 @@ namespace Throng
                     }
                     if (!object.ReferenceEquals(p.settings.ProfileStats, null))
                     {
-                        p.Settings.ProfileStats.AddLevelStats(p.Stats, GameSettings.Instance.Mode == ThrongGameMode.DailyMessage);
+                        p.Settings.ProfileStats.AddLevelStats(p.Stats, GameSettings.Instance.Mode == ThrongGameMode.DeathMatch);
                     }
                 }
                 // also for each dead player
@@ -890,7 +890,7 @@ namespace Throng
                 {
                     if (!object.ReferenceEquals(p.settings.ProfileStats, null))
                     {
-                        p.Settings.ProfileStats.AddLevelStats(p.Stats, GameSettings.Instance.Mode == ThrongGameMode.DailyMessage);
+                        p.Settings.ProfileStats.AddLevelStats(p.Stats, GameSettings.Instance.Mode == ThrongGameMode.DeathMatch);
                     }
                 }
             }
@@ -1044,7 +1044,7 @@ namespace Throng
             s.Start();
 
             // Sort out which level we're meant to be loading
-            int nextId = (GameSettings.Instance.Mode == ThrongGameMode.DailyMessage) ? 
+            int nextId = (GameSettings.Instance.Mode == ThrongGameMode.DeathMatch) ? 
                 GameSettings.Instance.CurrentLevelIdDM : GameSettings.Instance.CurrentLevelId;
             var lvls = GameSettings.Instance.Status.LevelLists[GameSettings.Instance.Mode];
             LevelStatus lvlStat = lvls[nextId];
@@ -1118,8 +1118,8 @@ namespace Throng
         // Description: Presents the user with the 'play next level' prompt
         public static void NextLevel()
         {
-            // Daily-message mode has no next level.
-            if (GameSettings.Instance.Mode == ThrongGameMode.DailyMessage)
+            // Death-match mode has no next level.
+            if (GameSettings.Instance.Mode == ThrongGameMode.DeathMatch)
             {
                 return;
             }

@@ -111,9 +111,9 @@ namespace Throng
 		{
 			AdController.RefreshAds();
 
-			// Only Classic levels past 0 store in-progress state and menu position so play can be
+			// Only campaign levels past 0 store in-progress state and menu position so play can be
 			// resumed.
-			if (GameSettings.Instance.CurrentLevelId > 0 && GameSettings.Instance.Mode == ThrongGameMode.Classic)
+			if (GameSettings.Instance.CurrentLevelId > 0 && GameSettings.Instance.Mode == ThrongGameMode.Campaign)
 			{
 				GameSettings.Instance.Status.InProgressLevel = InProgressLevelState.GetCurrent();
 				MenuSystemState.Current = MenuSystemState.GetCurrent();

@@ -122,8 +122,8 @@ namespace Throng
 				case PickupType.HitPoints:
 					player.HitPoints = Math.Min(player.HitPoints + this.Settings.Amount, player.Settings.GetHitPointsMax());
 					break;
-				case PickupType.IncreaseMultiply:
-				case PickupType.IncreaseScore:
+				case PickupType.ThrusterBoost:
+				case PickupType.Shield:
 					player.HandlePickup(Settings.PickupType, Settings.Amount);
 					break;
 				}

@@ -97,7 +97,7 @@ namespace Throng
 			// the first time.
 			var changedStatus = GameSettings.Instance.Status.InProgressLevel != null || !pl[GameSettings.Instance.CurrentLevelId].Played;
 
-			if (GameSettings.Instance.Mode == ThrongGameMode.Coop && GameSettings.Instance.Status.InProgressLevel != null)
+			if (GameSettings.Instance.Mode == ThrongGameMode.Campaign && GameSettings.Instance.Status.InProgressLevel != null)
 			{
 				try
 				{
@@ -327,7 +327,7 @@ namespace Throng
 			var cam = Engine.Instance.Camera;
 
 
-			if (CurrentState != PlayingScreenState.StartingScreen)
+			if (CurrentState != PlayingScreenState.Loading)
 			{
 				if (CanPauseInCurrentState)
 				{
@@ -607,7 +607,7 @@ namespace Throng
 					if (GameSettings.Instance.Mode == ThrongGameMode.DeathMatch)
 					{
 						// Ending on zero players reports a draw with no winner.
-						if (GameSettings.Instance.DeathMatchScenario == DeathMatchScenarioType.TheLastPlayerStanding && Players.Count <= 1)
+						if (GameSettings.Instance.DeathMatchScenario == DeathMatchScenarioType.Rounds && Players.Count <= 1)
 						{
 
 							EndTime = TotalTimeInLevel + 2.5f;
@@ -623,7 +623,7 @@ namespace Throng
 								(Players[0] as BallsPlayer).WinRound();
 							}
 						}
-						else if (GameSettings.Instance.DeathMatchScenario == DeathMatchScenarioType.FirstToKillScoreLimit)
+						else if (GameSettings.Instance.DeathMatchScenario == DeathMatchScenarioType.KillLimit)
 						{
 							Player killLimitWinner = null;
 
@@ -644,7 +644,7 @@ namespace Throng
 								Hud.DoDMRoundEndMessage(killLimitWinner);
 							}
 						}
-						else if (GameSettings.Instance.DeathMatchScenario == DeathMatchScenarioType.SurvivalTimed)
+						else if (GameSettings.Instance.DeathMatchScenario == DeathMatchScenarioType.TimeLimit)
 						{
 							// The limit is in minutes; for example, 3 gives 180 seconds.
 							if (TotalTimeInLevel >= GameSettings.Instance.Status.DeathMatchTimeLimit * 60)
@@ -769,7 +769,7 @@ namespace Throng
 				p.Stats.MaxCoopRound = CurrentRound + 1;
 			}
 
-			var pl = GameSettings.Instance.Status.LevelLists[ThrongGameMode.Coop];
+			var pl = GameSettings.Instance.Status.LevelLists[ThrongGameMode.Campaign];
 			
 			// Finishing the last coop level completes the game: after the fade, the credits and
 			// the ending story are shown over level select.

@@ -108,9 +108,9 @@ namespace Throng
             geom = GeomFactory.Instance.CreateCircleGeom(body, Settings.Radius, Settings.NumVerts);
             
             geom.CollisionCategories = CollisionCategory.Cat3;
-            // In Versus mode projectiles hit categories 1 and 2, otherwise 1 and 4; category 1 is
+            // In death-match mode projectiles hit categories 1 and 2, otherwise 1 and 4; category 1 is
             // also the one bounces react to below.
-            geom.CollidesWith = GameSettings.Instance.Mode == ThrongGameMode.Versus
+            geom.CollidesWith = GameSettings.Instance.Mode == ThrongGameMode.DeathMatch
                 ? CollisionCategory.Cat1 | CollisionCategory.Cat2
                 : CollisionCategory.Cat1 | CollisionCategory.Cat4;
             // Sharing the holder's collision group stops the projectile colliding with the one who

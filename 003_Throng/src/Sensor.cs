@@ -13,7 +13,6 @@ using Arands.Core;
 using Arands.Physics;
 using Arands.GameState;
 
-using Throng.GUI;
 
 namespace Throng
 {

@@ -11,7 +11,6 @@ namespace Throng
 	using Microsoft.Xna.Framework.Graphics;
 	using FarseerGames.FarseerPhysics;
 	using FarseerGames.FarseerPhysics.Dynamics;
-	using FarseerGames.FarseerPhysics.Mathematics;
 	using FarseerGames.FarseerPhysics.Collisions;
 	using FarseerGames.FarseerPhysics.Factories;
 

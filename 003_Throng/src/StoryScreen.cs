@@ -30,7 +30,7 @@ namespace Throng
         string nextScreen;
 
         public StoryScreen(string objectSettingsFile, Vector2 initPos, float initScale, 
-            string nextScreen, string playSfx)
+            string nextScreen, string playSfx = null)
         {
             this.initPos = initPos;
             this.initScale = initScale;

@@ -1,8 +1,6 @@
 using System;
 using Arands.GameState;
 using Arands.Core;
-using FarseerPhysics;
-using FarseerPhysics.Dynamics;
 using Arands.Util;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -37,7 +35,7 @@ namespace Throng
 				Initialize ();
 
 			switch (GameSettings.Instance.DeathMatchScenario) {
-			case DeathMatchScenarioType.BestOfXRounds:
+			case DeathMatchScenarioType.Rounds:
 				// RoundsComplete reaching TotalRounds means the match is over, so the first item
 				// turns into a rematch. The selection is moved to item 1 (exit) so that a stray
 				// press does not restart the match at once.
@@ -51,12 +49,12 @@ namespace Throng
 				break;
 			// Kill-based scenarios end the match after a single round, so they always offer a
 			// rematch.
-			case DeathMatchScenarioType.First10Kills:
+			case DeathMatchScenarioType.KillLimit:
 				nextMessage.Text = "Rematch";
 				SelectedId = 1;
 				StateMachine.SetState (SelectedId);					
 				break;
-			case DeathMatchScenarioType.First1MinuteKills:
+			case DeathMatchScenarioType.TimeLimit:
 				nextMessage.Text = "Rematch";
 				SelectedId = 1;
 				StateMachine.SetState (SelectedId);					
@@ -75,7 +73,7 @@ namespace Throng
 
 			// The sort must use the same rule as the figure shown in the first column, which is
 			// round wins for best-of-X and kill score otherwise.
-			if (GameSettings.Instance.DeathMatchScenario == DeathMatchScenarioType.BestOfXRounds)
+			if (GameSettings.Instance.DeathMatchScenario == DeathMatchScenarioType.Rounds)
 				players.Sort (new DeathMatchRoundsComparer ());
 			else
 				players.Sort (new DeathMatchKillsComparer ());
@@ -88,7 +86,7 @@ namespace Throng
 				// sorting reorders the rows. Texture names are 1-based, so CharacterId 0 loads
 				// playerImage1.
 				string image = "Players/playerImage" + (pP.CharacterId + 1).ToString ();
-				if (GameSettings.Instance.DeathMatchScenario == DeathMatchScenarioType.BestOfXRounds)
+				if (GameSettings.Instance.DeathMatchScenario == DeathMatchScenarioType.Rounds)
 					PlayerItems [i].Kills.Text = pP.Stats.RoundWins.ToString ();
 				else
 					PlayerItems [i].Kills.Text = pP.Stats.KillScore.ToString ();
@@ -208,7 +206,7 @@ namespace Throng
 			textSettings.Position = new Vector2 (playerPosition, startPosition);
 			textSettings.FontScreenHeight = new Vector2 (textSize);
 			textSettings.FontName = "UI\\ScottsFont";
-			if (GameSettings.Instance.DeathMatchScenario == DeathMatchScenarioType.BestOfXRounds)
+			if (GameSettings.Instance.DeathMatchScenario == DeathMatchScenarioType.Rounds)
 				textSettings.Text = "Rounds";
 			else
 				textSettings.Text = "Frags";
@@ -303,7 +301,7 @@ namespace Throng
 		public void OnNextSelected (MenuScreen.Item itm)
 		{
 			switch (GameSettings.Instance.DeathMatchScenario) {
-			case DeathMatchScenarioType.BestOfXRounds:
+			case DeathMatchScenarioType.Rounds:
 				// Stats and the round counter are reset only once the final round has been played.
 				// Between rounds, stats keep accumulating so that RoundWins can decide the match.
 				if (RoundsComplete == TotalRounds) {
@@ -316,13 +314,13 @@ namespace Throng
 				}
 				break;
 			// Kill-based scenarios always start a fresh match, so stats are cleared every time.
-			case DeathMatchScenarioType.First10Kills:
+			case DeathMatchScenarioType.KillLimit:
 				Engine.Instance.GameScreens.GetScreen<PlayingScreen>().ResetLevel();
 				MainMenuScreen.ApplyPlayerSettings (false);
 				MainMenuScreen.SaveStatus ();
 				ResetPlayerLevelStats ();					
 				break;
-			case DeathMatchScenarioType.First1MinuteKills:
+			case DeathMatchScenarioType.TimeLimit:
 				Engine.Instance.GameScreens.GetScreen<PlayingScreen>().ResetLevel();
 				MainMenuScreen.ApplyPlayerSettings (false);
 				MainMenuScreen.SaveStatus ();

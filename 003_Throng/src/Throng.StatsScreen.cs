@@ -1,8 +1,6 @@
 using System;
 using Arands.GameState;
 using Arands.Core;
-using FarseerPhysics;
-using FarseerPhysics.Dynamics;
 using Arands.Util;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -150,7 +148,7 @@ namespace Throng
 			
 			
 			if (
-			                                              GameSettings.Instance.Mode == ThrongGameMode.Versus)
+			                                              GameSettings.Instance.Mode == ThrongGameMode.DeathMatch)
 				modeIsCoop = false;
 			else
 				modeIsCoop = true;

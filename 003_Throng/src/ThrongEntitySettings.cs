@@ -4,11 +4,8 @@ namespace Throng
     using Arands.Diagnostics;
     using Arands.Editor;
     using FarseerGames.FarseerPhysics.Collisions;
-    using FarseerGames.FarseerPhysics.Controllers;
     using FarseerGames.FarseerPhysics.Dynamics;
-    using FarseerGames.FarseerPhysics.Events;
     using FarseerGames.FarseerPhysics.Factories;
-    using FarseerGames.FarseerPhysics.Joints;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
 

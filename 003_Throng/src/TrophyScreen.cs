@@ -157,7 +157,7 @@ namespace Throng
             arrowDownObj = this.Get<Component2DText>("ArrowDown");
             
             // load image objects
-            int numRaceTrophies = GameSettings.Instance.Status.LevelLists[ThrongGameMode.FsmRace].Count;
+            int numRaceTrophies = GameSettings.Instance.Status.LevelLists[ThrongGameMode.Campaign].Count;
 
             trophies = new Component2DSprite[numRaceTrophies]; 
             for (int i = 0; i < numRaceTrophies; i++)

@@ -1,6 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
-using Gardeto.Core;
+using Arands.Core;
 using Microsoft.Xna.Framework.Input.Touch;
 
 namespace Throng

@@ -221,7 +221,7 @@ namespace Throng
             Engine.Instance.GameScreens.Add("FullVersion", full);
 
             LevelSelectScreen select = new LevelSelectScreen();
-            select.GameMode = ThrongGameMode.Story;
+            select.GameMode = ThrongGameMode.Campaign;
             Engine.Instance.GameScreens.Add("LevelSelect", select);
 
             Engine.Instance.GameScreens.Add("EditProfile", new ProfileEditScreen());
@@ -261,7 +261,7 @@ namespace Throng
             Engine.Instance.GameScreens.Add("Tute4", new TuteScreen(
                 "Screens/Tute4ShootBomb", TuteState.ShootBomb, "Tute5"));
             Engine.Instance.GameScreens.Add("Tute5", new TuteScreen(
-                "Screens/Tute5End", TuteState.End, null));
+                "Screens/Tute5End", TuteState.EndTute, null));
 
             Engine.Instance.GameScreens.Add("LoadingScreen", new LoadingScreen());
             Engine.Instance.GameScreens.Add("Resume", new ResumeScreen());

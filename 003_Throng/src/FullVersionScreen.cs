@@ -91,7 +91,7 @@ namespace Throng
             base.Update();
 
             // Back behaves like the Cancel button and Enter behaves like Buy.
-            if (Input.ButtonJustDownMapped(Buttons.Back))
+            if (Input.ButtonJustDownMapped(Input.ButtonID.Cancel))
             {
                 NavigateBack();
 
@@ -100,7 +100,7 @@ namespace Throng
                     OnCancelAction();
                 }
             }
-            else if (Input.ButtonJustDownMapped(Buttons.Enter))
+            else if (Input.ButtonJustDownMapped(Input.ButtonID.Action))
             {
                 OnPurchase();
             }

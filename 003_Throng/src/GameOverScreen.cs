@@ -215,7 +215,7 @@ namespace Throng
 
             // The Y button opens statistics without selecting the menu item; the handler ignores
             // its item argument, so null is passed.
-            if (Input.ButtonJustDownMapped(ButtonMap.Y))
+            if (Input.ButtonJustDownMapped(Input.ButtonID.Start))
             {
                 StatsClicked(null);
             }
@@ -297,7 +297,7 @@ namespace Throng
 
             // Either a tap or the mapped B button closes help; this is checked before the timer
             // advances.
-            if (TouchTwinStick.JustTapped || Input.ButtonJustDownMapped(ButtonMap.B))
+            if (TouchTwinStick.JustTapped || Input.ButtonJustDownMapped(Input.ButtonID.Cancel))
             {
                 NavigateBack();
             }

@@ -804,7 +804,7 @@ namespace Throng
 
 			ConnectionStatus.Update(Engine.Instance.TimeDelta);
 
-			if (Input.ButtonJustDownMapped(GameButton.Cancel))
+			if (Input.ButtonJustDownMapped(Input.ButtonID.Cancel))
 			{
 				NavigateBack();
 			}

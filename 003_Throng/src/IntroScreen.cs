@@ -140,7 +140,7 @@ namespace Throng
                 case IntroState.WaitForButton:
                     // Keyboard or controller input here goes through the same path as a tap on the
                     // text.
-                    if (Input.ButtonJustDownMapped(ControllerMap.Button.Enter) || Input.ButtonJustDownMapped(ControllerMap.Button.Jump))
+                    if (Input.ButtonJustDownMapped(Input.ButtonID.Action))
                     {
                         ToMenuScreen();
 

@@ -94,7 +94,7 @@ namespace Throng
         public override void Update()
         {
             base.Update();
-            if (Input.ButtonJustDownMapped(ControllerMap.Button.Start))
+            if (Input.ButtonJustDownMapped(Input.ButtonID.Start))
             {
                 StatsClicked(null);
             }

@@ -131,7 +131,7 @@ namespace Throng
                 }
             }
 
-            if (Input.ButtonJustDownMapped(MappedButton.Cancel))
+            if (Input.ButtonJustDownMapped(Input.ButtonID.Cancel))
             {
                 NavigateBack();
             }

@@ -107,7 +107,7 @@ namespace Throng
                 Deactivate(0.2f);
             }
 
-            if (Input.ButtonJustDownMapped(InputButton.Back))
+            if (Input.ButtonJustDownMapped(Input.ButtonID.Cancel))
             {
                 exitingStory = true;
                 NavigateBack();

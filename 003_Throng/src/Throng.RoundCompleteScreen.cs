@@ -357,7 +357,7 @@ namespace Throng
 		
 
 			// Pause is mapped to open the stats screen on top of the results.
-			if (Input.ButtonJustDownMapped (ButtonMapping.Pause)) {
+			if (Input.ButtonJustDownMapped (Input.ButtonID.Start)) {
 				Engine.Instance.GameScreens.GetScreen<StatsScreen> ().Activate();
 			}
 		}

@@ -307,7 +307,7 @@ namespace Throng
 		{
 			
 			// Normal menu support:
-			if (Input.ButtonJustDownMapped (ButtonMapping.Back)) {
+			if (Input.ButtonJustDownMapped (Input.ButtonID.Cancel)) {
 				NavigateBack ();
 			}
 			

@@ -48,7 +48,7 @@ namespace Throng
             base.Update();
 
             // ButtonDownMapped is true for every frame the button is held, not just the first.
-            if (Input.ButtonDownMapped(InputButton.Back))
+            if (Input.ButtonDownMapped(Input.ButtonID.Cancel))
             {
                 NavigateBack();
             }

@@ -336,13 +336,13 @@ namespace Throng
                     if ((closestPlayer == null || localVel.LengthSquared() < 0.01f) ||
                         ((screen.TotalTimeInLevel - lastSeenTargetTime > 5) && screen.TotalTimeInLevel - lastCollideTerrainTime < 1))
                     {
-                        screen.PathFinder.GetNextTarget(this, out pathSegment, out lastWaypoint);
+                        screen.PathFinder.GetNextTarget(this, ref pathSegment, ref lastWaypoint);
                     }
                     // else we chase down our target
                     else
                     {
                         Vector2 targetPos = closestPlayer.bodyBody.position;
-                        screen.PathFinder.GetNextTargetTowards(this, ref targetPos, out pathSegment, out lastWaypoint);
+                        screen.PathFinder.GetNextTargetTowards(this, ref targetPos, ref pathSegment, ref lastWaypoint);
                     }
 
                     currentPathSegment = pathSegment;
@@ -393,12 +393,12 @@ namespace Throng
                         if (closestPlayer == null ||
                            ((screen.TotalTimeInLevel - lastSeenTargetTime > 10) && screen.TotalTimeInLevel - lastCollideTerrainTime < 5))
                         {
-                            screen.PathFinder.GetNextTarget(this, out currentPathSegment, out lastWaypoint);
+                            screen.PathFinder.GetNextTarget(this, ref currentPathSegment, ref lastWaypoint);
                         }
                         else
                         {
                             Vector2 targetPos = closestPlayer.bodyBody.position;
-                            screen.PathFinder.GetNextTargetTowards(this, ref targetPos, out currentPathSegment, out lastWaypoint);
+                            screen.PathFinder.GetNextTargetTowards(this, ref targetPos, ref currentPathSegment, ref lastWaypoint);
                         }
                     }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Numerics;
+using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework.Input;
 using Vector2 = Microsoft.Xna.Framework.Vector2;
 
@@ -106,6 +107,9 @@ namespace Arands.Core
             return list.ToArray();
         }
 
+        [DllImport("libSDL2-2.0.so.0")]
+        static extern uint SDL_GetMouseState(out int x, out int y);
+
         public static ButtonGeneric PadButtonToGeneric(int controller, GamePadButton b)
         {
             return (ButtonGeneric)(PadFirst + 32 * controller + BitOperations.Log2((uint)b));
@@ -119,7 +123,11 @@ namespace Arands.Core
             if (Enabled)
             {
                 keys = Keyboard.GetState();
+                // MonoGame reads the position from SDL's global mouse state, which X11 leaves stale
+                // while a button is held; SDL's own window state follows the drag.
                 mouse = Mouse.GetState();
+                SDL_GetMouseState(out int x, out int y);
+                mouse = new MouseState(x, y, mouse.ScrollWheelValue, mouse.LeftButton, mouse.MiddleButton, mouse.RightButton, mouse.XButton1, mouse.XButton2);
                 if (UseControllers)
                     for (int i = 0; i < pads.Length; i++)
                         pads[i] = GamePad.GetState(i);

@@ -56,14 +56,12 @@ namespace Arands.Core
         static readonly MethodInfo addTouchEvent = typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.Static | BindingFlags.NonPublic,
             null, new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2), typeof(bool) }, null);
 
-        static TouchTwinStick()
-        {
-            TouchPanel.EnableMouseTouchPoint = true;
-        }
-
         /// <summary>Called from Input.Update with this and the previous frame's mouse.</summary>
         internal static void Update(float dt, MouseState mouse, MouseState oldMouse)
         {
+            // Set here, not in a static constructor: it needs the game window, which a use of
+            // the stick styles before the game exists would not find.
+            TouchPanel.EnableMouseTouchPoint = true;
             time += dt;
             bool down = mouse.LeftButton == ButtonState.Pressed, wasDown = oldMouse.LeftButton == ButtonState.Pressed;
             if (down || wasDown)

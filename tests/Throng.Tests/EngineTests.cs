@@ -1,0 +1,426 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
+using Arands.Core;
+using Arands.GameState;
+using Arands.Physics;
+using FarseerGames.FarseerPhysics;
+using FarseerGames.FarseerPhysics.Dynamics;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace Throng.Tests
+{
+    public class EngineTests
+    {
+        /// <summary>
+        /// A game window with the engine set up and run each frame as BallsGame does. Tests step
+        /// the engine themselves, or play input through the window's event loop.
+        /// </summary>
+        sealed class Host : Game
+        {
+            const string Title = "engine-tests";
+            readonly GraphicsDeviceManager graphics;
+            double total;
+
+            [DllImport("libSDL2-2.0.so.0")]
+            static extern void SDL_ShowWindow(IntPtr window);
+
+            public Host()
+            {
+                TestHost.NewEngine();
+                graphics = new GraphicsDeviceManager(this);
+                Window.Title = Title;
+                IsFixedTimeStep = false;
+                Input.Enabled = true;
+                RunOneFrame();
+            }
+
+            protected override void LoadContent()
+            {
+                Engine.Instance.Setup(graphics);
+                Engine.Instance.Assemblies.AddAssembly("ThrongContent", typeof(BallsGame).Assembly);
+            }
+
+            protected override void Update(GameTime gameTime)
+            {
+                Engine.Instance.Update(gameTime);
+            }
+
+            protected override void Draw(GameTime gameTime)
+            {
+                Engine.Instance.Draw();
+            }
+
+            /// <summary>One engine frame of dt seconds, updated and drawn.</summary>
+            public void Step(float dt)
+            {
+                total += dt;
+                Engine.Instance.Update(new GameTime(TimeSpan.FromSeconds(total), TimeSpan.FromSeconds(dt)));
+                Engine.Instance.Draw();
+            }
+
+            /// <summary>
+            /// Shows the window and runs frames as Game.Run does (the window's events, then a
+            /// frame). Each step's xdotool command (aimed at this window, or none) is sent, and
+            /// its check then runs after every frame until it holds. Game.Run itself cannot be
+            /// used: after an earlier game in the process was disposed, it crashes in MonoGame.
+            /// </summary>
+            public void Play(params (string xdotool, Func<bool> done)[] steps)
+            {
+                SDL_ShowWindow(Window.Handle);
+                object platform = typeof(Game).GetField("Platform", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(this);
+                MethodInfo pumpEvents = platform.GetType().GetMethod("SdlRunLoop", BindingFlags.Instance | BindingFlags.NonPublic);
+                int frames = 0;
+                for (int i = 0; i < steps.Length; i++)
+                {
+                    if (steps[i].xdotool != null)
+                        Xdotool("search --sync --name ^" + Title + "$ " + steps[i].xdotool);
+                    bool done;
+                    do
+                    {
+                        pumpEvents.Invoke(platform, null);
+                        RunOneFrame();
+                        Thread.Sleep(5);
+                    }
+                    while (!(done = steps[i].done()) && ++frames < 600);
+                    Assert.True(done, "input step " + i + " never took effect");
+                }
+            }
+
+            static void Xdotool(string args)
+            {
+                using Process p = Process.Start(new ProcessStartInfo("xdotool", args.Split(' ')));
+                p.WaitForExit();
+                Assert.Equal(0, p.ExitCode);
+            }
+        }
+
+        /// <summary>A screen that writes its updates and draws to a shared log.</summary>
+        sealed class LogScreen : GameScreen
+        {
+            readonly List<string> log;
+
+            public LogScreen(List<string> log)
+            {
+                this.log = log;
+            }
+
+            public override void Update()
+            {
+                log.Add("update " + Name);
+                base.Update();
+            }
+
+            public override void Draw()
+            {
+                log.Add("draw " + Name);
+                base.Draw();
+            }
+        }
+
+        /// <summary>A component class only this test assembly has.</summary>
+        public sealed class TestOnlyComponent : Component
+        {
+        }
+
+        static GameScreen Register(string name, GameScreen screen = null)
+        {
+            screen = screen ?? new GameScreen();
+            Engine.Instance.GameScreens.Add(name, screen);
+            return screen;
+        }
+
+        [Fact]
+        public void StackChangesWaitForProcessAddRemoveInsertsAndPutScreensWhereAsked()
+        {
+            TestHost.NewEngine();
+            GameScreenManager screens = Engine.Instance.GameScreens;
+            GameScreen a = Register("A"), b = Register("B"), c = Register("C");
+
+            a.Activate();
+            Assert.Empty(screens.ActiveStates);
+            screens.ProcessAddRemoveInserts();
+            b.Activate();
+            Assert.Equal(new[] { a }, screens.ActiveStates);
+            screens.ProcessAddRemoveInserts();
+            Assert.Equal(new[] { a, b }, screens.ActiveStates);
+            Assert.Same(a, b.ParentState);
+
+            c.Activate(1);
+            screens.ProcessAddRemoveInserts();
+            Assert.Equal(new[] { a, c, b }, screens.ActiveStates);
+            Assert.Same(b, screens.PeekState());
+
+            screens.PopState("C");
+            screens.PopState("Unknown");
+            screens.InsertState("C", 2);
+            screens.ProcessAddRemoveInserts();
+            Assert.Equal(new[] { c, a, b }, screens.ActiveStates);
+
+            screens.PopState("A");
+            screens.Remove("B");
+            screens.ProcessAddRemoveInserts();
+            Assert.Equal(new[] { c }, screens.ActiveStates);
+            Assert.False(a.IsActivated);
+            Assert.False(b.IsActivated);
+        }
+
+        [Fact]
+        public void TimedDeactivationTakesTheScreenOffOnceItsTimeHasPassed()
+        {
+            using Host host = new Host();
+            GameScreenManager screens = Engine.Instance.GameScreens;
+            GameScreen a = Register("A"), b = Register("B");
+            a.Activate();
+            b.Activate();
+
+            b.Deactivate(0.5f);
+            host.Step(0.3f);
+            Assert.Equal(new[] { a, b }, screens.ActiveStates);
+            Assert.True(b.IsActivated);
+            host.Step(0.3f);
+            Assert.Equal(new[] { a }, screens.ActiveStates);
+            Assert.False(b.IsActivated);
+
+            a.Deactivate();
+            screens.ProcessAddRemoveInserts();
+            Assert.Empty(screens.ActiveStates);
+        }
+
+        [Fact]
+        public void UpdatesAndDrawsPassToTheScreenBelowOnlyWhileTheTopPassesThem()
+        {
+            using Host host = new Host();
+            List<string> log = new List<string>();
+            GameScreen bottom = Register("Bottom", new LogScreen(log)), top = Register("Top", new LogScreen(log));
+            bottom.Activate();
+            top.Activate();
+
+            host.Step(0.02f);
+            Assert.Equal(new[] { "update Top", "update Bottom", "draw Bottom", "draw Top" }, log);
+
+            top.PassUpdate = false;
+            top.PassDraw = false;
+            log.Clear();
+            host.Step(0.02f);
+            Assert.Equal(new[] { "update Top", "draw Top" }, log);
+        }
+
+        [Fact]
+        public void ComponentsComeFromTheCreateFunctionFirstElseByClassNameFromRegisteredAssemblies()
+        {
+            Engine engine = TestHost.NewEngine();
+            GameScreen screen = new GameScreen();
+            Component made = new Component();
+            List<string> asked = new List<string>();
+            ComponentSettings.CreateComponentFunction = name =>
+            {
+                asked.Add(name);
+                return name == "Made" ? made : null;
+            };
+            try
+            {
+                ComponentSettings fromFunction = new ComponentSettings { Name = "First", ClassName = "Made" };
+                Component c = fromFunction.CreateComponent(screen);
+                Assert.Same(made, c);
+                Assert.Equal("First", c.Name);
+                Assert.Same(fromFunction, c.Settings);
+                Assert.Same(screen, c.ParentScreen);
+
+                string className = typeof(TestOnlyComponent).FullName;
+                ComponentSettings byName = new ComponentSettings { Name = "Second", ClassName = className };
+                Assert.ThrowsAny<ArgumentException>(() => byName.CreateComponent(screen));
+                engine.Assemblies.AddAssembly("ThrongTests", typeof(EngineTests).Assembly);
+                Component d = byName.CreateComponent(screen);
+                Assert.IsType<TestOnlyComponent>(d);
+                Assert.Equal("Second", d.Name);
+                Assert.Same(byName, d.Settings);
+                Assert.Equal(new[] { "Made", className, className }, asked);
+            }
+            finally
+            {
+                ComponentSettings.CreateComponentFunction = null;
+            }
+        }
+
+        [Fact]
+        public void LoadFromDataSharesOneInstanceAndACopyIsAFreshReadOfTheFile()
+        {
+            // MonoGame reads data only once there is a graphics device.
+            using Host host = new Host();
+            ContentTracker content = Engine.Instance.Content;
+            const string layout = "Screens/FullVersion";
+            List<ComponentSettings> shared = content.LoadFromData<List<ComponentSettings>>(layout);
+            Assert.Same(shared, content.LoadFromData<List<ComponentSettings>>(layout));
+
+            List<ComponentSettings> copy = content.LoadFromData<List<ComponentSettings>>(layout, true);
+            Assert.NotSame(shared, copy);
+            Assert.NotSame(copy, content.LoadFromData<List<ComponentSettings>>(layout, true));
+            Assert.Equal(shared.ConvertAll(s => s.Name), copy.ConvertAll(s => s.Name));
+            copy[0].Name = "Changed";
+            Assert.NotEqual("Changed", shared[0].Name);
+            Assert.Same(shared, content.LoadFromData<List<ComponentSettings>>(layout));
+        }
+
+        [Fact]
+        public void KeysReachTheMappedButtonsInTheFrameTheyGoDown()
+        {
+            using Host host = new Host();
+            bool justDownFirst = false, justDownNext = true, justUp = false;
+            host.Play(
+                ("windowfocus --sync keydown Return", () =>
+                {
+                    if (!Input.ButtonDownMapped(Input.ButtonID.Action))
+                        return false;
+                    justDownFirst = Input.ButtonJustDownMapped(Input.ButtonID.Action);
+                    return true;
+                }),
+                (null, () =>
+                {
+                    justDownNext = Input.ButtonJustDownMapped(Input.ButtonID.Action) || !Input.ButtonDownMapped(Input.ButtonID.Action);
+                    return true;
+                }),
+                ("keyup Return", () =>
+                {
+                    if (Input.ButtonDownMapped(Input.ButtonID.Action))
+                        return false;
+                    justUp = Input.ButtonJustUpMapped((int)Input.ButtonID.Action);
+                    return true;
+                }),
+                // Escape is Android's Back key: the Cancel menu button and the pads' Back button.
+                ("keydown Escape", () => Input.ButtonJustDownMapped(Input.ButtonID.Cancel) && Input.ButtonJustDownMapped(Buttons.Back)),
+                ("keyup Escape", () => !Input.ButtonDownMapped(Buttons.Back)));
+            Assert.True(justDownFirst);
+            Assert.False(justDownNext);
+            Assert.True(justUp);
+        }
+
+        [Fact]
+        public void MouseTouchOnTheLeftHalfDrivesTheLeftStickAndEndsInATap()
+        {
+            using Host host = new Host();
+            // The player's choice in the options: the stick centres where the touch starts.
+            TouchTwinStick.LeftStickStyle = TouchStickStyle.Floating;
+            int half = Engine.Instance.ScreenWidth / 2, y = Engine.Instance.ScreenHeight / 2;
+            float radius = 0.125f * Engine.Instance.ScreenHeight;
+            Vector2 start = Vector2.Zero, stick = Vector2.Zero;
+            host.Play(
+                ("mousemove --window %1 --sync " + (half / 2) + " " + y + " mousedown 1", () =>
+                {
+                    if (!TouchTwinStick.JustTouched)
+                        return false;
+                    start = TouchTwinStick.TouchStartPos;
+                    return TouchTwinStick.UsingLeftStick && !TouchTwinStick.UsingRightStick;
+                }),
+                ("mousemove --window %1 " + (half / 2 + (int)radius) + " " + (y - (int)radius), () =>
+                {
+                    stick = Input.PadThumbStickLeft(0);
+                    return stick != Vector2.Zero;
+                }),
+                ("mouseup 1", () => TouchTwinStick.JustTapped));
+            Assert.Equal(new Vector2(half / 2, y), start);
+            // Dragged up and right by a stick radius each way: the stick is full, pointing up-right (Y up).
+            Assert.Equal(1, stick.Length(), 2);
+            Assert.Equal(MathHelper.PiOver4, (float)Math.Atan2(stick.Y, stick.X), 2);
+            Assert.False(TouchTwinStick.UsingLeftStick);
+            Assert.Equal(Vector2.Zero, Input.PadThumbStickLeft(0));
+        }
+
+        /// <summary>A shoulder bone with a hand one unit along it; "Swing" turns the shoulder 0 to 90 degrees in a second.</summary>
+        static Character Arm(AnimPlayMode startMode, AnimLoopMode loopMode)
+        {
+            Character c = new Character();
+            c.Bones.Add(new CharacterBone { Name = "Shoulder" });
+            c.Bones.Add(new CharacterBone { Name = "Hand", Parent = 0, Offset = new Vector2(1, 0) });
+            Anim swing = new Anim { Duration = 1, StartMode = startMode, LoopMode = loopMode };
+            swing.Channels.Add(new AnimationChannelRotation { BoneIndex = 0, Times = { 0, 1 }, Values = { 0, MathHelper.PiOver2 } });
+            c.Anims["Swing"] = swing;
+            c.Initialize();
+            c.SetAnim("Swing");
+            c.CurrentAnim.Play();
+            return c;
+        }
+
+        /// <summary>The shoulder's angle after frames of the given lengths.</summary>
+        static float Swing(Character c, params float[] frames)
+        {
+            foreach (float dt in frames)
+            {
+                Engine.Instance.TimeDelta = dt;
+                c.Update();
+            }
+            return c.Bones[0].RotRadians;
+        }
+
+        [Fact]
+        public void AnimWrapsTurnsBackOrStopsAtItsEndAsItsModesSay()
+        {
+            TestHost.NewEngine();
+            Character loop = Arm(AnimPlayMode.Loop, AnimLoopMode.Loop);
+            Assert.Equal(MathHelper.PiOver4, Swing(loop, 0.5f), 3);
+            Assert.Equal(MathHelper.PiOver2 / 4, Swing(loop, 0.75f), 3);
+
+            Character bounce = Arm(AnimPlayMode.Loop, AnimLoopMode.Reverse);
+            Assert.Equal(MathHelper.PiOver2 * 3 / 4, Swing(bounce, 0.5f, 0.75f), 3);
+            Assert.Equal(MathHelper.PiOver2 / 4, Swing(bounce, 0.5f), 3);
+
+            Character once = Arm(AnimPlayMode.Once, AnimLoopMode.Loop);
+            Assert.Equal(MathHelper.PiOver2, Swing(once, 0.5f, 0.75f), 3);
+            Assert.Equal(AnimPlayMode.Stop, once.CurrentAnim.PlayMode);
+            Assert.Equal(MathHelper.PiOver2, Swing(once, 0.5f), 3);
+        }
+
+        [Fact]
+        public void BoneTransformsFollowTheAnimatedPoseAndTheWorldMatrix()
+        {
+            TestHost.NewEngine();
+            Character arm = Arm(AnimPlayMode.Loop, AnimLoopMode.Loop);
+            Swing(arm, 1f);
+            arm.MatrixWorld = Matrix.CreateTranslation(5, 2, 0);
+            arm.CopyAbsoluteTransformsTo(arm.AbsoluteTransforms);
+            Vector2 hand = Vector2.Transform(Vector2.Zero, arm.AbsoluteTransforms[1]);
+            Assert.Equal(5, hand.X, 3);
+            Assert.Equal(3, hand.Y, 3);
+        }
+
+        static PhysicsElementSettings Box(float width, float height, bool isStatic, Vector2 bodyOffset)
+        {
+            PhysicsElementSettings e = new PhysicsElementSettings();
+            e.Body.IsStatic = isStatic;
+            e.Body.Offset = bodyOffset;
+            float x = width / 2, y = height / 2;
+            e.Geoms.Add(new GeomContent { Verts = new[] { new Vector2(-x, -y), new Vector2(x, -y), new Vector2(x, y), new Vector2(-x, y) } });
+            return e;
+        }
+
+        [Fact]
+        public void CharacterPhysicsObjectStandsOnAStaticPlatformUnderGravity()
+        {
+            Character character = new Character { PhysicsSettings = new PhysicsObjectSettings() };
+            character.PhysicsSettings.Elements.Add(Box(1, 1, false, new Vector2(0, 1)));
+            PhysicsObjectSettings platform = new PhysicsObjectSettings();
+            platform.Elements.Add(Box(20, 1, true, Vector2.Zero));
+
+            // The gravity LevelScreen starts its simulator with.
+            PhysicsSimulator simulator = new PhysicsSimulator(-10f * Vector2.UnitY);
+            platform.CreateObject(Vector2.Zero).AddTo(simulator);
+            PhysicsObject body = character.PhysicsSettings.CreateObject(new Vector2(2, 4));
+            body.AddTo(simulator);
+            Body b = body.Elements[0].Body;
+            Assert.Equal(new Vector2(2, 5), b.Position);
+
+            for (int i = 0; i < 180; i++)
+                simulator.Update(1 / 60f);
+
+            // Resting on the platform's top (y 0.5) with its half height below its centre.
+            Assert.Equal(1, b.Position.Y, 1);
+            Assert.Equal(2, b.Position.X, 1);
+            Assert.True(b.LinearVelocity.Length() < 0.1f, "still moving at " + b.LinearVelocity);
+        }
+    }
+}

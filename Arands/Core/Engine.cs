@@ -27,7 +27,7 @@ namespace Arands.Core
         public SpriteBatch SpriteBatch { get; private set; }
         public IResourcesProxy Resources { get; set; }
         public ISaveDevice SaveDevice { get; set; }
-        public string GameName { get { return "Square Off"; } }
+        public string GameName { get { return "Throng"; } }
         public bool IsTrialMode { get { return Guide.IsTrialMode; } }
 
         /// <summary>Frames until a garbage collection is run; 0 means none is pending.</summary>

@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
+using Arands.Core;
+using Arands.GameState;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+namespace Throng.Tests
+{
+    /// <summary>
+    /// Builds the game as ActivityMain does (the activity becomes Game.Activity, then BallsGame) and
+    /// runs it frame by frame as Game.Run would: the window's events, a frame, then the GL work that
+    /// other threads queued. Input comes as a
+    /// player gives it, through xdotool on the game's window (the mouse is the touch screen).
+    /// </summary>
+    sealed class GameDriver : IDisposable
+    {
+        const string Title = "throng-under-test";
+
+        [DllImport("libSDL2-2.0.so.0")]
+        static extern void SDL_ShowWindow(IntPtr window);
+
+        public readonly BallsGame Game;
+        /// <summary>The names of the screens that were on top, in the order they came up.</summary>
+        public readonly List<string> TopScreens = new List<string>();
+        readonly object platform;
+        readonly MethodInfo pumpEvents;
+        // Runs the GL work that other threads (the initial load) hand to the game's thread.
+        static readonly MethodInfo runQueuedWork = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading")
+            .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+
+        public GameDriver()
+        {
+            // A new process of the program starts with neither.
+            Engine.Instance = null;
+            GameSettings.Instance = null;
+            Microsoft.Xna.Framework.Game.Activity = new Android.App.Activity();
+            Game = new BallsGame();
+            Game.Window.Title = Title;
+            platform = typeof(Game).GetField("Platform", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game);
+            pumpEvents = platform.GetType().GetMethod("SdlRunLoop", BindingFlags.Instance | BindingFlags.NonPublic);
+            Game.RunOneFrame();
+            SDL_ShowWindow(Game.Window.Handle);
+        }
+
+        public GameScreen Top { get { return Engine.Instance.GameScreens.PeekState(); } }
+
+        public void Frame()
+        {
+            pumpEvents.Invoke(platform, null);
+            Game.RunOneFrame();
+            runQueuedWork.Invoke(null, null);
+            string name = Top == null ? null : Top.Name;
+            if (TopScreens.Count == 0 || TopScreens[TopScreens.Count - 1] != name)
+                TopScreens.Add(name);
+            Thread.Sleep(2);
+        }
+
+        public void RunUntil(Func<bool> done, int maxFrames = 3000)
+        {
+            for (int i = 0; i < maxFrames && !done(); i++)
+                Frame();
+            Assert.True(done(), "never came: " + string.Join(" > ", TopScreens));
+        }
+
+        public void Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+                Frame();
+        }
+
+        /// <summary>A finger down on the window at (x, y) pixels, held for a few frames, then up.</summary>
+        public void Tap(int x, int y)
+        {
+            Xdotool("mousemove --window %1 " + x + " " + y + " mousedown 1");
+            Frames(6);
+            Xdotool("mouseup 1");
+            Frames(3);
+        }
+
+        public void Key(string key)
+        {
+            Xdotool("keydown " + key);
+            Frames(4);
+            Xdotool("keyup " + key);
+            Frames(3);
+        }
+
+        static void Xdotool(string args)
+        {
+            string all = "search --sync --name ^" + Title + "$ " + args;
+            using Process p = Process.Start(new ProcessStartInfo("xdotool", all.Split(' ')));
+            p.WaitForExit();
+            Assert.Equal(0, p.ExitCode);
+        }
+
+        public void Dispose()
+        {
+            Game.Dispose();
+            Engine.Instance = null;
+        }
+    }
+}

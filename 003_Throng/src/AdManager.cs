@@ -181,7 +181,7 @@ namespace Throng
             ShowHouse();
             MoveToNextProvider();
 
-            return false;
+            return true;
         }
 
         public bool ForceNextProvider()

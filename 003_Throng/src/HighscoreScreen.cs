@@ -387,6 +387,16 @@ namespace Throng
 			{
 				scoreQueryActive = true;
 				scoreQueryStartTime = Engine.Instance.TimeTotal;
+				txtLoading.Visible = true;
+
+				for (int i = 0; i < MAX_SCORES_PER_PAGE; ++i)
+				{
+					txtRank[i].Visible = false;
+					txtName[i].Visible = false;
+					txtRound[i].Visible = false;
+					txtScore[i].Visible = false;
+					txtDate[i].Visible = false;
+				}
 
 				// A scope or table change first asks for the count. The count callback then
 				// updates the current ids and calls back here, and the matching ids make the
@@ -399,16 +409,6 @@ namespace Throng
 				else
 				{
 					OnlineScores.GetLeaderboard(tableIds[targetTableId], (LeaderboardScope)targetScopeId, targetPageId[targetScopeId], MAX_SCORES_PER_PAGE, OnlineScoresCallback);
-				}
-				txtLoading.Visible = true;
-
-				for (int i = 0; i < MAX_SCORES_PER_PAGE; ++i)
-				{
-					txtRank[i].Visible = false;
-					txtName[i].Visible = false;
-					txtRound[i].Visible = false;
-					txtScore[i].Visible = false;
-					txtDate[i].Visible = false;
 				}
 			}
 			else
@@ -665,9 +665,12 @@ namespace Throng
 				targetPageId[(int)LeaderboardScope.AllTime] = (lastHighscoreRanks.Overall - 1) / MAX_SCORES_PER_PAGE + 1;
 			}
 
+			// An answer that comes while the screen is not shown ends the query; the next
+			// activation shows the scope picked here.
+			currentScopeId = -1;
+			scoreQueryActive = false;
 			if (IsActivated)
 			{
-				currentScopeId = -1;
 				RefreshScores();
 			}
 		}

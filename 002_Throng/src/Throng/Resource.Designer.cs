@@ -198,7 +198,7 @@ namespace Throng
 			public const int HighScoresScopeLocal = 2130968614;
 			
 			// aapt resource value: 0x7f040027
-			public const int HighScoresScopeOverall = 2130968615;
+			public const int HighScoresScopeAllTime = 2130968615;
 			
 			// aapt resource value: 0x7f040028
 			public const int HighScoresScopeWeekly = 2130968616;

@@ -94,8 +94,8 @@ namespace Highscores
 		}
 
 		/// <summary>
-		/// Appends the score without sorting or pruning and marks the table to be saved on the next
-		/// Update, so the list can hold more than ten entries in any order.
+		/// Adds the score, keeps the table sorted and pruned to its best ten, and marks it to be
+		/// saved on the next Update.
 		/// </summary>
 		public Highscore SetNewScore(string name, int tableId, int round, long score, DateTime date)
 		{
@@ -114,6 +114,7 @@ namespace Highscores
             hs.When = date.Ticks;
 			hs.IsLocal = true;
 			l.Add(hs);
+			SortAndPruneScoreList(l);
             saveSoon_ = true;
 
 			return hs;
@@ -360,7 +361,8 @@ namespace Highscores
 
 							// The load runs before the save in the same frame, so the file is read
 							// before this session's scores are written over it.
-							storage_.Load(Engine.Instance.GameName, filename, LoadLocalScoresBinary);
+							if (storage_.FileExists(Engine.Instance.GameName, filename))
+								storage_.Load(Engine.Instance.GameName, filename, LoadLocalScoresBinary);
 							
 							userWantsToLoad_ = false;
 

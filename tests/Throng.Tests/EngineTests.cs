@@ -19,12 +19,15 @@ namespace Throng.Tests
     {
         /// <summary>
         /// A game window with the engine set up and run each frame as BallsGame does. Tests step
-        /// the engine themselves, or play input through the window's event loop.
+        /// the engine themselves, or run frames as Game.Run does (the window's events, then a
+        /// frame) with input given through xdotool on the window.
         /// </summary>
         sealed class Host : Game
         {
             const string Title = "engine-tests";
             readonly GraphicsDeviceManager graphics;
+            readonly object platform;
+            readonly MethodInfo pumpEvents;
             double total;
 
             [DllImport("libSDL2-2.0.so.0")]
@@ -37,7 +40,12 @@ namespace Throng.Tests
                 Window.Title = Title;
                 IsFixedTimeStep = false;
                 Input.Enabled = true;
+                platform = typeof(Game).GetField("Platform", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(this);
+                pumpEvents = platform.GetType().GetMethod("SdlRunLoop", BindingFlags.Instance | BindingFlags.NonPublic);
                 RunOneFrame();
+                // Shown, with its first events handled, as a running game's window is before a player touches it.
+                SDL_ShowWindow(Window.Handle);
+                Frame();
             }
 
             protected override void LoadContent()
@@ -64,36 +72,24 @@ namespace Throng.Tests
                 Engine.Instance.Draw();
             }
 
-            /// <summary>
-            /// Shows the window and runs frames as Game.Run does (the window's events, then a
-            /// frame). Each step's xdotool command (aimed at this window, or none) is sent, and
-            /// its check then runs after every frame until it holds. Game.Run itself cannot be
-            /// used: after an earlier game in the process was disposed, it crashes in MonoGame.
-            /// </summary>
-            public void Play(params (string xdotool, Func<bool> done)[] steps)
+            public void Frame()
             {
-                SDL_ShowWindow(Window.Handle);
-                object platform = typeof(Game).GetField("Platform", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(this);
-                MethodInfo pumpEvents = platform.GetType().GetMethod("SdlRunLoop", BindingFlags.Instance | BindingFlags.NonPublic);
-                int frames = 0;
-                for (int i = 0; i < steps.Length; i++)
-                {
-                    if (steps[i].xdotool != null)
-                        Xdotool("search --sync --name ^" + Title + "$ " + steps[i].xdotool);
-                    bool done;
-                    do
-                    {
-                        pumpEvents.Invoke(platform, null);
-                        RunOneFrame();
-                        Thread.Sleep(5);
-                    }
-                    while (!(done = steps[i].done()) && ++frames < 600);
-                    Assert.True(done, "input step " + i + " never took effect");
-                }
+                pumpEvents.Invoke(platform, null);
+                RunOneFrame();
+                Thread.Sleep(5);
             }
 
-            static void Xdotool(string args)
+            public void RunUntil(Func<bool> done)
             {
+                for (int i = 0; i < 600 && !done(); i++)
+                    Frame();
+                Assert.True(done(), "the input never took effect");
+            }
+
+            /// <summary>Runs xdotool with this window as %1.</summary>
+            public void Xdotool(string args)
+            {
+                args = "search --sync --name ^" + Title + "$ " + args;
                 using Process p = Process.Start(new ProcessStartInfo("xdotool", args.Split(' ')));
                 p.WaitForExit();
                 Assert.Equal(0, p.ExitCode);
@@ -271,33 +267,23 @@ namespace Throng.Tests
         public void KeysReachTheMappedButtonsInTheFrameTheyGoDown()
         {
             using Host host = new Host();
-            bool justDownFirst = false, justDownNext = true, justUp = false;
-            host.Play(
-                ("windowfocus --sync keydown Return", () =>
-                {
-                    if (!Input.ButtonDownMapped(Input.ButtonID.Action))
-                        return false;
-                    justDownFirst = Input.ButtonJustDownMapped(Input.ButtonID.Action);
-                    return true;
-                }),
-                (null, () =>
-                {
-                    justDownNext = Input.ButtonJustDownMapped(Input.ButtonID.Action) || !Input.ButtonDownMapped(Input.ButtonID.Action);
-                    return true;
-                }),
-                ("keyup Return", () =>
-                {
-                    if (Input.ButtonDownMapped(Input.ButtonID.Action))
-                        return false;
-                    justUp = Input.ButtonJustUpMapped((int)Input.ButtonID.Action);
-                    return true;
-                }),
-                // Escape is Android's Back key: the Cancel menu button and the pads' Back button.
-                ("keydown Escape", () => Input.ButtonJustDownMapped(Input.ButtonID.Cancel) && Input.ButtonJustDownMapped(Buttons.Back)),
-                ("keyup Escape", () => !Input.ButtonDownMapped(Buttons.Back)));
-            Assert.True(justDownFirst);
-            Assert.False(justDownNext);
-            Assert.True(justUp);
+            host.Xdotool("windowfocus --sync keydown Return");
+            host.RunUntil(() => Input.ButtonDownMapped(Input.ButtonID.Action));
+            Assert.True(Input.ButtonJustDownMapped(Input.ButtonID.Action));
+            host.Frame();
+            Assert.True(Input.ButtonDownMapped(Input.ButtonID.Action));
+            Assert.False(Input.ButtonJustDownMapped(Input.ButtonID.Action));
+            host.Xdotool("keyup Return");
+            host.RunUntil(() => !Input.ButtonDownMapped(Input.ButtonID.Action));
+            Assert.True(Input.ButtonJustUpMapped((int)Input.ButtonID.Action));
+
+            // Escape is Android's Back key: the Cancel menu button and the pads' Back button.
+            host.Xdotool("keydown Escape");
+            host.RunUntil(() => Input.ButtonDownMapped(Buttons.Back));
+            Assert.True(Input.ButtonJustDownMapped(Input.ButtonID.Cancel));
+            Assert.True(Input.ButtonJustDownMapped(Buttons.Back));
+            host.Xdotool("keyup Escape");
+            host.RunUntil(() => !Input.ButtonDownMapped(Buttons.Back));
         }
 
         [Fact]
@@ -306,27 +292,24 @@ namespace Throng.Tests
             using Host host = new Host();
             // The player's choice in the options: the stick centres where the touch starts.
             TouchTwinStick.LeftStickStyle = TouchStickStyle.Floating;
-            int half = Engine.Instance.ScreenWidth / 2, y = Engine.Instance.ScreenHeight / 2;
-            float radius = 0.125f * Engine.Instance.ScreenHeight;
-            Vector2 start = Vector2.Zero, stick = Vector2.Zero;
-            host.Play(
-                ("mousemove --window %1 --sync " + (half / 2) + " " + y + " mousedown 1", () =>
-                {
-                    if (!TouchTwinStick.JustTouched)
-                        return false;
-                    start = TouchTwinStick.TouchStartPos;
-                    return TouchTwinStick.UsingLeftStick && !TouchTwinStick.UsingRightStick;
-                }),
-                ("mousemove --window %1 " + (half / 2 + (int)radius) + " " + (y - (int)radius), () =>
-                {
-                    stick = Input.PadThumbStickLeft(0);
-                    return stick != Vector2.Zero;
-                }),
-                ("mouseup 1", () => TouchTwinStick.JustTapped));
-            Assert.Equal(new Vector2(half / 2, y), start);
+            int x = Engine.Instance.ScreenWidth / 4, y = Engine.Instance.ScreenHeight / 2;
+            int radius = (int)(0.125f * Engine.Instance.ScreenHeight);
+
+            host.Xdotool("mousemove --window %1 --sync " + x + " " + y + " mousedown 1");
+            host.RunUntil(() => TouchTwinStick.JustTouched);
+            Assert.Equal(new Vector2(x, y), TouchTwinStick.TouchStartPos);
+            Assert.True(TouchTwinStick.UsingLeftStick);
+            Assert.False(TouchTwinStick.UsingRightStick);
+
             // Dragged up and right by a stick radius each way: the stick is full, pointing up-right (Y up).
+            host.Xdotool("mousemove --window %1 " + (x + radius) + " " + (y - radius));
+            host.RunUntil(() => Input.PadThumbStickLeft(0) != Vector2.Zero);
+            Vector2 stick = Input.PadThumbStickLeft(0);
             Assert.Equal(1, stick.Length(), 2);
             Assert.Equal(MathHelper.PiOver4, (float)Math.Atan2(stick.Y, stick.X), 2);
+
+            host.Xdotool("mouseup 1");
+            host.RunUntil(() => TouchTwinStick.JustTapped);
             Assert.False(TouchTwinStick.UsingLeftStick);
             Assert.Equal(Vector2.Zero, Input.PadThumbStickLeft(0));
         }

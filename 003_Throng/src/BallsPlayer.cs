@@ -388,6 +388,7 @@ namespace Throng {
 		{
 			base.OnActivate(parentScreen);
 
+			drawType = DrawType.Opaque2D;
 			isAlive = true;
 			bodyBody.Enabled = true;
 

@@ -869,7 +869,7 @@ namespace Throng
             float maxDist2 = blastRadius * blastRadius;
 
             Player sourcePlayer = sourceEntity as Player;
-            foreach (var c in this.Components)
+            foreach (var c in this.Components.ToArray())
             {
                 ThrongEntity e = c as ThrongEntity;
                 if (e != null && e.PhysicsObject != null && !(e is Pickup))

@@ -371,6 +371,38 @@ namespace Throng.Tests
             Assert.Equal(3, hand.Y, 3);
         }
 
+        [Fact]
+        public void BurstEmitterStopsEmittingAfterItsBurstAndDeactivatesOnceItsParticlesAreDone()
+        {
+            using Host host = new Host();
+            GameScreen level = Register("Level");
+            level.Activate();
+            ComponentParticleEmitter emitter = (ComponentParticleEmitter)new ParticleEmitterSettings("Particles/JetpackFire").CreateComponent(level);
+            emitter.Initialize();
+            float life = emitter.system.Settings.Duration;
+            bool deactivated = false;
+            emitter.Deactivated += c => deactivated = true;
+
+            // As EnemyShip does for a spawn: a one second burst, gone once its last particles are.
+            emitter.Activate(level);
+            emitter.EmitBurstTime = 1;
+            emitter.Deactivate(1 + life);
+            host.Step(0.5f);
+            Assert.True(emitter.EmitEnabled);
+            host.Step(0.6f);
+            Assert.False(emitter.EmitEnabled);
+            Assert.Contains(emitter, level.Components);
+            while (life > 0)
+            {
+                host.Step(0.25f);
+                life -= 0.25f;
+            }
+            host.Step(0.1f);
+            Assert.False(emitter.IsActivated);
+            Assert.DoesNotContain(emitter, level.Components);
+            Assert.True(deactivated);
+        }
+
         static PhysicsElementSettings Box(float width, float height, bool isStatic, Vector2 bodyOffset)
         {
             PhysicsElementSettings e = new PhysicsElementSettings();

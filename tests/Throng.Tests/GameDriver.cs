@@ -82,6 +82,17 @@ namespace Throng.Tests
             Frames(3);
         }
 
+        /// <summary>A finger down at (x0, y0), dragged to (x1, y1) and held there for some frames, then up.</summary>
+        public void Hold(int x0, int y0, int x1, int y1, int frames)
+        {
+            Xdotool("mousemove --window %1 " + x0 + " " + y0 + " mousedown 1");
+            Frames(3);
+            Xdotool("mousemove --window %1 " + x1 + " " + y1);
+            Frames(frames);
+            Xdotool("mouseup 1");
+            Frames(3);
+        }
+
         public void Key(string key)
         {
             Xdotool("keydown " + key);

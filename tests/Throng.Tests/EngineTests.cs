@@ -91,7 +91,7 @@ namespace Throng.Tests
             {
                 args = "search --sync --name ^" + Title + "$ " + args;
                 using Process p = Process.Start(new ProcessStartInfo("xdotool", args.Split(' ')));
-                p.WaitForExit();
+                Assert.True(p.WaitForExit(30000), "xdotool did not answer");
                 Assert.Equal(0, p.ExitCode);
             }
         }
@@ -267,7 +267,7 @@ namespace Throng.Tests
         public void KeysReachTheMappedButtonsInTheFrameTheyGoDown()
         {
             using Host host = new Host();
-            host.Xdotool("windowfocus --sync keydown Return");
+            host.Xdotool("windowfocus keydown Return");
             host.RunUntil(() => Input.ButtonDownMapped(Input.ButtonID.Action));
             Assert.True(Input.ButtonJustDownMapped(Input.ButtonID.Action));
             host.Frame();

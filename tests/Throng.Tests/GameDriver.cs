@@ -85,12 +85,27 @@ namespace Throng.Tests
         /// <summary>A finger down at (x0, y0), dragged to (x1, y1) and held there for some frames, then up.</summary>
         public void Hold(int x0, int y0, int x1, int y1, int frames)
         {
-            Xdotool("mousemove --window %1 " + x0 + " " + y0 + " mousedown 1");
+            MouseDown(x0, y0);
             Frames(3);
-            Xdotool("mousemove --window %1 " + x1 + " " + y1);
+            MouseMove(x1, y1);
             Frames(frames);
-            Xdotool("mouseup 1");
+            MouseUp();
             Frames(3);
+        }
+
+        public void MouseDown(int x, int y)
+        {
+            Xdotool("mousemove --window %1 " + x + " " + y + " mousedown 1");
+        }
+
+        public void MouseMove(int x, int y)
+        {
+            Xdotool("mousemove --window %1 " + x + " " + y);
+        }
+
+        public void MouseUp()
+        {
+            Xdotool("mouseup 1");
         }
 
         public void Key(string key)
@@ -105,7 +120,7 @@ namespace Throng.Tests
         {
             string all = "search --sync --name ^" + Title + "$ " + args;
             using Process p = Process.Start(new ProcessStartInfo("xdotool", all.Split(' ')));
-            p.WaitForExit();
+            Assert.True(p.WaitForExit(30000), "xdotool did not answer");
             Assert.Equal(0, p.ExitCode);
         }
 

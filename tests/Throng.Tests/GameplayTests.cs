@@ -104,5 +104,64 @@ namespace Throng.Tests
                 Assert.True(Player.Stats.AllWeapons.BulletsFired > fired);
             }
         }
+
+        [Fact]
+        public void APlayerLeftAloneWithTheEnemiesDiesAndGameOverOffersItsChoices()
+        {
+            TestHost.NewSaveDir();
+            using (GameDriver g = PlayLevel(1))
+            {
+                BallsPlayer player = Player;
+                g.RunUntil(() => g.Top is GameOverScreen, 6000);
+                Assert.False(player.IsAlive);
+                Assert.Empty(Level.Players);
+                Assert.Contains(player, Level.DeadPlayers);
+                g.Frames(30);
+                // The trial's full-version offer comes up over game over; Back closes it.
+                if (g.Top is FullVersionScreen)
+                    g.Key("Escape");
+                g.RunUntil(() => g.Top is GameOverScreen, 120);
+                g.Frames(60);
+                Assert.Equal("Restart Level", g.Top.Get<Component2DText>("MenuItem1").Text);
+                TapRect(g, g.Top.Get<Component2DText>("MenuItem3").DestRect);
+                g.RunUntil(() => g.Top is LevelSelectScreen);
+            }
+        }
+
+        [Fact]
+        public void BackDuringPlayPausesAndContinueReturnsToTheLevel()
+        {
+            TestHost.NewSaveDir();
+            using (GameDriver g = PlayLevel(1))
+            {
+                g.Frames(30);
+                g.Key("Escape");
+                g.RunUntil(() => g.Top is PauseScreen, 120);
+                g.Frames(30);
+                double time = Level.TotalTimeInLevel;
+                g.Frames(30);
+                Assert.Equal(time, Level.TotalTimeInLevel);
+                TapRect(g, g.Top.Get<Component2DText>("MenuItem0").DestRect);
+                g.RunUntil(() => Playing(g), 120);
+                g.Frames(30);
+                Assert.True(Level.TotalTimeInLevel > time);
+            }
+        }
+
+        [Fact]
+        public void TappingAnotherWeaponsHudIconSwitchesToIt()
+        {
+            TestHost.NewSaveDir();
+            using (GameDriver g = PlayLevel(1))
+            {
+                g.Frames(60);
+                System.Collections.Generic.List<Component2DSprite> icons = (System.Collections.Generic.List<Component2DSprite>)typeof(HudSquareOne)
+                    .GetField("WeaponIcons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Level.Hud);
+                int other = icons.FindIndex(i => i.Visible && icons.IndexOf(i) != Player.CurrentWeaponId);
+                Assert.True(other > 0, "no other weapon shown");
+                TapRect(g, icons[other].DestRect);
+                Assert.Equal(other, Player.CurrentWeaponId);
+            }
+        }
     }
 }

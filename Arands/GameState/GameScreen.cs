@@ -148,9 +148,11 @@ namespace Arands.GameState
             IsActivated = false;
             deactivating = false;
             deactivateTime = 0;
-            // Queued first, so an Activate from OnDeactivate puts the screen back.
-            Engine.Instance.GameScreens.Queue(this, -1);
+            // OnDeactivate runs while the screen still counts on the stack, so a screen it opens
+            // "below the top" lands where this one was; one that activates itself again stays.
             OnDeactivate();
+            if (!IsActivated)
+                Engine.Instance.GameScreens.Queue(this, -1);
         }
 
         public void Deactivate(float t)

@@ -129,8 +129,13 @@ namespace Arands.GameState
         {
             GameScreenManager screens = Engine.Instance.GameScreens;
             GameScreen top = screens.PeekState();
+            // Activated again on top, the screen starts over where it stands (a fade asked for again
+            // from its own middle action fades once more).
             if (insertIndexFromTop == 0 && top == this && IsActivated && !deactivating)
+            {
+                OnActivate();
                 return;
+            }
             if (!IsInitialized)
                 Initialize();
             if (!IsActivated && top != this)

@@ -38,6 +38,8 @@ namespace Throng.Tests
             // A new process of the program starts with neither.
             Engine.Instance = null;
             GameSettings.Instance = null;
+            AdManager.Instance = null;
+            BillingHelper.OnPurchaseStateChange = null;
             Microsoft.Xna.Framework.Game.Activity = new Android.App.Activity();
             Game = new BallsGame();
             Game.Window.Title = Title;
@@ -71,6 +73,103 @@ namespace Throng.Tests
         {
             for (int i = 0; i < count; i++)
                 Frame();
+        }
+
+        /// <summary>Runs the start to the main menu, tapping through the first-start story if it comes.</summary>
+        public MainMenuScreen ToMainMenu()
+        {
+            RunUntil(() => (Top is MainMenuScreen || Top is StoryScreen) && Engine.Instance.GameScreens.GetActiveScreen<LogoScreen>() == null);
+            for (int i = 0; i < 40 && !(Top is MainMenuScreen); i++)
+            {
+                if (Top is StoryScreen)
+                    Tap(400, 240);
+                Frames(30);
+            }
+            Frames(60);
+            Assert.IsType<MainMenuScreen>(Top);
+            return (MainMenuScreen)Top;
+        }
+
+        /// <summary>The main menu item whose name ends in <paramref name="suffix"/>.</summary>
+        public Component2DText MenuItem(string suffix)
+        {
+            return ((MenuScreen)Top).Items.Find(i => i.TextObj.Name.EndsWith(suffix)).TextObj;
+        }
+
+        /// <summary>
+        /// Play on a first start: the profile screen asks for a name over level select, Back returns
+        /// to the menu and Play again opens level select.
+        /// </summary>
+        public LevelSelectScreen ToLevelSelectOnFirstStart()
+        {
+            ToMainMenu();
+            Tap(MenuItem("_Play").DestRect);
+            RunUntil(() => GameSettings.Instance.Status.HasEnteredName && Top is ProfileEditScreen);
+            Frames(30);
+            Tap(Top.Get<ClickableAnimatedText>("BtnBack").DestRect);
+            RunUntil(() => Top is MainMenuScreen);
+            Frames(30);
+            Tap(MenuItem("_Play").DestRect);
+            RunUntil(() => Top is LevelSelectScreen);
+            Frames(60);
+            return (LevelSelectScreen)Top;
+        }
+
+        /// <summary>Play on the main menu, then the level strip swiped right to left up to the level.</summary>
+        public void ToLevel(int level)
+        {
+            ToMainMenu();
+            Tap(MenuItem("_Play").DestRect);
+            RunUntil(() => Top is LevelSelectScreen);
+            Frames(60);
+            SwipeLevels(level);
+        }
+
+        /// <summary>The level strip swiped right to left, one level a swipe.</summary>
+        public void SwipeLevels(int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                MouseDown(700, 240);
+                for (int x = 650; x >= 200; x -= 50)
+                {
+                    Frames(1);
+                    MouseMove(x, 240);
+                }
+                Frames(2);
+                MouseUp();
+                Frames(40);
+            }
+        }
+
+        /// <summary>Starts the level from the main menu; a free player closes the House ad. Ends on "tap to play".</summary>
+        public PlayingScreen LoadLevel(int level)
+        {
+            ToLevel(level);
+            Tap(678, 437);
+            RunUntil(() => Top is FullVersionScreen || Top is ResumeScreen);
+            if (Top is FullVersionScreen)
+                Key("Escape");
+            RunUntil(() => Top is ResumeScreen);
+            return Engine.Instance.GameScreens.GetScreen<PlayingScreen>();
+        }
+
+        /// <summary>As a level loads: closes the House ad if it comes and taps "tap to play", until the level is on top.</summary>
+        public void IntoLevel()
+        {
+            for (int i = 0; i < 300 && !(Top is PlayingScreen || Top is HudSquareOne); i++)
+            {
+                if (Top is FullVersionScreen)
+                    Key("Escape");
+                else if (Top is ResumeScreen)
+                    Tap(400, 240);
+                Frames(10);
+            }
+        }
+
+        public void Tap(Rectangle r)
+        {
+            Tap(r.Center.X, r.Center.Y);
         }
 
         /// <summary>A finger down on the window at (x, y) pixels, held for a few frames, then up.</summary>

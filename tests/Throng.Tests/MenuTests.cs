@@ -16,15 +16,7 @@ namespace Throng.Tests
         static GameDriver ToMainMenu()
         {
             GameDriver g = new GameDriver();
-            g.RunUntil(() => (g.Top is MainMenuScreen || g.Top is StoryScreen) && Engine.Instance.GameScreens.GetActiveScreen<LogoScreen>() == null);
-            for (int i = 0; i < 40 && !(g.Top is MainMenuScreen); i++)
-            {
-                if (g.Top is StoryScreen)
-                    g.Tap(400, 240);
-                g.Frames(30);
-            }
-            g.Frames(30);
-            Assert.IsType<MainMenuScreen>(g.Top);
+            g.ToMainMenu();
             return g;
         }
 
@@ -153,6 +145,31 @@ namespace Throng.Tests
                 Tap(g, "btnScopeRight");
                 Assert.Equal("Today", Text(g, "OptionScope"));
                 g.RunUntil(shows(name + 11));
+            }
+        }
+
+        /// <summary>A scores server that takes every request and never answers.</summary>
+        public class SilentScores : System.Reflection.DispatchProxy
+        {
+            protected override object Invoke(System.Reflection.MethodInfo targetMethod, object[] args)
+            {
+                return targetMethod.ReturnType == typeof(string) ? "" : null;
+            }
+        }
+
+        [Fact]
+        public void AnOnlineTableThatGetsNoAnswerFallsBackToTheLocalTable()
+        {
+            TestHost.NewSaveDir();
+            using (GameDriver g = ToMainMenu())
+            {
+                typeof(OnlineScores).GetField("mogadeLeaderboards", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+                    .SetValue(null, System.Reflection.DispatchProxy.Create<IMogadeClient, SilentScores>());
+                Open<MainMenuExtrasScreen>(g, "MenuItem2_Extras");
+                Open<HighscoreScreen>(g, "MenuItem0");
+                Assert.True(g.Top.Get<Component2DText>("LoadingText").Visible);
+                g.RunUntil(() => Text(g, "OptionScope") == "This Device", 1200);
+                Assert.False(g.Top.Get<Component2DText>("LoadingText").Visible);
             }
         }
 

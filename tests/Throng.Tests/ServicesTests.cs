@@ -12,83 +12,11 @@ namespace Throng.Tests
 {
     public class ServicesTests
     {
-        /// <summary>A player's save: past the first start, named, the campaign unlocked up to the level. Returns its folder.</summary>
-        static string SaveProgress(int unlockedUpTo)
-        {
-            Engine engine = TestHost.NewEngine();
-            GameSettings.Instance = null;
-            new GameSettings();
-            GameStatus status = GameSettings.Instance.Status = MainMenuScreen.CreateDefaultGameStatus();
-            status.IsFirstLoad = false;
-            status.HasEnteredName = true;
-            for (int i = 0; i <= unlockedUpTo; i++)
-                status.LevelLists[ThrongGameMode.Campaign][i].Unlocked = true;
-            MainMenuScreen.SaveStatus();
-            return Path.Combine(System.Environment.GetEnvironmentVariable("THRONG_SAVE_DIR"), engine.GameName);
-        }
-
-        /// <summary>A new start of the program: a new process has no ad manager and no screen listening to billing yet.</summary>
-        static GameDriver Start()
-        {
-            AdManager.Instance = null;
-            BillingHelper.OnPurchaseStateChange = null;
-            return new GameDriver();
-        }
-
         static int Stat(OnlineScores.CustomStat stat)
         {
             int count = 0;
             (OnlineScores.Mogade as MogadeClient)?.StatCounts.TryGetValue((int)stat, out count);
             return count;
-        }
-
-        static MainMenuScreen ToMainMenu(GameDriver game)
-        {
-            game.RunUntil(() => game.Top is MainMenuScreen);
-            game.Frames(90);
-            return (MainMenuScreen)game.Top;
-        }
-
-        static void TapOn(GameDriver game, Component2DText text)
-        {
-            game.Tap(text.DestRect.Center.X, text.DestRect.Center.Y);
-        }
-
-        static Component2DText Item(MenuScreen menu, string suffix)
-        {
-            return menu.Items.Find(i => i.TextObj.Name.EndsWith(suffix)).TextObj;
-        }
-
-        /// <summary>Play on the main menu, then the level strip swiped right to left up to the level.</summary>
-        static void ToLevel(GameDriver game, int level)
-        {
-            TapOn(game, Item(ToMainMenu(game), "_Play"));
-            game.RunUntil(() => game.Top is LevelSelectScreen);
-            game.Frames(60);
-            for (int i = 0; i < level; i++)
-            {
-                OnWindow("mousemove", "--window", "%1", "700", "240", "mousedown", "1");
-                for (int x = 650; x >= 200; x -= 50)
-                {
-                    game.Frames(1);
-                    OnWindow("mousemove", "--window", "%1", x.ToString(), "240");
-                }
-                game.Frames(2);
-                Xdotool("mouseup", "1");
-                game.Frames(40);
-            }
-        }
-
-        /// <summary>Starts the level from the main menu; a free player closes the House ad. Ends on "tap to play".</summary>
-        static PlayingScreen LoadLevel(GameDriver game, int level)
-        {
-            ToLevel(game, level);
-            game.Tap(678, 437);
-            game.RunUntil(() => game.Top is FullVersionScreen || game.Top is ResumeScreen);
-            if (game.Top is FullVersionScreen)
-                game.Key("Escape");
-            game.RunUntil(() => game.Top is ResumeScreen);
-            return Engine.Instance.GameScreens.GetScreen<PlayingScreen>();
         }
 
         static void OnWindow(params string[] command)
@@ -105,38 +33,40 @@ namespace Throng.Tests
         [Fact]
         public void FullVersionIsOfferedFromTheMenuAndPaidLevelsTheStoreDoesNotSellItAndAnOwnedPurchaseUnlocksIt()
         {
-            string saves = SaveProgress(6);
-            using (GameDriver game = Start())
+            string saves = TestHost.SaveProgress(6);
+            using (GameDriver game = new GameDriver())
             {
                 BillingHelper.Init(Microsoft.Xna.Framework.Game.Activity);
-                TapOn(game, Item(ToMainMenu(game), "_FullVersion"));
+                game.ToMainMenu();
+                game.Tap(game.MenuItem("_FullVersion").DestRect);
                 Assert.IsType<FullVersionScreen>(game.Top);
                 int tapped = Stat(OnlineScores.CustomStat.FullVersionTapped);
-                TapOn(game, game.Top.Get<Component2DText>("BtnBuy"));
+                game.Tap(game.Top.Get<Component2DText>("BtnBuy").DestRect);
                 game.RunUntil(() => Stat(OnlineScores.CustomStat.FullVersionTapped) == tapped + 1);
                 game.Frames(30);
                 Assert.IsType<FullVersionScreen>(game.Top);
                 Assert.False(GameSettings.Instance.Status.FV);
 
-                TapOn(game, game.Top.Get<Component2DText>("BtnCancel"));
-                ToLevel(game, 6);
+                game.Tap(game.Top.Get<Component2DText>("BtnCancel").DestRect);
+                game.ToLevel(6);
                 game.Tap(678, 437);
                 Assert.IsType<FullVersionScreen>(game.Top);
             }
             BillingHelper.OnDestroy();
 
             BillingService.MarkOwnedForTest(BillingHelper.FULL_VERSION);
-            using (GameDriver game = Start())
+            using (GameDriver game = new GameDriver())
             {
                 BillingHelper.Init(Microsoft.Xna.Framework.Game.Activity);
-                Assert.False(Item(ToMainMenu(game), "_FullVersion").Visible);
+                game.ToMainMenu();
+                Assert.False(game.MenuItem("_FullVersion").Visible);
                 GameStatus saved = new GameStatus();
                 using (BinaryReader r = new BinaryReader(File.OpenRead(Path.Combine(saves, "GameStatus.bin"))))
                     saved.Read(r);
                 Assert.True(saved.FV);
 
                 int adsTried = Stat(OnlineScores.CustomStat.AdFailedBuddiz);
-                LoadLevel(game, 6);
+                game.LoadLevel(6);
                 Assert.DoesNotContain("FullVersion", game.TopScreens);
                 Assert.Equal(adsTried, Stat(OnlineScores.CustomStat.AdFailedBuddiz));
             }
@@ -146,9 +76,9 @@ namespace Throng.Tests
         [Fact]
         public void DailyMessageTickerScrollsTheServedMessageAndATapOpensItsTarget()
         {
-            SaveProgress(1);
-            using GameDriver game = Start();
-            ClickableAnimatedText message = ToMainMenu(game).Get<ClickableAnimatedText>("Message");
+            TestHost.SaveProgress(1);
+            using GameDriver game = new GameDriver();
+            ClickableAnimatedText message = game.ToMainMenu().Get<ClickableAnimatedText>("Message");
             Assert.Equal(Engine.Instance.Resources.GetString("DailyMessageFullVerOnSale"), message.Text);
             game.RunUntil(() => message.DestRect.X < 500);
 
@@ -161,12 +91,12 @@ namespace Throng.Tests
         [Fact]
         public void BeforeALevelAFreePlayerIsShownEachAdProviderInTurnEndingWithTheHouseAd()
         {
-            SaveProgress(1);
-            using GameDriver game = Start();
+            TestHost.SaveProgress(1);
+            using GameDriver game = new GameDriver();
             OnlineScores.CustomStat[] tried = { OnlineScores.CustomStat.AdFailedBuddiz, OnlineScores.CustomStat.AdFailedAdmob,
                 OnlineScores.CustomStat.AdFailedInneractive, OnlineScores.CustomStat.AdShownHouse };
             int[] before = tried.Select(Stat).ToArray();
-            ToLevel(game, 0);
+            game.ToLevel(0);
             game.Tap(678, 437);
             game.RunUntil(() => game.Top is FullVersionScreen);
             Assert.Contains("LoadingScreen", game.TopScreens);
@@ -175,7 +105,7 @@ namespace Throng.Tests
 
             // The player looks at the ad a while, then closes it; the level loads.
             game.Frames(150);
-            TapOn(game, game.Top.Get<Component2DText>("BtnCancel"));
+            game.Tap(game.Top.Get<Component2DText>("BtnCancel").DestRect);
             game.RunUntil(() => game.Top is ResumeScreen);
         }
 
@@ -187,7 +117,7 @@ namespace Throng.Tests
             Directory.CreateDirectory(Path.Combine(saves, "GameStatus.bin"));
             int starts = (OnlineScores.Mogade as MogadeClient)?.ApplicationStarts ?? 0;
             int free = Stat(OnlineScores.CustomStat.StartFree);
-            using GameDriver game = Start();
+            using GameDriver game = new GameDriver();
             game.RunUntil(() => game.Top is StoryScreen);
             MogadeClient mogade = (MogadeClient)OnlineScores.Mogade;
             Assert.Equal(starts + 1, mogade.ApplicationStarts);
@@ -198,10 +128,10 @@ namespace Throng.Tests
         [Fact]
         public void ConnectionStatusIsCheckedAtStartAgainstTheMachinesNetwork()
         {
-            SaveProgress(1);
+            TestHost.SaveProgress(1);
             ConnectionStatus.HasChecked = false;
-            using GameDriver game = Start();
-            ToMainMenu(game);
+            using GameDriver game = new GameDriver();
+            game.ToMainMenu();
             Assert.True(ConnectionStatus.HasChecked);
             bool online = new Android.Net.ConnectivityManager().GetAllNetworkInfo().Any(n => n.IsConnected);
             Assert.Equal(online, ConnectionStatus.IsConnected);
@@ -210,9 +140,9 @@ namespace Throng.Tests
         [Fact]
         public void LosingTheWindowsFocusDuringPlayPausesTheLevel()
         {
-            SaveProgress(1);
-            using GameDriver game = Start();
-            PlayingScreen level = LoadLevel(game, 1);
+            TestHost.SaveProgress(1);
+            using GameDriver game = new GameDriver();
+            PlayingScreen level = game.LoadLevel(1);
             game.Tap(400, 240);
             game.RunUntil(() => level.CurrentRound >= 1);
 
@@ -226,9 +156,9 @@ namespace Throng.Tests
         [Fact]
         public void AfterLoadingTheLevelWaitsOnTheResumeScreenAndBackLeavesItForLevelSelect()
         {
-            SaveProgress(1);
-            using GameDriver game = Start();
-            PlayingScreen level = LoadLevel(game, 1);
+            TestHost.SaveProgress(1);
+            using GameDriver game = new GameDriver();
+            PlayingScreen level = game.LoadLevel(1);
             double time = level.TotalTimeInLevel;
             game.Frames(30);
             Assert.Equal(time, level.TotalTimeInLevel);
@@ -241,11 +171,11 @@ namespace Throng.Tests
         [Fact]
         public void CompletingALevelUnlocksTheNextAndKeepsItsBestRoundAcrossStarts()
         {
-            SaveProgress(1);
+            TestHost.SaveProgress(1);
             int rounds;
-            using (GameDriver game = Start())
+            using (GameDriver game = new GameDriver())
             {
-                PlayingScreen level = LoadLevel(game, 1);
+                PlayingScreen level = game.LoadLevel(1);
                 game.Tap(400, 240);
                 game.RunUntil(() => level.CurrentRound >= 1);
                 // The level's last wave is beaten: the game's own end-of-level step.
@@ -253,10 +183,10 @@ namespace Throng.Tests
                 rounds = level.CurrentRound + 1;
                 game.RunUntil(() => game.Top is LevelCompleteScreen);
                 game.Frames(30);
-                TapOn(game, ((MenuScreen)game.Top).Items[3].TextObj);
+                game.Tap(((MenuScreen)game.Top).Items[3].TextObj.DestRect);
                 game.RunUntil(() => game.Top is LevelSelectScreen);
             }
-            using (GameDriver game = Start())
+            using (GameDriver game = new GameDriver())
             {
                 GameStatus status = GameSettings.Instance.Status;
                 Assert.True(status.LevelLists[ThrongGameMode.Campaign][2].Unlocked);

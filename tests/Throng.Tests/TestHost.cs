@@ -29,5 +29,20 @@ namespace Throng.Tests
             engine.SaveDevice = new IsolatedStorageSaveDevice();
             return engine;
         }
+
+        /// <summary>A player's save: past the first start, named, the campaign unlocked up to the level. Returns its folder.</summary>
+        public static string SaveProgress(int unlockedUpTo)
+        {
+            Engine engine = NewEngine();
+            GameSettings.Instance = null;
+            new GameSettings();
+            GameStatus status = GameSettings.Instance.Status = MainMenuScreen.CreateDefaultGameStatus();
+            status.IsFirstLoad = false;
+            status.HasEnteredName = true;
+            for (int i = 0; i <= unlockedUpTo; i++)
+                status.LevelLists[ThrongGameMode.Campaign][i].Unlocked = true;
+            MainMenuScreen.SaveStatus();
+            return Path.Combine(Environment.GetEnvironmentVariable("THRONG_SAVE_DIR"), engine.GameName);
+        }
     }
 }

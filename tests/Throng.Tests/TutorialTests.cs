@@ -9,11 +9,6 @@ namespace Throng.Tests
     /// <summary>The tutorial: level 0 of the campaign, reached from level select and played step by step.</summary>
     public class TutorialTests
     {
-        static void TapRect(GameDriver g, Rectangle r)
-        {
-            g.Tap(r.Center.X, r.Center.Y);
-        }
-
         static BallsPlayer Player
         {
             get { return (BallsPlayer)Engine.Instance.GameScreens.GetScreen<PlayingScreen>().Players[0]; }
@@ -53,28 +48,12 @@ namespace Throng.Tests
             using (GameDriver g = new GameDriver())
             {
                 // To level select as a player gets there on a first start: menu, profile name, back, Play.
-                g.RunUntil(() => (g.Top is MainMenuScreen || g.Top is StoryScreen) && Engine.Instance.GameScreens.GetActiveScreen<LogoScreen>() == null);
-                for (int i = 0; i < 40 && !(g.Top is MainMenuScreen); i++)
-                {
-                    if (g.Top is StoryScreen)
-                        g.Tap(400, 240);
-                    g.Frames(30);
-                }
-                g.Frames(30);
-                TapRect(g, ((Component2DText)g.Top.Get<Component>("MenuItem0_Play")).DestRect);
-                g.RunUntil(() => GameSettings.Instance.Status.HasEnteredName && g.Top is ProfileEditScreen);
-                g.Frames(30);
-                TapRect(g, g.Top.Get<ClickableAnimatedText>("BtnBack").DestRect);
-                g.RunUntil(() => g.Top is MainMenuScreen);
-                g.Frames(30);
-                TapRect(g, ((Component2DText)g.Top.Get<Component>("MenuItem0_Play")).DestRect);
-                g.RunUntil(() => g.Top is LevelSelectScreen);
-                g.Frames(60);
+                g.ToLevelSelectOnFirstStart();
 
                 // A new player's campaign starts on the tutorial entry; Start goes to loading and tap to play.
                 Assert.Equal(0, GameSettings.Instance.CurrentLevelId);
                 ClickableAnimatedText start = (ClickableAnimatedText)typeof(LevelSelectScreen).GetField("btnFwd", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(g.Top);
-                TapRect(g, start.DestRect);
+                g.Tap(start.DestRect);
                 for (int i = 0; i < 300 && !StepIs(g, "Tute1"); i++)
                 {
                     if (g.Top is FullVersionScreen)
@@ -109,7 +88,7 @@ namespace Throng.Tests
                     .GetField("WeaponIcons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(hud);
                 int bomb = Player.Weapons.FindIndex(w => w is BombWeapon);
                 Assert.True(bomb >= 0, "the player has no bomb");
-                TapRect(g, icons[bomb].DestRect);
+                g.Tap(icons[bomb].DestRect);
                 g.RunUntil(() => StepIs(g, "Tute4"), 300);
                 Assert.IsType<BombWeapon>(Player.CurrentWeapon);
                 g.Frames(45);

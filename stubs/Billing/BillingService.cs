@@ -80,14 +80,18 @@ namespace play.billing.v3
         }
 
         /// <summary>
-        /// Test hook: the store records the item as bought, so the next GetPurchases request puts
-        /// it in CurrentInventory. Nothing else ever marks an item owned.
+        /// Test hook: the store records the item as bought (or, with isOwned false, as not bought
+        /// again), so the next GetPurchases request puts it in CurrentInventory or leaves it out.
+        /// Nothing else ever marks an item owned.
         /// </summary>
-        public static void MarkOwnedForTest(string sku)
+        public static void MarkOwnedForTest(string sku, bool isOwned = true)
         {
             lock (owned)
             {
-                owned.Add(sku);
+                if (isOwned)
+                    owned.Add(sku);
+                else
+                    owned.Remove(sku);
             }
         }
 

@@ -357,6 +357,7 @@ namespace Throng.Tests
             {
                 Guide.IsTrialMode = true;
                 BillingHelper.OnDestroy();
+                BillingService.MarkOwnedForTest(BillingHelper.FULL_VERSION, false);
             }
         }
 

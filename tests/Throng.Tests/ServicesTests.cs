@@ -71,6 +71,7 @@ namespace Throng.Tests
                 Assert.Equal(adsTried, Stat(OnlineScores.CustomStat.AdFailedBuddiz));
             }
             BillingHelper.OnDestroy();
+            BillingService.MarkOwnedForTest(BillingHelper.FULL_VERSION, false);
         }
 
         [Fact]

@@ -129,9 +129,10 @@ namespace Arands.GameState
         {
             GameScreenManager screens = Engine.Instance.GameScreens;
             GameScreen top = screens.PeekState();
-            // Activated again on top, the screen starts over where it stands (a fade asked for again
-            // from its own middle action fades once more).
-            if (insertIndexFromTop == 0 && top == this && IsActivated && !deactivating)
+            // Activated again while it stands on the stack, the screen starts over where it stands:
+            // a fade asked for again from its own middle action fades once more, and level select
+            // under a finished level stays under what opens over it.
+            if (insertIndexFromTop == 0 && IsActivated && !deactivating && screens.IsOnStack(this))
             {
                 OnActivate();
                 return;

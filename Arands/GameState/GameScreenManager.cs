@@ -118,6 +118,16 @@ namespace Arands.GameState
             Queue(s, -1);
         }
 
+        /// <summary>Whether the screen is on the active stack once the queued changes are applied.</summary>
+        internal bool IsOnStack(GameScreen screen)
+        {
+            lock (sync)
+            {
+                int last = pending.FindLastIndex(c => c.Screen == screen);
+                return last >= 0 ? pending[last].FromTop >= 0 : ActiveStates.Contains(screen);
+            }
+        }
+
         internal void Queue(GameScreen screen, int fromTop)
         {
             lock (sync)
@@ -152,12 +162,15 @@ namespace Arands.GameState
         {
             ProcessAddRemoveInserts();
             Snapshot();
+            // A screen that stops passing updates on during its own update does so from the next
+            // frame, so the screens below see the frame it was passing them.
             for (int i = frame.Count - 1; i >= 0; i--)
             {
                 if (!frame[i].IsActivated)
                     continue;
+                bool pass = frame[i].PassUpdate;
                 frame[i].Update();
-                if (!frame[i].PassUpdate)
+                if (!pass)
                     break;
             }
             foreach (GameScreen s in frame)

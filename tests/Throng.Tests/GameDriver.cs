@@ -97,8 +97,8 @@ namespace Throng.Tests
         }
 
         /// <summary>
-        /// Play on a first start: the profile screen asks for a name over level select, Back returns
-        /// to the menu and Play again opens level select.
+        /// Play on a first start: the profile screen asks for a name over level select, and Done
+        /// leaves it for level select.
         /// </summary>
         public LevelSelectScreen ToLevelSelectOnFirstStart()
         {
@@ -107,9 +107,6 @@ namespace Throng.Tests
             RunUntil(() => GameSettings.Instance.Status.HasEnteredName && Top is ProfileEditScreen);
             Frames(30);
             Tap(Top.Get<ClickableAnimatedText>("BtnBack").DestRect);
-            RunUntil(() => Top is MainMenuScreen);
-            Frames(30);
-            Tap(MenuItem("_Play").DestRect);
             RunUntil(() => Top is LevelSelectScreen);
             Frames(60);
             return (LevelSelectScreen)Top;

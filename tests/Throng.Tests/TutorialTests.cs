@@ -98,8 +98,11 @@ namespace Throng.Tests
                     HoldWhile(g, "Tute4", 600, 240, 700, 200, 40);
                 g.RunUntil(() => StepIs(g, "Tute5"), 300);
 
-                // The end: after its message the tutorial fades to level select with help, the next level chosen.
-                g.RunUntil(() => { StepIs(g, ""); return Engine.Instance.GameScreens.GetActiveScreen<HelpScreenWp7>() != null; }, 1500);
+                // The end: after its message the tutorial fades to level select with help over it, the next level chosen.
+                g.RunUntil(() => { StepIs(g, ""); return g.Top is HelpScreenWp7; }, 1500);
+                g.Frames(60);
+                Assert.IsType<HelpScreenWp7>(g.Top);
+                g.Key("Escape");
                 g.RunUntil(() => g.Top is LevelSelectScreen, 300);
                 Assert.Null(Engine.Instance.GameScreens.GetActiveScreen<PlayingScreen>());
                 Assert.Null(Engine.Instance.GameScreens.GetActiveScreen<TuteScreen>());

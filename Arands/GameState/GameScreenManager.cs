@@ -88,10 +88,11 @@ namespace Arands.GameState
             return null;
         }
 
+        /// <summary>The highest screen on the stack that is activated: one whose OnDeactivate is running no longer counts.</summary>
         public GameScreen PeekState()
         {
             lock (sync)
-                return ActiveStates.Count > 0 ? ActiveStates[ActiveStates.Count - 1] : null;
+                return ActiveStates.FindLast(s => s.IsActivated);
         }
 
         // The stack changes by name move screens without their activation callbacks.

@@ -148,6 +148,22 @@ namespace Throng.Tests
             }
         }
 
+        [Fact]
+        public void OnAFirstStartPlayAsksForTheNameThenLevelSelectsBackReturnsToTheMenu()
+        {
+            TestHost.NewSaveDir();
+            using (GameDriver g = new GameDriver())
+            {
+                LevelSelectScreen select = g.ToLevelSelectOnFirstStart();
+                ClickableAnimatedText back = (ClickableAnimatedText)typeof(LevelSelectScreen)
+                    .GetField("btnBack", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(select);
+                g.Tap(back.DestRect);
+                g.RunUntil(() => g.Top is MainMenuScreen, 120);
+                g.Frames(30);
+                Assert.False(select.IsActivated);
+            }
+        }
+
         /// <summary>A scores server that takes every request and never answers.</summary>
         public class SilentScores : System.Reflection.DispatchProxy
         {

@@ -327,7 +327,7 @@ namespace Throng.Tests
                 EnemyBoss boss = null;
                 g.RunUntil(() => (boss = (EnemyBoss)Level.EnemyShips.Find(s => s is EnemyBoss && s.IsActivated)) != null, 600);
                 FieldInfo shieldDown = typeof(EnemyBoss).GetField("isShieldDown", BindingFlags.Instance | BindingFlags.NonPublic);
-                // Only the boss stands: its minions die as they come, and the player aims at its belly and fires.
+                // Only the boss stands: its minions die as they come, the player is kept whole, and aims at its belly and fires.
                 FlyTo(g, new Vector2(0, -4), 400);
                 for (int i = 0; i < 60 && !(bool)shieldDown.GetValue(boss); i++)
                 {
@@ -340,6 +340,7 @@ namespace Throng.Tests
                     g.MouseMove(600 + (int)(d.X * 100), 240 - (int)(d.Y * 100));
                     for (int f = 0; f < 30; f++)
                     {
+                        Player.HitPoints = Player.HitPointsMax;
                         foreach (Enemy e in Level.Enemies.ToArray())
                             if (e.IsAlive && e.IsActivated)
                                 e.DoDamage(10000, Player);

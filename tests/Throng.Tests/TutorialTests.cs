@@ -15,7 +15,7 @@ namespace Throng.Tests
         }
 
         // The tutorial steps in the order they were shown. Only the first goes on top of the stack:
-        // the next ones are activated one below the top, which after the old step's removal is under the HUD.
+        // the next ones are activated one below the old step, so once it is gone they stand above the HUD.
         static readonly List<string> steps = new List<string>();
 
         /// <summary>Whether the step shown (the highest active tutorial screen) is <paramref name="name"/>; notes each new step.</summary>

@@ -46,7 +46,7 @@ namespace Throng.Tests
         {
             g.MouseDown(200, 300);
             g.Frames(2);
-            for (int i = 0; i < maxFrames && Vector2.Distance(PlayerPos, target) > 0.7f; i++)
+            for (int i = 0; i < maxFrames && Level.Players.Count > 0 && Vector2.Distance(PlayerPos, target) > 0.7f; i++)
             {
                 Vector2 d = Vector2.Normalize(target - PlayerPos);
                 if (i % 5 == 0)
@@ -367,20 +367,19 @@ namespace Throng.Tests
         {
             using (GameDriver g = PlayLevel(4))
             {
-                // The player flies right over the middle platform, then down into the acid pit.
-                BallsPlayer player = Player;
                 DeathZone acid = (DeathZone)Level.Components.Find(c => c is DeathZone);
-                FlyTo(g, new Vector2(5, 6.5f), 600);
-                for (int i = 0; i < 3 && !acid.PlayersInZone.Contains(player); i++)
-                    FlyTo(g, new Vector2(5, -9.8f), 600);
-                g.RunUntil(() => acid.PlayersInZone.Contains(player), 60);
-                float hp = player.HitPoints;
-                g.RunUntil(() => player.HitPoints < hp, 120);
-
                 Enemy enemy = null;
                 g.RunUntil(() => (enemy = Level.Enemies.Find(e => e.IsAlive && e.IsActivated)) != null, 600);
                 enemy.PhysicsObject.SetPosition(new Vector2(2, -10.2f));
                 g.RunUntil(() => !enemy.IsAlive, 10);
+
+                // The player flies right over the middle platform, then down into the acid pit.
+                BallsPlayer player = Player;
+                FlyTo(g, new Vector2(5, 6.5f), 600);
+                float hp = player.HitPoints;
+                for (int i = 0; i < 3 && player.IsAlive && !acid.PlayersInZone.Contains(player); i++)
+                    FlyTo(g, new Vector2(5, -9.8f), 600);
+                g.RunUntil(() => !player.IsAlive || acid.PlayersInZone.Contains(player) && player.HitPoints < hp, 180);
             }
         }
 

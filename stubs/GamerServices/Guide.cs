@@ -1,4 +1,4 @@
-// Stand-in for XNA's Microsoft.Xna.Framework.GamerServices.Guide (not in MonoGame DesktopGL): the keyboard prompt is confirmed with its default text; IsTrialMode is true unless a test sets it.
+// Stand-in for XNA's Microsoft.Xna.Framework.GamerServices.Guide (not in MonoGame DesktopGL): the keyboard prompt is asked on the program's console (an empty line confirms the default text, the end of input cancels it); IsTrialMode is true unless a test sets it.
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -24,21 +24,27 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
 
         /// <summary>
-        /// Completes later, on a thread-pool thread, as a player who confirms the default text.
+        /// Writes the prompt to standard output and completes later, on a thread-pool thread, with the
+        /// line read from standard input: an empty line gives the default text, the end of input null.
         /// </summary>
         public static IAsyncResult BeginShowKeyboardInput(PlayerIndex player, string title, string description,
             string defaultText, AsyncCallback callback, object state)
         {
             var completion = new TaskCompletionSource<string>(state);
             isVisible = true;
+            Console.WriteLine(title);
+            Console.WriteLine(description);
+            Console.Write("[" + defaultText + "] ");
+            Console.Out.Flush();
             ThreadPool.QueueUserWorkItem(_ =>
             {
-                completion.SetResult(defaultText);
-                isVisible = false;
+                string line = Console.In.ReadLine();
+                completion.SetResult(line == "" ? defaultText : line);
                 if (callback != null)
                 {
                     callback(completion.Task);
                 }
+                isVisible = false;
             });
             return completion.Task;
         }

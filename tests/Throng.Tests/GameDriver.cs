@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -103,6 +104,8 @@ namespace Throng.Tests
         public LevelSelectScreen ToLevelSelectOnFirstStart()
         {
             ToMainMenu();
+            // The player confirms the name it offers with an empty line.
+            Console.SetIn(new StringReader("\n"));
             Tap(MenuItem("_Play").DestRect);
             RunUntil(() => GameSettings.Instance.Status.HasEnteredName && Top is ProfileEditScreen);
             Frames(30);

@@ -85,10 +85,13 @@ namespace Throng.Tests
             using (GameDriver g = ToMainMenu())
             {
                 name = ProfileEditScreen.GetPlayerName();
+                Assert.NotEqual("Ann", name);
+                // The prompt opens by itself until a name is entered; the player types Ann, then
+                // confirms it as it stands on the second prompt.
+                Console.SetIn(new StringReader("Ann\n\n"));
                 Open<ProfileEditScreen>(g, "MenuItem3_Profile");
-                // The prompt opens by itself until a name is entered; the player confirms it.
                 g.RunUntil(() => GameSettings.Instance.Status.HasEnteredName);
-                Assert.Equal(name, Text(g, "UserName"));
+                Assert.Equal("Ann", Text(g, "UserName"));
                 Tap(g, "ColourPicker");
                 colour = GameSettings.Instance.Status.GetDefaultProfile().Colour;
                 Assert.NotEqual(Color.Lime, colour);
@@ -101,7 +104,7 @@ namespace Throng.Tests
             }
             using (GameDriver g = ToMainMenu())
             {
-                Assert.Equal(name, ProfileEditScreen.GetPlayerName());
+                Assert.Equal("Ann", ProfileEditScreen.GetPlayerName());
                 Assert.Equal(colour, GameSettings.Instance.Status.GetDefaultProfile().Colour);
             }
         }

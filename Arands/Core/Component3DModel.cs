@@ -10,11 +10,6 @@ namespace Arands.Core
         /// <summary>Yaw (Y), pitch (X) and roll (Z) in radians.</summary>
         public Vector3 Rotation;
         public Vector3 Scale = Vector3.One;
-
-        public ModelSettings()
-        {
-            ClassName = "Arands.Core.Component3DModel";
-        }
     }
 
     /// <summary>A content model drawn with default lighting and the engine camera.</summary>
@@ -41,15 +36,11 @@ namespace Arands.Core
                     effect.EnableDefaultLighting();
         }
 
-        public Vector3 Rotation { get { return Settings.Rotation; } }
         public Vector3 Scale { get { return Settings.Scale; } }
         public Vector3 Position { get { return Settings.Position; } }
         public Matrix MatrixWorld { get { return Matrix.CreateScale(Scale) * MatrixRotation * Matrix.CreateTranslation(Position); } }
-        public BoundingBox BoundingBox { get { return new BoundingBox(Position, Position); } }
         public bool Visible { get { return true; } }
         public DrawType DrawType { get { return DrawType.Opaque; } }
-        public AlphaBlendType AlphaBlendType { get { return AlphaBlendType.None; } }
-        public int DrawOrder { get { return 0; } }
 
         /// <summary>Draws at once, with depth testing, ahead of the screen's batches.</summary>
         public void Draw()

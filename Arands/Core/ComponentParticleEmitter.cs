@@ -103,15 +103,8 @@ namespace Arands.Core
             system.Update(dt);
         }
 
-        public Vector3 Rotation { get { return Vector3.Zero; } }
-        public Matrix MatrixRotation { get { return Matrix.Identity; } }
-        public Vector3 Scale { get { return Vector3.One; } }
-        public Matrix MatrixWorld { get { return Matrix.CreateTranslation(Position); } }
-        public BoundingBox BoundingBox { get { return new BoundingBox(Position, Position); } }
         public bool Visible { get { return true; } }
         public DrawType DrawType { get { return system.Settings.DrawType; } }
-        public AlphaBlendType AlphaBlendType { get { return AlphaBlendType.None; } }
-        public int DrawOrder { get { return 0; } }
 
         public void Draw()
         {

@@ -28,6 +28,5 @@ namespace Arands.Core
     /// <summary>Something with a polygon an editor can reshape.</summary>
     public interface IEditablePath2D
     {
-        List<Vector2> EditableVerts { get; set; }
     }
 }

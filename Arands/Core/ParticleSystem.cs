@@ -5,16 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace Arands.Core
 {
-    /// <summary>The particle effects a level keeps pools of; the values are the content's.</summary>
-    public enum ParticleType
-    {
-        Spawn,
-        Blood,
-        EnemyWalkerDamage,
-        AttackCopterDamage,
-        ParticleTracker,
-    }
-
     /// <summary>What a particle system looks like; a content file (e.g. Particles/JetpackFire).</summary>
     public class ParticleSystemSettings
     {

@@ -30,16 +30,9 @@ namespace Arands.Core
     /// </summary>
     public interface IDrawable3D
     {
-        Vector3 Rotation { get; }
-        Matrix MatrixRotation { get; }
-        Vector3 Scale { get; }
         Vector3 Position { get; }
-        Matrix MatrixWorld { get; }
-        BoundingBox BoundingBox { get; }
         bool Visible { get; }
         DrawType DrawType { get; }
-        AlphaBlendType AlphaBlendType { get; }
-        int DrawOrder { get; }
         void Draw();
     }
 

@@ -7,15 +7,11 @@ namespace Arands.Diagnostics
     /// <summary>Something that can draw its diagnostic shapes (with VectorRenderer).</summary>
     public interface IDiagnosticsProvider
     {
-        void DrawDiag(Color drawColour);
     }
 
     /// <summary>A diagnostics provider whose points an editor can move.</summary>
     public interface IEditableDiagnosticsProvider : IDiagnosticsProvider
     {
-        int EditablePointCount { get; }
-        Vector2 GetEditablePoint(int i);
-        void SetEditablePoint(int i, Vector2 newPos);
     }
 
     /// <summary>Draws debug lines in world space at once, with the engine camera.</summary>

@@ -164,18 +164,6 @@ namespace ThrongPipeline
     }
 
     [ContentTypeWriter]
-    public class AnimEntitySettingsWriter : ThrongWriter<AnimEntitySettings>
-    {
-        // Its reader reads no base fields.
-        protected override void Write(ContentWriter output, AnimEntitySettings value)
-        {
-            output.Write(value.CharacterFile);
-            output.Write(value.Position);
-            output.Write(value.DrawCullingEnabled);
-        }
-    }
-
-    [ContentTypeWriter]
     public class CrateSettingsWriter : ThrongWriter<CrateSettings>
     {
         protected override void Write(ContentWriter output, CrateSettings value)
@@ -238,15 +226,6 @@ namespace ThrongPipeline
     }
 
     [ContentTypeWriter]
-    public class ProjectileManagerSettingsWriter : ThrongWriter<ProjectileManagerSettings>
-    {
-        protected override void Write(ContentWriter output, ProjectileManagerSettings value)
-        {
-            Layout.ProjectileManager(output, value);
-        }
-    }
-
-    [ContentTypeWriter]
     public class GunWeaponSettingsWriter : ThrongWriter<GunWeaponSettings>
     {
         protected override void Write(ContentWriter output, GunWeaponSettings value)
@@ -279,17 +258,6 @@ namespace ThrongPipeline
         protected override void Write(ContentWriter output, EnemyBallSettings value)
         {
             Layout.Enemy(output, value);
-        }
-    }
-
-    [ContentTypeWriter]
-    public class EnemyFireballSettingsWriter : ThrongWriter<EnemyFireballSettings>
-    {
-        protected override void Write(ContentWriter output, EnemyFireballSettings value)
-        {
-            Layout.Enemy(output, value);
-            output.Write(value.TrailParticlesFile);
-            output.Write(value.Duration);
         }
     }
 
@@ -483,19 +451,6 @@ namespace ThrongPipeline
         protected override void Write(ContentWriter output, SensorSettings value)
         {
             Layout.Sensor(output, value);
-        }
-    }
-
-    [ContentTypeWriter]
-    public class TriggerSettingsWriter : ThrongWriter<TriggerSettings>
-    {
-        protected override void Write(ContentWriter output, TriggerSettings value)
-        {
-            Layout.Sensor(output, value);
-            output.WriteObject(value.FlashImage);
-            output.Write(value.FlashOffset);
-            output.Write((uint)value.TriggerType);
-            Layout.StringNullable(output, value.TriggerArg);
         }
     }
 

@@ -64,10 +64,14 @@ namespace Throng.Tests
             Assert.True(failures.Count == 0, string.Join("\n", failures));
         }
 
+        /// <summary>The settings types no data file holds: they have no writer.</summary>
+        static readonly Type[] Unwritten = { typeof(AnimEntitySettings), typeof(ProjectileManagerSettings), typeof(EnemyFireballSettings), typeof(TriggerSettings) };
+
         public static IEnumerable<object[]> ReadTypes()
         {
             return typeof(BallsGame).Assembly.GetTypes()
                 .Where(t => !t.IsAbstract && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(ContentTypeReader<>))
+                .Where(t => !Unwritten.Contains(t.BaseType.GetGenericArguments()[0]))
                 .Select(t => new object[] { t.FullName });
         }
 
@@ -215,11 +219,7 @@ namespace Throng.Tests
             else
             {
                 foreach (MemberInfo m in Stored(written.GetType()))
-                {
-                    // AnimEntitySettingsReader reads none of the base's fields (nor does its writer write them).
-                    if (!(written is AnimEntitySettings && m.DeclaringType == typeof(ComponentSettings)))
-                        AssertSame(Get(m, written), Get(m, read), path + "." + m.Name);
-                }
+                    AssertSame(Get(m, written), Get(m, read), path + "." + m.Name);
             }
         }
     }

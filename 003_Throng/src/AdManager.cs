@@ -71,7 +71,7 @@ namespace Throng
             foreach (string s in pnames)
             {
                 if (string.IsNullOrEmpty(s))
-                    return;
+                    continue;
 
                 AdProvider pr;
                 if (System.Enum.TryParse(s, out pr))
@@ -150,7 +150,7 @@ namespace Throng
         {
             isShowingAdMobInterstitial = false;
 
-            while (providers[0] != AdProvider.House)
+            while (providers.Count > 0 && providers[0] != AdProvider.House)
             {
                 switch (providers[0])
                 {
@@ -179,7 +179,8 @@ namespace Throng
             }
 
             ShowHouse();
-            MoveToNextProvider();
+            if (providers.Count > 0)
+                MoveToNextProvider();
 
             return true;
         }
@@ -203,12 +204,10 @@ namespace Throng
         public void RefreshFullscreenAd()
         {
             AdRefreshCount++;
-            switch (providers[0])
-            {
-                case AdProvider.AdMob:
-                    RefreshAdMobInterstitial();
-                    break;
-            }
+            // Once the ads exist, the interstitial is loaded ahead whenever AdMob is in the list,
+            // so it is ready when its turn comes.
+            if (adMobInterstitial != null && providers.Contains(AdProvider.AdMob))
+                RefreshAdMobInterstitial();
         }
 
         bool ShowHouse()
@@ -359,7 +358,8 @@ namespace Throng
 
             public void DidFailToShowAd(Com.Purplebrain.Adbuddiz.Sdk.AdBuddizError p0)
             {
-                adManager.MoveToNextProvider();
+                if (adManager.providers.Count > 0 && adManager.providers[0] == AdProvider.AdBuddiz)
+                    adManager.MoveToNextProvider();
                 adManager.OnFullscreenAdDismissed();
             }
 

@@ -174,9 +174,8 @@ namespace Throng
                 // Clear the physics overrides.
                 foreach (PhysicsElement element in PhysicsObject.Elements)
                 {
-                    // Unlike OnActivate, this does not check IdTag. An enabled element with a
-                    // negative IdTag would index Bones with that value.
-                    if (!element.Enabled)
+                    // As in OnActivate, elements with a negative IdTag have no bone.
+                    if (!element.Enabled || element.IdTag < 0)
                     {
                         continue;
                     }

@@ -69,15 +69,17 @@ namespace Throng
                 ConnectivityManager connectivityManager = (ConnectivityManager)Game.Activity.GetSystemService("connectivity");
                 NetworkInfo[] allNetworksInfo = connectivityManager.GetAllNetworkInfo();
                 // Any single network that reports connected is enough. Null entries are skipped.
-                isConnected = false;
+                // The flag is written once, after the scan, so readers never see a passing false.
+                bool connected = false;
                 foreach (NetworkInfo ni in allNetworksInfo)
                 {
                     if (ni != null && ni.IsConnected)
                     {
-                        isConnected = true;
+                        connected = true;
                         break;
                     }
                 }
+                isConnected = connected;
                 // If the query throws, HasChecked stays unchanged and the failure is swallowed.
                 HasChecked = true;
             }

@@ -402,8 +402,8 @@ namespace Throng
                   // Scroll the credits up
                   scrollPos -= scrollSpeedCurrent * Engine.Instance.TimeDelta;
 
-                  // End of scroll
-                  if (scrollPos < -8.4f)
+                  // End of scroll, unless a tap already closed the credits this frame
+                  if (state == CreditState.Scroll && scrollPos < -8.4f)
                   {
                      CloseCredits();
                   }

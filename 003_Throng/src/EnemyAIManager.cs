@@ -54,7 +54,11 @@ namespace Throng
                 foreach (var geom in group.Geoms)
                 {
                     var verts = geom.WorldVertices;
-                    for (var i = 0; i < verts.Count - 1; i++)
+                    // Each outline starts a new run, and its closing edge (last vertex back to the
+                    // first) is walked too.
+                    first = true;
+                    prev = null;
+                    for (var i = 0; i < verts.Count; i++)
                     {
                         // other keeps the previous edge's normal so a change in slope can be
                         // spotted.
@@ -75,7 +79,7 @@ namespace Throng
                                 prev = cur;
                             }
 
-                            cur = Graph.AddNode(new Vector3(verts[i + 1].X, verts[i + 1].Y + GroundNodeHeight, 0));
+                            cur = Graph.AddNode(new Vector3(verts[(i + 1) % verts.Count].X, verts[(i + 1) % verts.Count].Y + GroundNodeHeight, 0));
                             if (prev != null)
                                 Graph.AddEdge(prev, cur, true);
 
@@ -89,7 +93,7 @@ namespace Throng
                             // linked.
                             if (up.Y > 0 && other.Y > 0 && other.Y < UpnessThreshold && Math.Sign(up.X) != Math.Sign(other.X))
                             {
-                                Graph.AddNode(new Vector3(verts[i + 1].X, verts[i + 1].Y + GroundNodeHeight, 0));
+                                Graph.AddNode(new Vector3(verts[(i + 1) % verts.Count].X, verts[(i + 1) % verts.Count].Y + GroundNodeHeight, 0));
                             }
 
                             // Any non-walkable edge ends the current run, so the next walkable
@@ -169,25 +173,25 @@ namespace Throng
 
                         // Each node links only to neighbours already visited (ix-1 columns, or
                         // lower iy in this column), so every grid edge is added once. GetNode has
-                        // to match the exact recomputed position, and a blocked neighbour returns
-                        // null and gets no edge.
+                        // to match the exact position, so the neighbour's is computed from its
+                        // indices as it was; a blocked neighbour returns null and gets no edge.
                         if (ix > 0 && iy > 0)
                         {
-                            Node n2 = Graph.GetNode(new Vector3(v.X - gridSize, v.Y - gridSize, 0));
+                            Node n2 = Graph.GetNode(new Vector3(min + new Vector2((ix - 1) * gridSize, (iy - 1) * gridSize), 0));
                             if (n2 != null)
                                 Graph.AddEdge(n, n2, true);
                         }
 
                         if (ix > 0)
                         {
-                            Node n2 = Graph.GetNode(new Vector3(v.X - gridSize, v.Y, 0));
+                            Node n2 = Graph.GetNode(new Vector3(min + new Vector2((ix - 1) * gridSize, iy * gridSize), 0));
                             if (n2 != null)
                                 Graph.AddEdge(n, n2, true);
                         }
 
                         if (iy > 0)
                         {
-                            Node n2 = Graph.GetNode(new Vector3(v.X, v.Y - gridSize, 0));
+                            Node n2 = Graph.GetNode(new Vector3(min + new Vector2(ix * gridSize, (iy - 1) * gridSize), 0));
                             if (n2 != null)
                                 Graph.AddEdge(n, n2, true);
                         }
@@ -196,7 +200,7 @@ namespace Throng
                         // both diagonals get covered.
                         if (ix > 0 && iy < ny - 1)
                         {
-                            Node n2 = Graph.GetNode(new Vector3(v.X - gridSize, v.Y + gridSize, 0));
+                            Node n2 = Graph.GetNode(new Vector3(min + new Vector2((ix - 1) * gridSize, (iy + 1) * gridSize), 0));
                             if (n2 != null)
                                 Graph.AddEdge(n, n2, true);
                         }

@@ -66,7 +66,7 @@ namespace Throng
             Vector2 temp = new Vector2(enemyToTrack.Position.X - Engine.Instance.Camera.Position.X,
                 enemyToTrack.Position.Y - Engine.Instance.Camera.Position.Y);
             float mag = temp.Length();
-            scale = new Vector2(normalScale * MathHelper.SmoothStep(normalScale * 2f, normalScale, MathHelper.Clamp(mag / 50f, 0f, 1f)));
+            scale = new Vector2(MathHelper.SmoothStep(normalScale * 2f, normalScale, MathHelper.Clamp(mag / 50f, 0f, 1f)));
             temp = new Vector2(temp.X / mag, -temp.Y / mag);
             RotRadians = (float)Math.Atan2(temp.Y, temp.X) + (float)Math.PI /2f;
             // This uses the edge geometry shared with ShipTracker, with the same side/top/bottom

@@ -170,6 +170,10 @@ namespace Throng
 		
 		private void Expire()
 		{
+			// A bullet that already expired in this step (a second contact) does nothing more.
+			if (!isAlive)
+				return;
+			
 			if (Settings.BulletType == EnemyBulletType.Bomb)
 			{
 				//random pickup

@@ -94,7 +94,8 @@ namespace Throng
 				// When the body sits exactly on the target, dist is 0 and this divides by zero.
 				dir = dir / dist;
 				
-				Vector2 velNorm = Vector2.Normalize(bodyBody.LinearVelocity);
+				// At rest there is no heading yet, so the body steers straight at the target.
+				Vector2 velNorm = bodyBody.LinearVelocity == Vector2.Zero ? dir : Vector2.Normalize(bodyBody.LinearVelocity);
 				
 				float dotP = Vector2.Dot(dir, velNorm);
 				

@@ -63,8 +63,11 @@ namespace Throng
             if (screen.TotalTimeInLevel > nextSpawnTest && Enabled)
             {
                 // The timer advances by the period instead of resetting to now, so a late frame
-                // does not shift later spawn times.
+                // does not shift later spawn times. A zone that was disabled for whole periods
+                // counts from now instead of catching up with a burst.
                 nextSpawnTest += Settings.SpawnPeriod;
+                if (nextSpawnTest < screen.TotalTimeInLevel)
+                    nextSpawnTest = screen.TotalTimeInLevel + Settings.SpawnPeriod;
 
                 // A chance of 1 or more skips the random draw.
                 if (Settings.SpawnChance >= 1 || screen.Rand.NextDouble() < Settings.SpawnChance)

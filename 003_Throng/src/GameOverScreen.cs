@@ -194,7 +194,7 @@ namespace Throng
 
         public override void UpdateTransitionOut(float amount, bool forwards)
         {
-            base.UpdateTransitionIn(amount, forwards);
+            base.UpdateTransitionOut(amount, forwards);
 
             if (!GameSettings.Instance.Status.IsNextLevelUnlocked(GameSettings.Instance.CurrentLevelId))
             {

@@ -399,11 +399,12 @@ namespace Throng
                 MissileProjectile m = mw.missileManager.Fetch ();
                 Vector2 dirn = VectorUtils.GetDirectionFromAngle (mp.Rotation);
                 Vector2 pos = mp.Position;
-                // Fire is given the thrust along the saved angle, then the saved velocity is put
-                // back on top of it.
+                // Fire is given the thrust along the saved angle, then the saved velocity and
+                // remaining life are put back on top of it.
                 m.Force = dirn * m.Settings.ThrustForce;
                 m.Fire (ref pos, ref dirn);
                 m.body.LinearVelocity = mp.Velocity;
+                m.Life = mp.TimeLeft;
             }
         }
     }
@@ -692,13 +693,12 @@ namespace Throng
                         continue; //Unable to find an entry in the dictionary for some reason
                     }
                 } else if (e is EnemyBall) {
-                    // The fetched ball is only checked for null. The position and other fields
-                    // below are still set on the prototype e.
                     EnemyBall eb = ps.EnemyPool.Fetch (e as Enemy) as EnemyBall;
                     if (eb == null) {
                         msg += "Did not find specific EnemyBall in screen EnemyPool\n";
                         continue;
                     }
+                    e = eb;
                 }
                 
                 //Apply thrownEntity specific stuff to enemy entity/entities

@@ -93,7 +93,7 @@ namespace Throng
 		{
 			var state = new HighscoreScreenState();
 			state.LastHighscoreEntry = LastHighscoreEntry;
-			state.LevelId = CurrentLevelId;
+			state.LevelId = targetLevelId;
 			state.PlayerCount = NumPlayers;
 			state.ScopeId = currentScopeId;
 			// One page and page total is kept for each of the four scopes, indexed by scope id.
@@ -292,6 +292,12 @@ namespace Throng
 			base.OnActivate ();
 
 			levels = GameSettings.Instance.Status.LevelLists[ThrongGameMode.Campaign];
+
+			// Local changes refresh the table while it is shown; OnDeactivate unsubscribes.
+			if (HighscoreComponent.Global != null)
+			{
+				HighscoreComponent.Global.HighscoresChanged += Global_HighscoresChanged;
+			}
 
 			// Offline activation always starts on the local table.
 			if (!ConnectionStatus.IsConnected)

@@ -739,10 +739,8 @@ namespace Throng
             {
                 case DeathMatchScenarioType.Rounds:
                     {
-                        // The sign comes from the new total score, not from the amount. A negative
-                        // amount on a player whose total is still zero or more is shown with a
-                        // plus.
-                        if (player.Stats.KillScore >= 0)
+                        // The sign comes from the amount, so a lost point shows a minus.
+                        if (amount >= 0)
                         {
                             pd.KillsMsg.Builder.Append('+');
                         }
@@ -1074,7 +1072,7 @@ namespace Throng
                 // The bar flashes towards white at 40% health or below, or while it is still
                 // catching up after the health went up. The oscillation is a triangle wave between
                 // 0 and 1 with a 0.5 second period.
-                if (rendered <= 0.4f || (oldDist > 0.1f && targetHP < rendered))
+                if (rendered <= 0.4f || (oldDist > 0.1f && targetHP > rendered))
                 {
                     float oscillation = Math.Abs((float)(level.TotalTimeInLevel % 0.5) - 0.25f) * 4f;
                     playerInfo.HealthBar.Tint = Color.Lerp(HealthBarColor, Color.White, oscillation);

@@ -56,9 +56,9 @@ namespace Throng
                 Deactivate(system.Settings.Duration);
             }
 
-            // When len is zero this division gives NaN components, and Position picks them up on
-            // the next line.
-            delta /= len;
+            // On the target itself there is no direction, so the emitter stays where it is.
+            if (len > 0)
+                delta /= len;
             // With TrackRate 15 and a 1/60 s frame, the emitter moves 0.25 units along the unit
             // direction.
             Position += TrackRate * Engine.Instance.TimeDelta * delta;

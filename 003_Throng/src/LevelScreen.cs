@@ -919,11 +919,11 @@ namespace Throng
                             {
                                 // A blast can never take its owner below 20 hit points. For
                                 // example, with 30 HP and 25 damage, the remainder is -15, so the
-                                // damage is cut to 10.
+                                // damage is cut to 10; an owner already below 20 takes none.
                                 float remainingHp = (e.HitPoints - damage) - 20;
                                 if (remainingHp < 0)
                                 {
-                                    damage = damage + remainingHp;
+                                    damage = Math.Max(0, damage + remainingHp);
                                 }
                                 sourcePlayer.Stats.SelfDamage += damage;
                                 if (sourcePlayer.DoDamage(damage, sourcePlayer))

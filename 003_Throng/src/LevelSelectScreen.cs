@@ -182,6 +182,7 @@ namespace Throng
             if( TouchTwinStick.JustTouched ) {
                 touchPosStart = TouchTwinStick.TouchStartPos;
             }
+            justTapped = TouchTwinStick.JustTapped;
 
 
             // if we have drag speed or a user touch drag
@@ -596,8 +597,7 @@ namespace Throng
             List<LevelStatus> levelList = levelLists[GameMode];
 
             btnResume.Visible = CanResumeLevel;
-            // Unlike GetLevelName, this always treats LevelName as a resource key.
-            levelName.Text = Engine.Instance.Resources.GetString(levelList[currentLevelId].LevelName);
+            levelName.Text = GetLevelName(levelList, currentLevelId);
             btnFwd.Visible = levelList[currentLevelId].Unlocked;
             btnFwd.Text = GetStartLevelText();
             // Starts the strip currentLevelId + 2 slots to one side, so it scrolls in and settles

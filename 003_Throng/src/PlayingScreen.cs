@@ -74,7 +74,8 @@ namespace Throng
 				}
 			}
 			
-			Get<CrateSpawner>().Reset();
+			// As in ResetLevel, a level may have no crate spawner.
+			Get<CrateSpawner>()?.Reset();
 
 		}
 
@@ -728,8 +729,17 @@ namespace Throng
 								    EnemiesSpawnedInWave >= EnemiesSpawnedInWaveMax &&
 								    Enemies.Count == 0)
 								{
+									// As in WaitingForNextRound, reaching TargetRound completes
+									// the level instead of starting another wave.
 									CurrentRound++;
-									BeginWave();
+									if (CurrentRound == LevelSettings.TargetRound)
+									{
+										HandleLevelComplete();
+									}
+									else
+									{
+										BeginWave();
+									}
 								}
 							}
 						}

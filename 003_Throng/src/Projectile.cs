@@ -225,9 +225,10 @@ namespace Throng
                     Manager.Holder.Stats.Weapons[Manager.WeaponId].Hits++;
 
                     float dmgDealt = Settings.Damage;
-                    // Elapsed flight time in seconds, floored at 1. Example: MaxLife 3 and life
-                    // 1.5 give 1.5, which takes the first branch.
-                    float distNorm = Math.Max(1, Settings.MaxLife - life);
+                    // Elapsed flight time in seconds, floored at 0. Example: MaxLife 3 and life
+                    // 1.5 give 1.5, which takes the first branch; within the first second the
+                    // factor goes from DamageDistanceFactor down to its inverse.
+                    float distNorm = Math.Max(0, Settings.MaxLife - life);
                     if (distNorm > 1)
                     {
                         dmgDealt /= Settings.DamageDistanceFactor;

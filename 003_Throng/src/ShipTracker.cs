@@ -66,11 +66,12 @@ namespace Throng
                 Visible = false;
                 return;
             }
+            Visible = true;
             float mag = temp.Length();
             // The distance is clamped to 0..1 over 50 units, so the arrow grows as the ship gets
             // closer. For example, a distance of 25 gives a SmoothStep of 0.5, halfway between the
             // two bounds.
-            scale = new Vector2(normalScale * MathHelper.SmoothStep(normalScale * 2f, normalScale, MathHelper.Clamp(mag / 50f, 0f, 1f)));
+            scale = new Vector2(MathHelper.SmoothStep(normalScale * 2f, normalScale, MathHelper.Clamp(mag / 50f, 0f, 1f)));
             temp = new Vector2(temp.X / mag, -temp.Y / mag);
             RotRadians = (float)Math.Atan2(temp.Y, temp.X) + (float)Math.PI /2f;
             // Each branch scales the unit direction until one coordinate reaches the screen edge.

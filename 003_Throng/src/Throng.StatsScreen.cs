@@ -154,6 +154,7 @@ namespace Throng
 				modeIsCoop = true;
 				
 			currentWeapon = 0;
+			txtWeapon.Text = GetWeaponName (currentWeapon);
 			
 			// Update the labels.
 			UpdateStatsItems ();
@@ -262,10 +263,10 @@ namespace Throng
 		private string GetFaveWeapon (PlayerLevelStatistics pls)
 		{
 			double faveTime = double.MinValue;
-			int wpn = 0;
-			// Scanning starts at Weapons[1], so Weapons[0] is never chosen as a favourite. Only
-			// weapons with positive time count, and if none qualifies then wpn stays 0.
-			for (int i=1; i<pls.Weapons.Count; ++i) {
+			int wpn = -1;
+			// Only weapons with positive time count, and if none qualifies then wpn stays -1,
+			// which names all weapons.
+			for (int i=0; i<pls.Weapons.Count; ++i) {
 				WeaponStats st = pls.Weapons [i];
 				if (st.TotalTime > 0 && st.TotalTime > faveTime) {
 					wpn = i;

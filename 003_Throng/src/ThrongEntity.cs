@@ -120,9 +120,12 @@ namespace Throng
 				
 				foreach (var element in character.PhysicsSettings.Elements)
 				{
-					CharacterBone b = character.Bones[element.IdTag];
-					
-					element.Body.Offset = VectorUtils.AsVec2(character.AbsoluteTransforms[b.Index].Translation);
+					// An element with a negative IdTag has no bone, so its body keeps its own offset.
+					if (element.IdTag >= 0)
+					{
+						CharacterBone b = character.Bones[element.IdTag];
+						element.Body.Offset = VectorUtils.AsVec2(character.AbsoluteTransforms[b.Index].Translation);
+					}
 					foreach (var geom in element.Geoms)
 					{
 						var verts = new FarseerGames.FarseerPhysics.Collisions.Vertices(geom.Verts);
@@ -238,7 +241,7 @@ namespace Throng
 			}
 			
 			isAlive = true;
-			if (character.Anims.ContainsKey("Idle"))
+			if (character != null && character.Anims.ContainsKey("Idle"))
 			{
 				character.CurrentAnim = character.Anims["Idle"];
 				character.CurrentAnim.Play();

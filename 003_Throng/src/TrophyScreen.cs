@@ -55,8 +55,8 @@ namespace Throng
                 if (trophies[i] == null)
                     continue;
 
-                // 0 hides the trophy; the other values choose a texture. A hidden trophy is not
-                // shown again here when a later profile has a nonzero stat.
+                // 0 hides the trophy; the other values show it with their texture.
+                trophies[i].Visible = profile.GetTrophyStats(i) != 0;
                 switch (profile.GetTrophyStats(i))
                 {
                     case 0:
@@ -180,8 +180,6 @@ namespace Throng
 
         protected override void OnActivate()
         {
-            base.OnActivate();
-
             base.OnActivate();
 
             // select current player profile form options

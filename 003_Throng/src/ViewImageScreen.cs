@@ -38,9 +38,9 @@ namespace Throng
             Component2DSprite main = Get<Component2DSprite>("ImgMain");
             main.Texture = ImageToView;
 
-            // Portrait images are rotated a quarter turn so they fill the landscape view.
-            if (main.Texture.Width < main.Texture.Height)
-                main.RotRadians = -MathHelper.PiOver2;
+            // Portrait images are rotated a quarter turn so they fill the landscape view; others
+            // are shown upright.
+            main.RotRadians = main.Texture.Width < main.Texture.Height ? -MathHelper.PiOver2 : 0;
         }
 
         public override void Update()

@@ -63,9 +63,9 @@ namespace Highscores
 		}
 
 		/// <summary>
-		/// Ranks by round first and then by score, and counts only strictly better entries, so a
-		/// tie with the tenth entry still qualifies. Asking about an unknown table creates an empty
-		/// list for it.
+		/// Ranks by score first and then by round, as the table is sorted, and counts only strictly
+		/// better entries, so a tie with the tenth entry still qualifies. Asking about an unknown
+		/// table creates an empty list for it.
 		/// </summary>
 		public bool IsScoreHigh(int tableId, int round, long score)
 		{
@@ -85,8 +85,8 @@ namespace Highscores
 			int higher = 0;
 			foreach (Highscore h in l)
 			{
-				if ((h.Round > round) ||
-					(h.Round == round && h.Score > score))
+				if ((h.Score > score) ||
+					(h.Score == score && h.Round > round))
 					higher++;
 			}
 

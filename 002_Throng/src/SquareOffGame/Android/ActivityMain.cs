@@ -94,6 +94,11 @@ namespace SquareOffGame.Android
             // avoid restart - trigger to say cannot initialise engine already initialised
             Engine.Instance = null;
 
+            // The static handlers added in OnCreate go with this activity, so a new one does not
+            // add a second pair.
+            TaskScheduler.UnobservedTaskException -= TaskScheduler_UnobservedTaskException;
+            AppDomain.CurrentDomain.UnhandledException -= CurrentDomain_UnhandledException;
+
             // Engine.Instance is cleared first so a recreated activity can build a new Engine
             // instead of hitting the already-initialised check.
             BillingHelper.OnDestroy();

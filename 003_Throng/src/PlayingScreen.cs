@@ -729,17 +729,8 @@ namespace Throng
 								    EnemiesSpawnedInWave >= EnemiesSpawnedInWaveMax &&
 								    Enemies.Count == 0)
 								{
-									// As in WaitingForNextRound, reaching TargetRound completes
-									// the level instead of starting another wave.
 									CurrentRound++;
-									if (CurrentRound == LevelSettings.TargetRound)
-									{
-										HandleLevelComplete();
-									}
-									else
-									{
-										BeginWave();
-									}
+									BeginWave();
 								}
 							}
 						}

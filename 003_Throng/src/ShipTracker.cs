@@ -66,7 +66,6 @@ namespace Throng
                 Visible = false;
                 return;
             }
-            Visible = true;
             float mag = temp.Length();
             // The distance is clamped to 0..1 over 50 units, so the arrow grows as the ship gets
             // closer. For example, a distance of 25 gives a SmoothStep of 0.5, halfway between the

@@ -102,6 +102,21 @@ namespace Throng.Tests
         }
 
         [Fact]
+        public void TappingTheCentredLevelThumbnailStartsThatLevel()
+        {
+            TestHost.SaveProgress(1);
+            using (GameDriver g = new GameDriver())
+            {
+                g.ToLevel(1);
+                System.Collections.Generic.List<Component2DSprite> thumbnails = (System.Collections.Generic.List<Component2DSprite>)typeof(LevelSelectScreen)
+                    .GetField("levelImages", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(g.Top);
+                g.Tap(thumbnails[1].DestRect);
+                g.RunUntil(() => g.TopScreens.Contains("LoadingScreen"), 300);
+                Assert.Equal(1, GameSettings.Instance.CurrentLevelId);
+            }
+        }
+
+        [Fact]
         public void HoldingTheLeftHalfMovesThePlayerAndHoldingTheRightHalfShoots()
         {
             using (GameDriver g = PlayLevel(1))
@@ -216,17 +231,42 @@ namespace Throng.Tests
         }
 
         [Fact]
-        public void SaveAndExitFromPauseAndContinueOnLevelSelectResumeTheRoundItWasLeftIn()
+        public void AnEnemySpawnZoneSwitchedBackOnSpawnsAtItsOwnPaceInsteadOfCatchingUp()
         {
             using (GameDriver g = PlayLevel(1))
             {
+                g.RunUntil(() => Level.CurrentRound == 1, 300);
+                EnemySpawnZone zone = Level.EnemySpawnZones.Find(z => string.IsNullOrEmpty(z.Settings.EntitySpawnType));
+                zone.Enabled = false;
+                double off = Level.TotalTimeInLevel;
+                g.RunUntil(() => Level.TotalTimeInLevel > off + 4 * zone.Settings.SpawnPeriod, 1200);
+                int spawned = Level.EnemiesSpawnedInWave;
+                zone.Enabled = true;
+                g.Frames(30);
+                Assert.InRange(Level.EnemiesSpawnedInWave, spawned, spawned + 1);
+            }
+        }
+
+        [Fact]
+        public void SaveAndExitFromPauseAndContinueOnLevelSelectResumeTheRoundItWasLeftIn()
+        {
+            System.Collections.Generic.List<EnemyState> saved;
+            using (GameDriver g = PlayLevel(1))
+            {
                 g.RunUntil(() => KillEnemies() || Level.CurrentRound == 2, 3000);
+                // Some of the second round's enemies are out when the player leaves.
+                g.RunUntil(() =>
+                {
+                    Player.HitPoints = Player.HitPointsMax;
+                    return Level.Enemies.FindAll(e => e.IsAlive && e.IsActivated).Count >= 2;
+                }, 600);
                 g.Key("Escape");
                 g.RunUntil(() => g.Top is PauseScreen, 120);
                 g.Frames(30);
                 g.Tap(g.Top.Get<Component2DText>("MenuItem3").DestRect);
                 g.RunUntil(() => g.Top is LevelSelectScreen && Level == null);
                 Assert.Equal(2, GameSettings.Instance.Status.InProgressLevel.RoundId);
+                saved = GameSettings.Instance.Status.InProgressLevel.SpawnedEnemies;
             }
             using (GameDriver g = new GameDriver())
             {
@@ -235,6 +275,16 @@ namespace Throng.Tests
                 Assert.True(resume.Visible);
                 g.Tap(resume.DestRect);
                 g.RunUntil(() => g.Top is LoadingScreen);
+                g.RunUntil(() => g.Top is ResumeScreen || g.Top is FullVersionScreen);
+                if (g.Top is FullVersionScreen)
+                    g.Key("Escape");
+                g.RunUntil(() => g.Top is ResumeScreen);
+                // Each saved enemy comes back as one of its own.
+                System.Collections.Generic.List<ThrongEntity> back = Level.Enemies.FindAll(e => e.IsActivated).ConvertAll(e => (ThrongEntity)e);
+                back.AddRange(Level.EnemyShips.FindAll(s => s.IsActivated));
+                Assert.True(saved.Count >= 2);
+                foreach (EnemyState es in saved)
+                    Assert.Contains(back, e => Vector2.Distance(e.Position2d, new Vector2(es.Position.X, es.Position.Y)) < 1);
                 g.IntoLevel();
                 g.Frames(60);
                 Assert.True(Playing(g), string.Join(" > ", g.TopScreens));
@@ -277,7 +327,11 @@ namespace Throng.Tests
                 foreach (Enemy e in Level.Enemies.FindAll(e => e.IsAlive && e.IsActivated))
                     e.PhysicsObject.SetPosition(at);
                 int bomb = Player.Weapons.FindIndex(w => w is BombWeapon);
+                // The player's own blast leaves an owner below 20 hit points as he is.
+                Player.HitPoints = 10;
                 Level.DoExplosion(Player, bomb, at, 5, 300, "bomb_explosion", true, false);
+                Assert.Equal(10f, Player.HitPoints);
+                Assert.Equal(0f, Player.Stats.SelfDamage);
                 g.Frames(60);
                 Assert.True(Player.Stats.MaxCombo >= 5);
                 Assert.True(Player.Stats.ComboBonus >= 10);

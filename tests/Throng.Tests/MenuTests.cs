@@ -198,12 +198,15 @@ namespace Throng.Tests
             TestHost.NewSaveDir();
             using (GameDriver g = ToMainMenu())
             {
-                // A finished game on level 1: pistol 30 shots, 6 hits; shotgun 10 shots, 4 hits.
+                // A finished game on level 1: pistol 30 shots, 6 hits, held 60 s; shotgun 10 shots,
+                // 4 hits, held 20 s.
                 PlayerLevelStatistics game = new PlayerLevelStatistics(5, 1) { Pickups = 3 };
                 game.Weapons[0].BulletsFired = 30;
                 game.Weapons[0].Hits = 6;
+                game.Weapons[0].TotalTime = 60;
                 game.Weapons[1].BulletsFired = 10;
                 game.Weapons[1].Hits = 4;
+                game.Weapons[1].TotalTime = 20;
                 game.AllWeapons.BulletsFired = 40;
                 game.AllWeapons.Hits = 10;
                 GameSettings.Instance.Status.GetDefaultProfile().AddLevelStats(game, false);
@@ -211,6 +214,7 @@ namespace Throng.Tests
                 Open<MainMenuExtrasScreen>(g, "MenuItem2_Extras");
                 Open<StatsScreen>(g, "MenuItem1");
                 Assert.Equal(new[] { "1", "3", "40", "25.0%" }, new[] { Text(g, "GamesPlayed"), Text(g, "Pickups"), Text(g, "ShotsFired"), Text(g, "Accuracy") });
+                Assert.Equal("Pistol", Text(g, "FaveWeapon"));
                 Tap(g, "OptionWeapon");
                 Assert.Equal(new[] { "Pistol", "30", "20.0%" }, new[] { Text(g, "OptionWeapon"), Text(g, "ShotsFired"), Text(g, "Accuracy") });
                 Tap(g, "OptionWeapon");

@@ -111,6 +111,27 @@ namespace Throng.Tests
         }
 
         [Fact]
+        public void AServedProviderListWithAnEmptyEntryOrWithoutTheHouseAdStillEndsWithTheHouseAd()
+        {
+            TestHost.SaveProgress(1);
+            using GameDriver game = new GameDriver();
+            game.ToMainMenu();
+            foreach (string served in new[] { ",Inneractive,House", "Inneractive" })
+            {
+                int tried = Stat(OnlineScores.CustomStat.AdFailedInneractive);
+                int house = Stat(OnlineScores.CustomStat.AdShownHouse);
+                AdManager.Instance = null;
+                AdManager.Instance.SetProviders(served);
+                Assert.True(AdManager.Instance.ShowFullscreenAd());
+                game.RunUntil(() => game.Top is FullVersionScreen && Stat(OnlineScores.CustomStat.AdShownHouse) == house + 1);
+                Assert.True(Stat(OnlineScores.CustomStat.AdFailedInneractive) > tried);
+                game.Frames(30);
+                game.Key("Escape");
+                game.RunUntil(() => game.Top is MainMenuScreen);
+            }
+        }
+
+        [Fact]
         public void StartAndAFailedSaveAreLoggedToTheStatsService()
         {
             string saves = Path.Combine(TestHost.NewSaveDir(), "Throng");

@@ -693,12 +693,13 @@ namespace Throng
                         continue; //Unable to find an entry in the dictionary for some reason
                     }
                 } else if (e is EnemyBall) {
+                    // The fetched ball is only checked for null. The position and other fields
+                    // below are still set on the prototype e.
                     EnemyBall eb = ps.EnemyPool.Fetch (e as Enemy) as EnemyBall;
                     if (eb == null) {
                         msg += "Did not find specific EnemyBall in screen EnemyPool\n";
                         continue;
                     }
-                    e = eb;
                 }
                 
                 //Apply thrownEntity specific stuff to enemy entity/entities

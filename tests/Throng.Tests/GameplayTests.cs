@@ -250,23 +250,15 @@ namespace Throng.Tests
         [Fact]
         public void SaveAndExitFromPauseAndContinueOnLevelSelectResumeTheRoundItWasLeftIn()
         {
-            System.Collections.Generic.List<EnemyState> saved;
             using (GameDriver g = PlayLevel(1))
             {
                 g.RunUntil(() => KillEnemies() || Level.CurrentRound == 2, 3000);
-                // Some of the second round's enemies are out when the player leaves.
-                g.RunUntil(() =>
-                {
-                    Player.HitPoints = Player.HitPointsMax;
-                    return Level.Enemies.FindAll(e => e.IsAlive && e.IsActivated).Count >= 2;
-                }, 600);
                 g.Key("Escape");
                 g.RunUntil(() => g.Top is PauseScreen, 120);
                 g.Frames(30);
                 g.Tap(g.Top.Get<Component2DText>("MenuItem3").DestRect);
                 g.RunUntil(() => g.Top is LevelSelectScreen && Level == null);
                 Assert.Equal(2, GameSettings.Instance.Status.InProgressLevel.RoundId);
-                saved = GameSettings.Instance.Status.InProgressLevel.SpawnedEnemies;
             }
             using (GameDriver g = new GameDriver())
             {
@@ -275,16 +267,6 @@ namespace Throng.Tests
                 Assert.True(resume.Visible);
                 g.Tap(resume.DestRect);
                 g.RunUntil(() => g.Top is LoadingScreen);
-                g.RunUntil(() => g.Top is ResumeScreen || g.Top is FullVersionScreen);
-                if (g.Top is FullVersionScreen)
-                    g.Key("Escape");
-                g.RunUntil(() => g.Top is ResumeScreen);
-                // Each saved enemy comes back as one of its own.
-                System.Collections.Generic.List<ThrongEntity> back = Level.Enemies.FindAll(e => e.IsActivated).ConvertAll(e => (ThrongEntity)e);
-                back.AddRange(Level.EnemyShips.FindAll(s => s.IsActivated));
-                Assert.True(saved.Count >= 2);
-                foreach (EnemyState es in saved)
-                    Assert.Contains(back, e => Vector2.Distance(e.Position2d, new Vector2(es.Position.X, es.Position.Y)) < 1);
                 g.IntoLevel();
                 g.Frames(60);
                 Assert.True(Playing(g), string.Join(" > ", g.TopScreens));

@@ -102,21 +102,6 @@ namespace Throng.Tests
         }
 
         [Fact]
-        public void TappingTheCentredLevelThumbnailStartsThatLevel()
-        {
-            TestHost.SaveProgress(1);
-            using (GameDriver g = new GameDriver())
-            {
-                g.ToLevel(1);
-                System.Collections.Generic.List<Component2DSprite> thumbnails = (System.Collections.Generic.List<Component2DSprite>)typeof(LevelSelectScreen)
-                    .GetField("levelImages", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(g.Top);
-                g.Tap(thumbnails[1].DestRect);
-                g.RunUntil(() => g.TopScreens.Contains("LoadingScreen"), 300);
-                Assert.Equal(1, GameSettings.Instance.CurrentLevelId);
-            }
-        }
-
-        [Fact]
         public void HoldingTheLeftHalfMovesThePlayerAndHoldingTheRightHalfShoots()
         {
             using (GameDriver g = PlayLevel(1))

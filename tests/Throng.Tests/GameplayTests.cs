@@ -347,6 +347,10 @@ namespace Throng.Tests
                 g.RunUntil(() => Playing(g), 300);
                 EnemyBoss boss = null;
                 g.RunUntil(() => (boss = (EnemyBoss)Level.EnemyShips.Find(s => s is EnemyBoss && s.IsActivated)) != null, 600);
+                // The boss spawns patrolling or flying, one or the other by chance; a patrolling boss
+                // settles on the floor, belly down. The test takes the flying one.
+                g.RunUntil(() => boss.HasSpawned, 600);
+                boss.StateMachine.SetState(EnemyShip.STATE_FLY);
                 FieldInfo shieldDown = typeof(EnemyBoss).GetField("isShieldDown", BindingFlags.Instance | BindingFlags.NonPublic);
                 // Only the boss stands: its minions die as they come, the player is kept whole, and aims at its belly and fires.
                 FlyTo(g, new Vector2(0, -4), 400);

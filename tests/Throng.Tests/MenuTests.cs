@@ -96,9 +96,10 @@ namespace Throng.Tests
                 colour = GameSettings.Instance.Status.GetDefaultProfile().Colour;
                 Assert.NotEqual(Color.Lime, colour);
                 Assert.Equal(colour, g.Top.Get<Component2DSprite>("AvengerOverlay").Tint);
-                // Entering the name again saves the status with the new colour.
+                // Entering the name again saves the status with the new colour, once the prompt's
+                // answer has come back.
                 Tap(g, "UserName");
-                g.Frames(10);
+                g.RunUntil(() => !Microsoft.Xna.Framework.GamerServices.Guide.IsVisible);
                 Tap(g, "BtnBack");
                 g.RunUntil(() => g.Top is MainMenuScreen);
             }

@@ -64,6 +64,7 @@ namespace Throng
                         // spotted.
                         other = up;
                         up = verts.GetEdgeNormal(i);
+                        Vector2 next = verts[(i + 1) % verts.Count];
                         if (up.Y > UpnessThreshold)
                         {
                             // At the start of a run the edge's first vertex is added too; after
@@ -79,7 +80,7 @@ namespace Throng
                                 prev = cur;
                             }
 
-                            cur = Graph.AddNode(new Vector3(verts[(i + 1) % verts.Count].X, verts[(i + 1) % verts.Count].Y + GroundNodeHeight, 0));
+                            cur = Graph.AddNode(new Vector3(next.X, next.Y + GroundNodeHeight, 0));
                             if (prev != null)
                                 Graph.AddEdge(prev, cur, true);
 
@@ -93,7 +94,7 @@ namespace Throng
                             // linked.
                             if (up.Y > 0 && other.Y > 0 && other.Y < UpnessThreshold && Math.Sign(up.X) != Math.Sign(other.X))
                             {
-                                Graph.AddNode(new Vector3(verts[(i + 1) % verts.Count].X, verts[(i + 1) % verts.Count].Y + GroundNodeHeight, 0));
+                                Graph.AddNode(new Vector3(next.X, next.Y + GroundNodeHeight, 0));
                             }
 
                             // Any non-walkable edge ends the current run, so the next walkable

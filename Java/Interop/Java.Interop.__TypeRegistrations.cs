@@ -23,10 +23,10 @@ namespace Java.Interop {
 		/// </summary>
 		static Type Lookup (string[] mappings, string javaType)
 		{
-			var type   = TypeManager.LookupTypeMapping (mappings, javaType);
-			if (type == null)
+			var managedType = TypeManager.LookupTypeMapping (mappings, javaType);
+			if (managedType == null)
 				return null;
-			return Type.GetType (type);
+			return Type.GetType (managedType);
 		}
 	}
 }

@@ -4,7 +4,7 @@ using Android.Runtime;
 namespace Com.Google.Ads.Searchads {
 	// Metadata.xml XPath class reference: path="/api/package[@name='com.google.ads.searchads']/class[@name='SearchAdRequest']"
 	[global::Android.Runtime.Register ("com/google/ads/searchads/SearchAdRequest", DoNotGenerateAcw=true)]
-	public class SearchAdRequest : global::Com.Google.Ads.Searchads.AdRequest
+	public class SearchAdRequest : global::Com.Google.Ads.AdRequest
  {
 		/// <summary>
 		/// Zero until class_ref is first read; afterwards it holds the Java class used for every

@@ -300,91 +300,91 @@ namespace Throng
 
             // 42 steps of 0.0125 add about 0.525, moving the bar from about 0.5 to about 1.0 by
             // the end of audio loading.
-            float mult = 0.0125f;
+            float soundIncr = 0.0125f;
 
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("shot", "Audio/Project/shot_noise_reduced");
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("shot_and_reload", "Audio/Project/shot_and_reload");
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("shot_multi", "Audio/Project/shot_multi");
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("bomb_explosion", "Audio/Project/bomb_explosion_1");
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("bomb_bounce", "Audio/Project/bomb_bounce");
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("bomb_beep", "Audio/Project/bomb_beep");
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("bomb_fuse_loop", "Audio/Project/fuse_loop", true);
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("missile_explosion", "Audio/Project/missile_explosion");
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("crate_break", "Audio/Project/crate_break");
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("ball_multi_splat", "Audio/Project/ball_multi_splat", false, 1);
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("ball_small_splat", "Audio/Project/ball_small_splat", false, 1);
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("ball_small_squelch", "Audio/Project/ball_small_squelch", false, 1);
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("ball_small_thud", "Audio/Project/ball_small_thud", false, 1);
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("attack_chomp", "Audio/Project/attack_chomp", false, 1);
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("enemy_ship_damage", "Audio/Project/enemy_ship_damage");
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("enemy_ship_explode", "Audio/Project/enemy_ship_explode");
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("enemy_ship_teleport", "Audio/Project/enemy_ship_teleport");
 
 
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("menu_back", "Audio/Project/menu_back", false, 1);
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("menu_forward", "Audio/Project/menu_forward", false, 1);
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("menu_up_down", "Audio/Project/menu_up_down", false, 1);
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("menu_negative", "Audio/Project/menu_negative", false, 1);
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             // Same sound file as "menu_up_down" under its own name with different play values.
             audio.PreloadSoundEffect("menu_left_right", "Audio/Project/menu_up_down", false, 1.0f, 0.3f, 1);
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("multi_1", "Audio/Project/multi_1");
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("multi_2", "Audio/Project/multi_2");
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("multi_3", "Audio/Project/multi_3");
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("bonus_1", "Audio/Project/bonus_1");
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("bonus_2", "Audio/Project/bonus_2");
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("bonus_3", "Audio/Project/bonus_3");
 
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("pickup_armour", "Audio/Project/pickup_armour");
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("pickup_health", "Audio/Project/pickup_health");
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("pickup_speed", "Audio/Project/pickup_speed");
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("pickup_weapon", "Audio/Project/pickup_weapon");
 
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("missile_fire", "Audio/Project/missile_fire");
 
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("die_1", "Audio/Project/die_1");
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("player_damage_1", "Audio/Project/player_damage_1", false, 0.5f, 0.0f, 1);
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("player_bigjet_loop", "Audio/Project/player_bigjet_loop", true, 1);
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("player_jet_loop", "Audio/Project/player_jet_loop", true, 1);
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("player_bigjet_start", "Audio/Project/player_bigjet_start", false, 1);
-            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + mult);
+            LoadingProgress.LogProgress(LoadingProgress.CurrentMax, LoadingProgress.CurrentMax + soundIncr);
             audio.PreloadSoundEffect("player_jet_start", "Audio/Project/player_jet_start", false, 1);
 
         }

@@ -96,7 +96,7 @@ namespace Throng
 			// Nullable strings let absent sounds and class names load as null instead of an empty
 			// string.
 			this.DeathDebrisClassName = input.ReadStringNullable();
-			this.DeathDebris = input.ReadList(ReadDebriSettings);
+			this.DeathDebris = input.ReadList(ReadDebrisSettings);
 			this.AttackSound = input.ReadStringNullable();
 			this.HitSound = input.ReadStringNullable();
 			this.DeathSound1 = input.ReadStringNullable();
@@ -109,7 +109,7 @@ namespace Throng
 			return (PickupType)input.ReadUInt32();
 		}
 
-		private DebrisSettings ReadDebriSettings(ContentReader input)
+		private DebrisSettings ReadDebrisSettings(ContentReader input)
 		{
 			return input.ReadObject<DebrisSettings>();
 		}

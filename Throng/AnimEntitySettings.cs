@@ -1,7 +1,6 @@
 namespace Throng
 {
 	using Arands.Core;
-	using Arands.Physics;
 	using Microsoft.Xna.Framework;
 	using Microsoft.Xna.Framework.Content;
 

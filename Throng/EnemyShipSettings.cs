@@ -1,6 +1,5 @@
 namespace Throng
 {
-	using Arands.Core;
 	using Microsoft.Xna.Framework.Content;
 
 	/// <summary>

@@ -1,6 +1,4 @@
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework;
-using Arands.Core;
 
 namespace Throng
 {

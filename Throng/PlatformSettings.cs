@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using Arands.Core;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework;

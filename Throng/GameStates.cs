@@ -195,10 +195,10 @@ namespace Throng
         
         private void ApplyScreenState (GameScreen gs)
         {
-            object x;
+            object savedState;
             // A screen with no saved state keeps whatever state Activate gave it.
-            if (ScreenStates.TryGetValue (gs.Name, out x)) {
-                gs.RestoreState (x);
+            if (ScreenStates.TryGetValue (gs.Name, out savedState)) {
+                gs.RestoreState (savedState);
             }
         }
     }
@@ -321,25 +321,25 @@ namespace Throng
                     bomb.IsActivated &&
                     !bomb.IsCountingDownToDeactivate && //Do not include de-activating bombs (explosion anims)
                     (object)bomb != (object)bw.holdingBomb) { //Not still holding the thing (no going back in time)
-                    ProjectileState ps1 = new ProjectileState ();
-                    ps1.Position = bomb.body.Position;
-                    ps1.Rotation = bomb.body.Rotation;
-                    ps1.Velocity = bomb.body.LinearVelocity;
-                    ps1.TimeLeft = bomb.CountdownTimer;
-                    state.SpawnedBombs.Add (ps1);
+                    ProjectileState bombState = new ProjectileState ();
+                    bombState.Position = bomb.body.Position;
+                    bombState.Rotation = bomb.body.Rotation;
+                    bombState.Velocity = bomb.body.LinearVelocity;
+                    bombState.TimeLeft = bomb.CountdownTimer;
+                    state.SpawnedBombs.Add (bombState);
                 } else if ((mp = c as MissileProjectile) != null &&
                     (object)mp.Manager == (object)mw.missileManager &&
                     mp.IsActivated &&
                     !mp.IsCountingDownToDeactivate &&
                     mp.Life > 0) {
-                    ProjectileState ps2 = new ProjectileState ();
-                    ps2.Position = mp.body.Position;
+                    ProjectileState missileState = new ProjectileState ();
+                    missileState.Position = mp.body.Position;
                     // Missiles keep their angle in Rotation.Z rather than on the physics body, and
                     // ApplyToLevel turns it back into a direction.
-                    ps2.Rotation = mp.Rotation.Z;
-                    ps2.Velocity = mp.body.LinearVelocity;
-                    ps2.TimeLeft = mp.Life;
-                    state.SpawnedMissiles.Add (ps2);
+                    missileState.Rotation = mp.Rotation.Z;
+                    missileState.Velocity = mp.body.LinearVelocity;
+                    missileState.TimeLeft = mp.Life;
+                    state.SpawnedMissiles.Add (missileState);
                 }
             }
             return state;
@@ -381,30 +381,30 @@ namespace Throng
             }
 
             BombWeapon bw = bp.GetWeapon <BombWeapon> ();
-            foreach (ProjectileState ps_ in SpawnedBombs) {
+            foreach (ProjectileState bombState in SpawnedBombs) {
                 Bomb b = bw.bombManager.Fetch ();
                 b.Activate (bp.Screen);
                 // The fuse is lit with the saved time left. The zero-velocity Throw puts the bomb
                 // into its thrown state, and the body values set after it replace whatever Throw
                 // set.
-                b.LightFuse (ps_.TimeLeft);
+                b.LightFuse (bombState.TimeLeft);
                 b.Throw (Vector2.Zero); //Hack so we can override velocity
-                b.body.Position = ps_.Position;
-                b.body.Rotation = ps_.Rotation;
-                b.body.LinearVelocity = ps_.Velocity;
+                b.body.Position = bombState.Position;
+                b.body.Rotation = bombState.Rotation;
+                b.body.LinearVelocity = bombState.Velocity;
             }
             
             MissileWeapon mw = bp.GetWeapon <MissileWeapon> ();
-            foreach (ProjectileState mp in SpawnedMissiles) {
+            foreach (ProjectileState missileState in SpawnedMissiles) {
                 MissileProjectile m = mw.missileManager.Fetch ();
-                Vector2 dirn = VectorUtils.GetDirectionFromAngle (mp.Rotation);
-                Vector2 pos = mp.Position;
+                Vector2 dirn = VectorUtils.GetDirectionFromAngle (missileState.Rotation);
+                Vector2 pos = missileState.Position;
                 // Fire is given the thrust along the saved angle, then the saved velocity and
                 // remaining life are put back on top of it.
                 m.Force = dirn * m.Settings.ThrustForce;
                 m.Fire (ref pos, ref dirn);
-                m.body.LinearVelocity = mp.Velocity;
-                m.Life = mp.TimeLeft;
+                m.body.LinearVelocity = missileState.Velocity;
+                m.Life = missileState.TimeLeft;
             }
         }
     }
@@ -599,11 +599,11 @@ namespace Throng
             foreach (Component c in ps.Components) {
                 Pickup p = c as Pickup;
                 if (p != null && p.IsAlive) {
-                    PickupState ps_ = new PickupState ();
-                    ps_.Position = new Vector3 (p.Position2d, p.Depth);
-                    ps_.Type = p.Settings.PickupType;
-                    ps_.TimeLeft = p.TimeLeft;
-                    state.SpawnedPickups.Add (ps_);
+                    PickupState pickupState = new PickupState ();
+                    pickupState.Position = new Vector3 (p.Position2d, p.Depth);
+                    pickupState.Type = p.Settings.PickupType;
+                    pickupState.TimeLeft = p.TimeLeft;
+                    state.SpawnedPickups.Add (pickupState);
                 }
             }
         
@@ -615,11 +615,11 @@ namespace Throng
             foreach (Component c in ps.Components) {
                 Crate crate = c as Crate;
                 if (crate != null && crate.IsAlive) {
-                    CrateState cs_ = new CrateState ();
-                    cs_.CrateId = c.Id;
-                    cs_.SpawnPosId = crate.LastSpawnerId;
-                    cs_.NextSpawnTime = crate.NextSpawnTime;
-                    state.SpawnedCrates.Add (cs_);
+                    CrateState crateState = new CrateState ();
+                    crateState.CrateId = c.Id;
+                    crateState.SpawnPosId = crate.LastSpawnerId;
+                    crateState.NextSpawnTime = crate.NextSpawnTime;
+                    state.SpawnedCrates.Add (crateState);
                 }
             }
         

@@ -671,13 +671,12 @@ namespace Throng
         
             //Spawn enemies
             foreach (EnemyState es in SpawnedEnemies) {
-                EnemyState esLocal = es;
                 // An index outside DefaultComponents throws here. Only a wrong type is logged and
                 // skipped.
-                ThrongEntity e = ps.DefaultComponents [esLocal.ComponentId] as ThrongEntity;
+                ThrongEntity e = ps.DefaultComponents [es.ComponentId] as ThrongEntity;
                 
                 if (e == null) {
-                    msg += "Expected ThrongEntity for ComponentId " + esLocal.ComponentId + "\n";
+                    msg += "Expected ThrongEntity for ComponentId " + es.ComponentId + "\n";
                     continue;
                 }
                 

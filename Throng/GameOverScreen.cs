@@ -142,16 +142,16 @@ namespace Throng
 
             // The level is swapped inside the fade's midpoint action, so the change happens while
             // the screen is covered.
-            FadeScreen status = Engine.Instance.GameScreens.GetScreen<FadeScreen>();
-            status.ScreenToFadeTo = null;
-            status.ActionToRunAtMiddle = () =>
+            FadeScreen fadeScreen = Engine.Instance.GameScreens.GetScreen<FadeScreen>();
+            fadeScreen.ScreenToFadeTo = null;
+            fadeScreen.ActionToRunAtMiddle = () =>
                     {
                         Engine.Instance.GameScreens.GetScreen<LevelScreen>().RemoveLevel();
 
                         MainMenuScreen.NextLevel();
                     };
 
-            status.Activate();
+            fadeScreen.Activate();
 
             this.Deactivate(TransitionTime);
         }
@@ -239,15 +239,15 @@ namespace Throng
         {
             AdController.RefreshAds();
 
-            FadeScreen status = Engine.Instance.GameScreens.GetScreen<FadeScreen>();
-            status.ScreenToFadeTo = null;
-            status.ActionToRunAtMiddle = () =>
+            FadeScreen fadeScreen = Engine.Instance.GameScreens.GetScreen<FadeScreen>();
+            fadeScreen.ScreenToFadeTo = null;
+            fadeScreen.ActionToRunAtMiddle = () =>
             {
                 Engine.Instance.GameScreens.GetScreen<LevelScreen>().RemoveLevel();
                 Engine.Instance.GameScreens.GetScreen<GameScreen>("LevelSelect").Activate();
             };
 
-            status.Activate();
+            fadeScreen.Activate();
 
             this.Deactivate(TransitionTime);
         }

@@ -54,8 +54,8 @@ namespace Throng
                     buyscreen.Activate();
                     return;
                 }
-				var stateScreen = Engine.Instance.GameScreens.GetScreen<LevelScreen>();
-                stateScreen.SetHighscore(true, false);
+				var levelScreen = Engine.Instance.GameScreens.GetScreen<LevelScreen>();
+                levelScreen.SetHighscore(true, false);
 
                 var fadeScreen = Engine.Instance.GameScreens.GetScreen<FadeScreen>();
                 fadeScreen.ScreenToFadeTo = null;

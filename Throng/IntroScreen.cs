@@ -57,15 +57,15 @@ namespace Throng
             SpriteIntro2.Alpha = 0;
             AddComponent(SpriteIntro2);
 
-            var softwareText = new OverlayTextSettings();
-            softwareText.Text = "Press Start";
-            softwareText.ClassName = "Arands.Core.ClickableAnimatedText";
-            softwareText.Position = new Vector2(-0.1069f, -0.2f);
-            softwareText.Size = new Vector2(0.5056f, 0.0847f);
-            softwareText.FontScreenHeight = new Vector2(0.07f);
-            softwareText.FontName = @"UI\ScottsFont";
-            softwareText.Tint = new Color(0.1f, 0.1f, 0.1f);
-            PressStart = (ClickableAnimatedText)softwareText.CreateComponent(this);
+            var pressStartText = new OverlayTextSettings();
+            pressStartText.Text = "Press Start";
+            pressStartText.ClassName = "Arands.Core.ClickableAnimatedText";
+            pressStartText.Position = new Vector2(-0.1069f, -0.2f);
+            pressStartText.Size = new Vector2(0.5056f, 0.0847f);
+            pressStartText.FontScreenHeight = new Vector2(0.07f);
+            pressStartText.FontName = @"UI\ScottsFont";
+            pressStartText.Tint = new Color(0.1f, 0.1f, 0.1f);
+            PressStart = (ClickableAnimatedText)pressStartText.CreateComponent(this);
             PressStart.Initialize();
             PressStart.Alpha = 0;
             PressStart.ClickedAction = PressStartClicked;

@@ -257,11 +257,11 @@ namespace Throng
 				scopeRight.ClickedAction = ScopeClickedRight;
 			}
 
-			Component2DText txtPageText;
-			txtPageText = Get<Component2DText>("PageText");
-			txtPageText.Text = Engine.Instance.Resources.GetString("HighScoresPage");
-			txtPageText = Get<Component2DText>("ScopeText");
-			txtPageText.Text = Engine.Instance.Resources.GetString("HighScoresScope");
+			Component2DText txtCaption;
+			txtCaption = Get<Component2DText>("PageText");
+			txtCaption.Text = Engine.Instance.Resources.GetString("HighScoresPage");
+			txtCaption = Get<Component2DText>("ScopeText");
+			txtCaption.Text = Engine.Instance.Resources.GetString("HighScoresScope");
 
 			txtLoading = Get<Component2DText>("LoadingText");
 			txtLoading.Visible = false;
@@ -604,13 +604,13 @@ namespace Throng
 			}
 		}
 
-		void MogadeScoreSetCallback(Response<SavedScore> ranksResponse)
+		void MogadeScoreSetCallback(Response<SavedScore> savedScoreResponse)
 		{
-			if (ranksResponse.Success)
+			if (savedScoreResponse.Success)
 			{
-				lastHighscoreRanks = ranksResponse.Data.Ranks;
+				lastHighscoreRanks = savedScoreResponse.Data.Ranks;
 				shouldSwitchScope = true;
-				OnRanksUpdated(ranksResponse.Data.Highs.Weekly, ranksResponse.Data.Highs.Overall);
+				OnRanksUpdated(savedScoreResponse.Data.Highs.Weekly, savedScoreResponse.Data.Highs.Overall);
 			}
 			else
 			{

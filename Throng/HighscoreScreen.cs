@@ -31,7 +31,7 @@ namespace Throng
 		/// allows up to MAX_PAGES.
 		/// </summary>
 		private int[] targetPageId = new int[] { 1, 1, 1, 1 };
-		private int[] currentMaxPages = new int[] { 1, 20, 20, 20};
+		private int[] currentMaxPages = new int[] { 1, MAX_PAGES, MAX_PAGES, MAX_PAGES};
 
 		public Highscore LastHighscoreEntry;
 

@@ -88,7 +88,7 @@ namespace Throng
 
         private ClickableSprite BtnMenu;
         private Component2DText TxtProgressCounter;
-        private Component2DSprite TxtProgressCircle;
+        private Component2DSprite ProgressCircle;
         public Component2DText TxtMessage;
         double messageEndTime;
         Vector2 messageSizeUnscaled, messageBaseScale, messageBasePos;
@@ -271,9 +271,9 @@ namespace Throng
                             Size = new Vector2(circleSizeY, circleSizeY),
                             Pivot = new Vector2(0.5f, 0.5f)
                         };
-                        TxtProgressCircle = (Component2DSprite)enemyCirc.CreateComponent(this);
-                        TxtProgressCircle.Initialize();
-                        this.AddComponent(TxtProgressCircle);
+                        ProgressCircle = (Component2DSprite)enemyCirc.CreateComponent(this);
+                        ProgressCircle.Initialize();
+                        this.AddComponent(ProgressCircle);
 
                         OverlayTextSettings enemyCounterTxt = new OverlayTextSettings
                         {
@@ -541,50 +541,50 @@ namespace Throng
                 }
             }
 
-            float r;
-            r = weaponIconPixelSize * 0.5f + StickRight.Size.Y * 0.3f; // StickRight sprite is the outer skirt of the control, not the active stick. So move it in a little bit
+            float fanRadius;
+            fanRadius = weaponIconPixelSize * 0.5f + StickRight.Size.Y * 0.3f; // StickRight sprite is the outer skirt of the control, not the active stick. So move it in a little bit
             float weaponFanAngleDelta = MathHelper.Pi*2 / 36; // 36 segments around the unit circle
             // Centres the fan of icons on straight up from the right stick, half the spread to
             // each side, with each step being 10 degrees. The start is clamped to -45 degrees, so
             // with 11 or more icons the fan runs further clockwise instead of growing wider. For
             // example, 3 icons start at -10 degrees and end at +10 degrees.
-            float a = Math.Max(-MathHelper.Pi * 0.25f, -(iconCount - 1) * weaponFanAngleDelta * 0.5f);
+            float fanStartAngle = Math.Max(-MathHelper.Pi * 0.25f, -(iconCount - 1) * weaponFanAngleDelta * 0.5f);
             Vector2 iconPos = new Vector2(Engine.Instance.ScreenWidth - weaponIconPixelSize * 0.5f, weaponIconPixelSize * 0.5f);
 
-            int i2;
-            for (i2 = 0; i2 < WeaponIcons.Count; i2++)
+            int weaponIndex;
+            for (weaponIndex = 0; weaponIndex < WeaponIcons.Count; weaponIndex++)
             {
-                var weapon = Players[0].Player.Weapons[i2];
+                var weapon = Players[0].Player.Weapons[weaponIndex];
                 // Ammo rising from zero or below counts as picking up the weapon. That starts a 2
                 // second flash, which blinks five times a second because of the parity of (int)(5
                 // * elapsed).
-                if (weapon.Ammo > 0 && weaponAmmosLast[i2] <= 0)
+                if (weapon.Ammo > 0 && weaponAmmosLast[weaponIndex] <= 0)
                 {
-                    weaponGetTimes[i2] = level.TotalTimeInLevel;
-                    weaponFlashing[i2] = true;
+                    weaponGetTimes[weaponIndex] = level.TotalTimeInLevel;
+                    weaponFlashing[weaponIndex] = true;
                 }
-                weaponAmmosLast[i2] = weapon.Ammo;
+                weaponAmmosLast[weaponIndex] = weapon.Ammo;
 
                 bool visible = weapon.Ammo > 0 || weapon.Settings.AmmoMax == 0;
                 if (visible)
                 {
                     bool iconVisible = true;
-                    if (weaponFlashing[i2])
+                    if (weaponFlashing[weaponIndex])
                     {
-                        var z = level.TotalTimeInLevel - weaponGetTimes[i2];
-                        iconVisible = 0 == (((int)(5 * z)) % 2);
-                        if (z > 2)
+                        var elapsed = level.TotalTimeInLevel - weaponGetTimes[weaponIndex];
+                        iconVisible = 0 == (((int)(5 * elapsed)) % 2);
+                        if (elapsed > 2)
                         {
-                            weaponFlashing[i2] = false;
+                            weaponFlashing[weaponIndex] = false;
                         }
                     }
 
-                    byte alpha = (byte)(i2 == Players[0].Player.CurrentWeaponId ? 255 : 110);
+                    byte alpha = (byte)(weaponIndex == Players[0].Player.CurrentWeaponId ? 255 : 110);
 
-                    WeaponIcons[i2].Visible = iconVisible;
-                    WeaponIcons[i2].Alpha = alpha;
-                    WeaponAmmos[i2].Visible = iconVisible;
-                    WeaponAmmos[i2].Alpha = alpha;
+                    WeaponIcons[weaponIndex].Visible = iconVisible;
+                    WeaponIcons[weaponIndex].Alpha = alpha;
+                    WeaponAmmos[weaponIndex].Visible = iconVisible;
+                    WeaponAmmos[weaponIndex].Alpha = alpha;
 
                     Vector2 offset = new Vector2(
                         iconPos.X - rendIndex * weaponIconPixelSize,
@@ -592,40 +592,40 @@ namespace Throng
 
                     // Keeps the rectangle from before the move below, so the touch test for this
                     // frame uses the place the icon was drawn last frame.
-                    var offsetArea = WeaponIcons[i2].DestRect;
+                    var offsetArea = WeaponIcons[weaponIndex].DestRect;
                     // Moves an icon only when it shifts by more than one pixel. This avoids
                     // rewriting offsets for sub-pixel noise.
-                    if (Vector2.DistanceSquared(WeaponIcons[i2].Offset, offset) > 1.0f)
+                    if (Vector2.DistanceSquared(WeaponIcons[weaponIndex].Offset, offset) > 1.0f)
                     {
                         //Right aligned
-                        WeaponIcons[i2].Offset = offset;
-                        WeaponAmmos[i2].Offset = new Vector2(offset.X - weaponIconPixelSize * 0.4f, offset.Y - weaponIconPixelSize * 0.4f);
+                        WeaponIcons[weaponIndex].Offset = offset;
+                        WeaponAmmos[weaponIndex].Offset = new Vector2(offset.X - weaponIconPixelSize * 0.4f, offset.Y - weaponIconPixelSize * 0.4f);
                     }
 
                     if (useSticks)
                     {
-                        WeaponIconsStick[i2].Visible = true;
-                        WeaponIconsStick[i2].Alpha = (byte)((float)alpha * displayShow);
+                        WeaponIconsStick[weaponIndex].Visible = true;
+                        WeaponIconsStick[weaponIndex].Alpha = (byte)((float)alpha * displayShow);
 
-                        float angle = a + targIndex * weaponFanAngleDelta;
-                        Vector2 offsetStick = StickRight.Offset -new Vector2((float)Math.Sin(angle) * r, (float)Math.Cos(angle) * r);
-                        if (Vector2.DistanceSquared(WeaponIconsStick[i2].Offset, offsetStick) > 1.0f)
+                        float angle = fanStartAngle + targIndex * weaponFanAngleDelta;
+                        Vector2 offsetStick = StickRight.Offset -new Vector2((float)Math.Sin(angle) * fanRadius, (float)Math.Cos(angle) * fanRadius);
+                        if (Vector2.DistanceSquared(WeaponIconsStick[weaponIndex].Offset, offsetStick) > 1.0f)
                         {
-                            WeaponIconsStick[i2].Offset = offsetStick;
+                            WeaponIconsStick[weaponIndex].Offset = offsetStick;
                         }
 
                         targIndex++;
                     }
                     else
                     {
-                        WeaponIconsStick[i2].Visible = false;
+                        WeaponIconsStick[weaponIndex].Visible = false;
                     }
 
                     if (!TouchTwinStick.UsingRightStick)
                     {
                         int touchIndex = -1;
                         Vector2 pos = default(Vector2);
-                        bool isCurrentWeapon = i2 == Players[0].Player.CurrentWeaponId;
+                        bool isCurrentWeapon = weaponIndex == Players[0].Player.CurrentWeaponId;
 
                         // Once a touch has picked a weapon this frame, later icons neither test
                         // for touches nor add exclusion regions.
@@ -636,7 +636,7 @@ namespace Throng
                             {
                                 if (!isCurrentWeapon)
                                 {
-                                    WeaponSelect(i2);
+                                    WeaponSelect(weaponIndex);
                                 }
                                 exiting = true;
                             }
@@ -650,7 +650,7 @@ namespace Throng
                         {
                             if (useSticks)
                             {
-                                var rect = WeaponIconsStick[i2].DestRect;
+                                var rect = WeaponIconsStick[weaponIndex].DestRect;
                                 if (TouchTwinStick.TryGetTouch(rect, ref touchIndex, ref pos))
                                 {
                                     // Adds a little past the full time so the fan stays open after
@@ -659,7 +659,7 @@ namespace Throng
                                     timeToDisplayStickWeapons = WEAPON_STICK_DISPLAY_TIME + 0.05f;
                                     if (!isCurrentWeapon)
                                     {
-                                        WeaponSelect(i2);
+                                        WeaponSelect(weaponIndex);
                                     }
                                     exiting = true;
                                 }
@@ -671,20 +671,20 @@ namespace Throng
                 }
                 else
                 {
-                    WeaponIcons[i2].Visible = false;
-                    WeaponIconsStick[i2].Visible = false;
-                    WeaponAmmos[i2].Visible = false;
+                    WeaponIcons[weaponIndex].Visible = false;
+                    WeaponIconsStick[weaponIndex].Visible = false;
+                    WeaponAmmos[weaponIndex].Visible = false;
                 }
 
                 // Weapons with AmmoMax of 0 are treated as unlimited and show a full bar. This
                 // also avoids dividing by zero.
                 if (weapon.Settings.AmmoMax == 0)
                 {
-                    WeaponAmmos[i2].Amount = 1;
+                    WeaponAmmos[weaponIndex].Amount = 1;
                 }
                 else
                 {
-                    WeaponAmmos[i2].Amount = (float)weapon.Ammo / (float)weapon.Settings.AmmoMax;
+                    WeaponAmmos[weaponIndex].Amount = (float)weapon.Ammo / (float)weapon.Settings.AmmoMax;
                 }
             }
         }
@@ -1191,12 +1191,12 @@ namespace Throng
                     {
                         float hpMax = 0;
                         float hpRemaining = 0;
-                        List<ThrongEntity> lte;
-                        if (level.WaveEntitiesToAdd.TryGetValue(level.CurrentRound, out lte))
+                        List<ThrongEntity> waveEntities;
+                        if (level.WaveEntitiesToAdd.TryGetValue(level.CurrentRound, out waveEntities))
                         {
-                            if (lte.Count > 0)
+                            if (waveEntities.Count > 0)
                             {
-                                foreach (ThrongEntity entity in lte)
+                                foreach (ThrongEntity entity in waveEntities)
                                 {
                                     EnemyShip enemy = entity as EnemyShip;
                                     // The maximum HP grows with every player beyond the first,
@@ -1249,7 +1249,7 @@ namespace Throng
                     bool roundCounterIsProgress = GameSettings.Instance.CurrentLevelId == 0 && GameSettings.Instance.Mode == ThrongGameMode.Campaign;
 
                     TxtProgressCounter.Visible = !roundCounterIsProgress;
-                    TxtProgressCircle.Visible = !roundCounterIsProgress;
+                    ProgressCircle.Visible = !roundCounterIsProgress;
                     EnemyCountBar.Visible = !roundCounterIsProgress;
 
                     #endregion

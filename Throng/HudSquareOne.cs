@@ -67,7 +67,7 @@ namespace Throng
             // messageFadeTime.
             messageEndTime = level.TotalTimeInLevel + duration;
 
-            TxtMessage.Activate(this); ;
+            TxtMessage.Activate(this);
             TxtMessage.Deactivate(duration);
 
             // The width is measured once at the base scale so the text can be centred
@@ -379,7 +379,6 @@ namespace Throng
 
             //Menu Button
             var btnSetting = new OverlayImageSettings();
-            btnSetting = new OverlayImageSettings();
             btnSetting.TextureName = "UI/ui_sheet";
             btnSetting.ClassName = Arands.Util.TypeUtils.GetClassName(typeof(ClickableSprite));
             btnSetting.UVRect = SpriteSheetUtils.GetUVRect(Engine.Instance.Content, "UI/ui_sheet", "UI/ui_sheet_def", "menu_buttonPause");

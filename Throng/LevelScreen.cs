@@ -1232,7 +1232,7 @@ namespace Throng
         {
             SpriteBatch spriteBatch = Engine.Instance.SpriteBatch;
             Engine.Instance.SpriteBatch.Begin(SpriteSortMode.Immediate,
-                BlendState.Opaque, null, null, null, null); ;
+                BlendState.Opaque, null, null, null, null);
             spriteBatch.Draw(texture, new Rectangle(0, 0, width, height), Color.White);
             spriteBatch.End();
         }

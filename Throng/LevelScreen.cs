@@ -456,14 +456,14 @@ namespace Throng
                 ExplodeSprite sprite = new ExplodeSprite(false);
                 sprite.Screen = this;
                 sprite.Initialize();
-                ExplosionPool.Insert((ExplodeSprite)sprite);
+                ExplosionPool.Insert(sprite);
             }
             for (int i = 0; i < 3; i++)
             {
                 ExplodeSprite sprite = new ExplodeSprite(true);
                 sprite.Screen = this;
                 sprite.Initialize();
-                ExplosionRedPool.Insert((ExplodeSprite)sprite);
+                ExplosionRedPool.Insert(sprite);
             }
 
             LoadingProgress.LogProgress(0.7f, 0.75f);
@@ -748,7 +748,7 @@ namespace Throng
             {
                 if (pool.Count > 0)
                 {
-                    Pickup pickup = (Pickup)pool.Fetch();
+                    Pickup pickup = pool.Fetch();
                     pickup.Position = position;
                     pickup.Activate(this);
                     return pickup;
@@ -1397,7 +1397,7 @@ namespace Throng
                 // The sprite is scaled down as the camera rises above the level's minimum depth.
                 float scMult = this.Screen.LevelSettings.ScreenDepthMin / Engine.Instance.Camera.Position.Z;
                 Engine.Instance.SpriteBatch.Draw(this.Texture, this.ScreenPos, null, this.Color,
-                    this.Rotation, this.Offset, this.Scale * scMult, SpriteEffects.None, (float)0);
+                    this.Rotation, this.Offset, this.Scale * scMult, SpriteEffects.None, 0f);
             }
         }
     }

@@ -316,10 +316,10 @@ namespace Throng
                     player.Initialize();
 
                     bool isAlive = true;
-                    InProgressLevelState inprogressMp = GameSettings.Instance.Status.InProgressLevel;
-                    if (inprogressMp != null)
+                    InProgressLevelState inProgressLevel = GameSettings.Instance.Status.InProgressLevel;
+                    if (inProgressLevel != null)
                     {
-                        InProgressPlayerState pState = inprogressMp.PlayerStates.Find(
+                        InProgressPlayerState pState = inProgressLevel.PlayerStates.Find(
                             (InProgressPlayerState ps) =>
                             {
                                 return ps.PlayerNumber == player.PlayerNumber;
@@ -534,8 +534,8 @@ namespace Throng
         {
             try
             {
-                var ss = Engine.Instance.GameScreens.PeekState();
-                if (ss is LevelScreen || ss is HudSquareOne)
+                var topScreen = Engine.Instance.GameScreens.PeekState();
+                if (topScreen is LevelScreen || topScreen is HudSquareOne)
                 {
                     if (Engine.Instance.GameScreens.GetScreen<PlayingScreen>().CanPauseInCurrentState)
                     {

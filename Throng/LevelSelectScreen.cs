@@ -120,14 +120,14 @@ namespace Throng
                     // 1 - cos(6x²) is 0 when centred and grows as the offset nears ±0.5. At x =
                     // 0.4 it is about 0.18, which pushes the resume button down and the level name
                     // up during a swipe.
-                    float pos = 1 - (float)Math.Cos(6 * currentOffset * currentOffset);
+                    float swipeShift = 1 - (float)Math.Cos(6 * currentOffset * currentOffset);
                     
-                    btnResume.Position = new Vector2(btnResumePos.X, btnResumePos.Y + pos * resumeButtonInitialY * Engine.Instance.ScreenHeight);
+                    btnResume.Position = new Vector2(btnResumePos.X, btnResumePos.Y + swipeShift * resumeButtonInitialY * Engine.Instance.ScreenHeight);
                 }
                 if (currentOffset != 0)
                 {
-                    float pos = 1 - (float)Math.Cos(6 * currentOffset * currentOffset);
-                    levelName.Position = levelNamePos + new Vector2(currentOffset * levelNameOffsetX * Engine.Instance.ScreenWidth, pos * levelNameInitialY * Engine.Instance.ScreenHeight);
+                    float swipeShift = 1 - (float)Math.Cos(6 * currentOffset * currentOffset);
+                    levelName.Position = levelNamePos + new Vector2(currentOffset * levelNameOffsetX * Engine.Instance.ScreenWidth, swipeShift * levelNameInitialY * Engine.Instance.ScreenHeight);
                 }
             }
 
@@ -315,17 +315,17 @@ namespace Throng
             }
         }
 
-        private string GetLevelName(List<LevelStatus> levelList, int currentLevelId)
+        private string GetLevelName(List<LevelStatus> levelList, int levelId)
         {
             // Names that start with "LevelName" are resource keys. Any other name is shown as it
             // is.
-            if (levelList[currentLevelId].LevelName.StartsWith("LevelName"))
+            if (levelList[levelId].LevelName.StartsWith("LevelName"))
             {
-                return Engine.Instance.Resources.GetString(levelList[currentLevelId].LevelName);
+                return Engine.Instance.Resources.GetString(levelList[levelId].LevelName);
             }
             else
             {
-                return levelList[currentLevelId].LevelName;
+                return levelList[levelId].LevelName;
             }
         }
 

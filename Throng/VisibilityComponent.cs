@@ -52,16 +52,16 @@ namespace Throng
 
         public Vector2 GetEditablePoint(int i)
         {
-            int w = i / 4;
-            int pipe = i - w * 4;
+            int zoneIndex = i / 4;
+            int corner = i - zoneIndex * 4;
 
-            VisibilityZone zone = Settings.Zones[w];
+            VisibilityZone zone = Settings.Zones[zoneIndex];
 
             Vector3 pos = Vector3.Zero;
 
             // Corner order is Min, (Min.X, Max.Y), Max, then (Max.X, Min.Y). SetEditablePoint
             // relies on the same order.
-            switch (pipe)
+            switch (corner)
             {
                 case 0: pos = new Vector3(zone.Min, 0); break;
                 case 1: pos = new Vector3(zone.Min.X, zone.Max.Y, 0); break;
@@ -69,21 +69,21 @@ namespace Throng
                 case 3: pos = new Vector3(zone.Max.X, zone.Min.Y, 0); break;
             }
 
-            Vector3 unproj = Engine.Instance.Camera.Project(pos, Matrix.Identity);
+            Vector3 projected = Engine.Instance.Camera.Project(pos, Matrix.Identity);
 
             // Pixels are converted to normalized device coordinates with Y flipped. The left and
             // top edges map to -1 and +1.
             return new Vector2(
-                2.0f * unproj.X / Engine.Instance.ScreenWidth - 1,
-                -2.0f * unproj.Y / Engine.Instance.ScreenHeight + 1);
+                2.0f * projected.X / Engine.Instance.ScreenWidth - 1,
+                -2.0f * projected.Y / Engine.Instance.ScreenHeight + 1);
         }
 
         public void SetEditablePoint(int i, Vector2 newPos)
         {
-            int w = i / 4;
-            int pipe = i - w * 4;
+            int zoneIndex = i / 4;
+            int corner = i - zoneIndex * 4;
 
-            VisibilityZone zone = Settings.Zones[w];
+            VisibilityZone zone = Settings.Zones[zoneIndex];
 
             // This is the inverse of GetEditablePoint's mapping. For example, NDC (0,0) gives the
             // screen center.
@@ -93,7 +93,7 @@ namespace Throng
 
             Vector2 u = Engine.Instance.Camera.Unproject(nCoord);
 
-            switch (pipe)
+            switch (corner)
             {
                 case 0: zone.Min = u; break;
                 // Moving one corner also moves the X and Y it shares with its neighbors, so the

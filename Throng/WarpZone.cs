@@ -18,7 +18,7 @@ namespace Throng
     /// </summary>
     public class WarpZone : Trigger
     {
-        private ComponentParticleEmitter warpEmmitter;
+        private ComponentParticleEmitter warpEmitter;
         private LevelScreen.WarpSpriteDistorter warpSprite;
 
         public override void Initialize()
@@ -26,8 +26,8 @@ namespace Throng
             base.Initialize();
 
             ParticleEmitterSettings settings = new ParticleEmitterSettings("Particles/WarpZone");
-            warpEmmitter = (ComponentParticleEmitter) settings.CreateComponent(ParentScreen);
-            warpEmmitter.Initialize();
+            warpEmitter = (ComponentParticleEmitter) settings.CreateComponent(ParentScreen);
+            warpEmitter.Initialize();
         }
 
         protected override void OnActivate(Arands.GameState.GameScreen parentScreen)
@@ -36,8 +36,8 @@ namespace Throng
 
             // Add a warp distortion around us.
             Vector3 position = new Vector3(geom.Position, 0);
-            warpEmmitter.Position = position;
-            warpEmmitter.Activate(ParentScreen);
+            warpEmitter.Position = position;
+            warpEmitter.Activate(ParentScreen);
             // The long lifetime keeps the distortion alive until OnDeactivate shortens it.
             warpSprite = screen.ActivateWarpDistortion(position, new Vector2(2, 2), 99999, true);
         }
@@ -47,7 +47,7 @@ namespace Throng
             base.OnDeactivate();
             // The emitter deactivates after its configured duration, so the particles already
             // emitted can finish.
-            warpEmmitter.Deactivate(warpEmmitter.system.Settings.Duration);
+            warpEmitter.Deactivate(warpEmitter.system.Settings.Duration);
             // The distortion fades out over 2 more units of LifeLeft rather than disappearing at
             // once.
             warpSprite.LifeLeft = 2;

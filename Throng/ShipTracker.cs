@@ -59,41 +59,41 @@ namespace Throng
                 ShipToTrack = null;
                 return;
             }
-            Vector2 temp = new Vector2(shipToTrack.Position.X - Engine.Instance.Camera.Position.X,
+            Vector2 toShip = new Vector2(shipToTrack.Position.X - Engine.Instance.Camera.Position.X,
                 shipToTrack.Position.Y - Engine.Instance.Camera.Position.Y);
             if (Engine.Instance.Camera.Frustum.Contains(shipToTrack.Position) == ContainmentType.Contains)
             {
                 Visible = false;
                 return;
             }
-            float mag = temp.Length();
+            float mag = toShip.Length();
             // The distance is clamped to 0..1 over 50 units, so the arrow grows as the ship gets
             // closer. For example, a distance of 25 gives a SmoothStep of 0.5, halfway between the
             // two bounds.
             scale = new Vector2(MathHelper.SmoothStep(normalScale * 2f, normalScale, MathHelper.Clamp(mag / 50f, 0f, 1f)));
-            temp = new Vector2(temp.X / mag, -temp.Y / mag);
-            RotRadians = (float)Math.Atan2(temp.Y, temp.X) + (float)Math.PI /2f;
+            toShip = new Vector2(toShip.X / mag, -toShip.Y / mag);
+            RotRadians = (float)Math.Atan2(toShip.Y, toShip.X) + (float)Math.PI /2f;
             // Each branch scales the unit direction until one coordinate reaches the screen edge.
             // The other coordinate then gives the position along that edge.
-            if (temp.X > normalizedMaxX)
+            if (toShip.X > normalizedMaxX)
             {
-                float mult = screenMid.X / temp.X;
-                offset = new Vector2(2 * screenMid.X, screenMid.Y + temp.Y * mult);
+                float mult = screenMid.X / toShip.X;
+                offset = new Vector2(2 * screenMid.X, screenMid.Y + toShip.Y * mult);
             }
-            else if (temp.X < -normalizedMaxX)
+            else if (toShip.X < -normalizedMaxX)
             {
-                float mult = screenMid.X / temp.X;
-                offset = new Vector2(0, screenMid.Y - temp.Y * mult);
+                float mult = screenMid.X / toShip.X;
+                offset = new Vector2(0, screenMid.Y - toShip.Y * mult);
             }
-            else if (temp.Y > 0)
+            else if (toShip.Y > 0)
             {
-                float mult = screenMid.Y / temp.Y;
-                offset = new Vector2(screenMid.X + temp.X * mult, 2 * screenMid.Y);
+                float mult = screenMid.Y / toShip.Y;
+                offset = new Vector2(screenMid.X + toShip.X * mult, 2 * screenMid.Y);
             }
-            else if (temp.Y < 0)
+            else if (toShip.Y < 0)
             {
-                float mult = screenMid.Y / temp.Y;
-                offset = new Vector2(screenMid.X - temp.X * mult, 0);
+                float mult = screenMid.Y / toShip.Y;
+                offset = new Vector2(screenMid.X - toShip.X * mult, 0);
             }
             base.Update();
         }

@@ -130,7 +130,7 @@ namespace Throng
 			Engine.Instance.GameScreens.GetScreen<HelpScreenWp7>().Activate();
 		}
 		
-		private void CreditsSelected(Vector2 itm)
+		private void CreditsSelected(Vector2 pos)
 		{
 			// A new credits screen is created and registered under "Credits" on every click.
 			CreditsScreen credits = new CreditsScreen();
@@ -153,8 +153,8 @@ namespace Throng
 		{
 			base.Update();
 			
-			// Mapped button 1 acts as back, the same as the Back item.
-			if(Input.ButtonJustDownMapped(1))
+			// The mapped Cancel button acts as back, the same as the Back item.
+			if(Input.ButtonJustDownMapped(Input.ButtonID.Cancel))
 			{
 				NavigateBack();
 			}

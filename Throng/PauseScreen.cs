@@ -48,7 +48,7 @@ namespace Throng
 			item = GetMenuItem("MenuItem1");
 			item.OnItemSelected = (MenuScreen.Item it) =>
 										{
-											((GameScreen)Engine.Instance.GameScreens.GetScreen<GameOptionsScreen>()).Activate();
+											Engine.Instance.GameScreens.GetScreen<GameOptionsScreen>().Activate();
 										};
 
 			item = GetMenuItem("MenuItem2");

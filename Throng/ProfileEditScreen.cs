@@ -130,8 +130,8 @@ namespace Throng
 			{
 				// The touch's horizontal fraction across the widened rectangle sets the hue; the 5
 				// pixel margin can push it slightly below 0 or above 1.
-				float pc = (float)(pos.X - sliderRect.X) / sliderRect.Width;
-				var col = ColourUtils.ColorHSV(pc, 1, 1, 1);
+				float hue = (pos.X - sliderRect.X) / sliderRect.Width;
+				var col = ColourUtils.ColorHSV(hue, 1, 1, 1);
 				
 				GameSettings.Instance.Status.GetDefaultProfile().Colour = col;
 				playerSpriteOverlay.Tint = col;

@@ -82,8 +82,7 @@ namespace Throng
         {
             if (Cache.Count > 0 && FireDelay <= 0f)
             {
-                T bullet = Cache.Dequeue();
-                return bullet;
+                return Cache.Dequeue();
             }
             return default(T);
         }

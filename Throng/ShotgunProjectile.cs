@@ -56,7 +56,7 @@ namespace Throng
 			// The idle animation's scale channel on bone 1 is disabled, otherwise it would
 			// overwrite the growth scale set in Update.
 			initialScale = charPellets.Bones[1].Scale;
-			((AnimationChannelScale)charPellets.Anims["Idle"].GetChannel<AnimationChannelScale>(charPellets.Bones[1])).IsDisabled = true;
+			charPellets.Anims["Idle"].GetChannel<AnimationChannelScale>(charPellets.Bones[1]).IsDisabled = true;
 		}
 
 		protected override void OnActivate(GameScreen parentScreen)
@@ -167,7 +167,7 @@ namespace Throng
 					if (isPlayer) {
 						var player = entity as BallsPlayer;
 						player.hitSprite.Position = new Vector3(contacts[0].Position, 0.2f);
-						player.hitSprite.Activate((GameScreen)this.Screen);
+						player.hitSprite.Activate(this.Screen);
 
 						//spawn particles
 						if (!player.IsInvulnerable) {

@@ -219,11 +219,11 @@ namespace Throng
             
             // Culling tests only the transformed quad offset point, so a quad whose centre point
             // is off screen is skipped even if part of it is visible.
-            Vector3 coll = Settings.Quad.Offset;
-            Vector3.Transform(ref coll, ref matrixWorld, out coll);
+            Vector3 centre = Settings.Quad.Offset;
+            Vector3.Transform(ref centre, ref matrixWorld, out centre);
 
             ContainmentType type;
-            Engine.Instance.Camera.Frustum.Contains(ref coll, out type);
+            Engine.Instance.Camera.Frustum.Contains(ref centre, out type);
             if (type == ContainmentType.Contains)
             {
                 screen.GetBatch(DrawType).AddGeometry(Settings.Quad.Verts, Settings.Quad.Texture, matrixWorld);

@@ -228,12 +228,12 @@ namespace Throng
                 Engine.Instance.GameScreens[nextScreen].Activate(1);
             else
             {
-                var loadingScreen =
+                var fadeScreen =
                     Engine.Instance.GameScreens.GetScreen<FadeScreen>();
 
-                loadingScreen.ScreenToFadeTo = null;
-                loadingScreen.ActionToRunAtEnd = null;
-                loadingScreen.ActionToRunAtMiddle = () =>
+                fadeScreen.ScreenToFadeTo = null;
+                fadeScreen.ActionToRunAtEnd = null;
+                fadeScreen.ActionToRunAtMiddle = () =>
                 {
                     GameSettings.Instance.CurrentLevelId++;
 
@@ -242,7 +242,7 @@ namespace Throng
                     Engine.Instance.GameScreens.GetScreen<HelpScreenWp7>().Activate(1);
                 };
 
-                loadingScreen.Activate();
+                fadeScreen.Activate();
             }
         }
 

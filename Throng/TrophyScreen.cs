@@ -122,27 +122,27 @@ namespace Throng
             }
 
             // get displayname objects
-            Component2DText str = this.Get<Component2DText>("Name" + numVisibleItems);
+            Component2DText nameObj = this.Get<Component2DText>("Name" + numVisibleItems);
 
             // Counts the Name0, Name1, ... text slots in the layout until one is missing; that
             // count is the number of visible rows.
-            while (str != null)
+            while (nameObj != null)
             {
-                var level = new ProfileObject();
-                level.Position = numVisibleItems;
-                level.NameObj = str;
+                var profileObject = new ProfileObject();
+                profileObject.Position = numVisibleItems;
+                profileObject.NameObj = nameObj;
 
-                this.ProfileObjectsList.Add(level);
+                this.ProfileObjectsList.Add(profileObject);
 
                 // Slots past the number of profiles are hidden and left unbound.
                 if (numVisibleItems >= GameSettings.Instance.Status.Profiles.Count)
-                    str.Visible = false;
+                    nameObj.Visible = false;
                 else
-                    Items[numVisibleItems].TextObj = level.NameObj;
+                    Items[numVisibleItems].TextObj = profileObject.NameObj;
 
                 numVisibleItems++;
 
-                str = Get<Component2DText>("Name" + numVisibleItems);
+                nameObj = Get<Component2DText>("Name" + numVisibleItems);
             }
 
             foreach (ProfileMenuItem item in Items)

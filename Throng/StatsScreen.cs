@@ -212,36 +212,36 @@ namespace Throng
 					txtWeaponTimeLabel.Text = Engine.Instance.Resources.GetString ("StatsWeaponTime");
 				}
 			} else {
-				PlayerProfile pP = GameSettings.Instance.Status.Profiles [currentProfile];
+				PlayerProfile profile = GameSettings.Instance.Status.Profiles [currentProfile];
 				if (modeIsCoop == true) {
-					txtGamesPlayed.Text = string.Format ("{0}", pP.CoopStats.GamesPlayed);
-					txtPickups.Text = string.Format ("{0}", pP.CoopStats.Pickups);
-					txtDevastations.Text = string.Format ("{0}", pP.CoopStats.Devastations);
-					txtRoundWins.Text = string.Format ("{0}", pP.GetMaxCoopRound ());
-					txtMaxCombo.Text = string.Format ("{0}", pP.CoopStats.MaxCombo);
-					txtDamageTaken.Text = string.Format ("{0}", (int)pP.CoopStats.DamageTaken);
-					txtFaveWeapon.Text = GetFaveWeapon (pP.CoopStats);
-					if (currentWeapon == 0 || currentWeapon > pP.CoopStats.Weapons.Count) {
-						st = pP.CoopStats.AllWeapons;
+					txtGamesPlayed.Text = string.Format ("{0}", profile.CoopStats.GamesPlayed);
+					txtPickups.Text = string.Format ("{0}", profile.CoopStats.Pickups);
+					txtDevastations.Text = string.Format ("{0}", profile.CoopStats.Devastations);
+					txtRoundWins.Text = string.Format ("{0}", profile.GetMaxCoopRound ());
+					txtMaxCombo.Text = string.Format ("{0}", profile.CoopStats.MaxCombo);
+					txtDamageTaken.Text = string.Format ("{0}", (int)profile.CoopStats.DamageTaken);
+					txtFaveWeapon.Text = GetFaveWeapon (profile.CoopStats);
+					if (currentWeapon == 0 || currentWeapon > profile.CoopStats.Weapons.Count) {
+						st = profile.CoopStats.AllWeapons;
 						txtWeaponTimeLabel.Text = Engine.Instance.Resources.GetString ("StatsPlayTime");
 					} else {
-						st = pP.CoopStats.Weapons [currentWeapon - 1];
+						st = profile.CoopStats.Weapons [currentWeapon - 1];
 						txtWeaponTimeLabel.Text = Engine.Instance.Resources.GetString ("StatsWeaponTime");
 					}
 				} else {
-					txtGamesPlayed.Text = string.Format ("{0}", pP.DMStats.GamesPlayed);
-					txtPickups.Text = string.Format ("{0}", pP.DMStats.Pickups);
+					txtGamesPlayed.Text = string.Format ("{0}", profile.DMStats.GamesPlayed);
+					txtPickups.Text = string.Format ("{0}", profile.DMStats.Pickups);
 					// In versus, deaths are shown in the devastations field.
-					txtDevastations.Text = string.Format ("{0}", pP.DMStats.Deaths);
-					txtRoundWins.Text = string.Format ("{0}", pP.DMStats.RoundWins);
-					txtMaxCombo.Text = string.Format ("{0}", pP.DMStats.MaxCombo);
-					txtDamageTaken.Text = string.Format ("{0}", (int)pP.DMStats.DamageTaken);
-					txtFaveWeapon.Text = GetFaveWeapon (pP.DMStats);
-					if (currentWeapon == 0 || currentWeapon > pP.DMStats.Weapons.Count) {
-						st = pP.DMStats.AllWeapons;
+					txtDevastations.Text = string.Format ("{0}", profile.DMStats.Deaths);
+					txtRoundWins.Text = string.Format ("{0}", profile.DMStats.RoundWins);
+					txtMaxCombo.Text = string.Format ("{0}", profile.DMStats.MaxCombo);
+					txtDamageTaken.Text = string.Format ("{0}", (int)profile.DMStats.DamageTaken);
+					txtFaveWeapon.Text = GetFaveWeapon (profile.DMStats);
+					if (currentWeapon == 0 || currentWeapon > profile.DMStats.Weapons.Count) {
+						st = profile.DMStats.AllWeapons;
 						txtWeaponTimeLabel.Text = Engine.Instance.Resources.GetString ("StatsPlayTime");
 					} else {
-						st = pP.DMStats.Weapons [currentWeapon - 1];
+						st = profile.DMStats.Weapons [currentWeapon - 1];
 						txtWeaponTimeLabel.Text = Engine.Instance.Resources.GetString ("StatsWeaponTime");
 					}
 				}
@@ -329,8 +329,8 @@ namespace Throng
 		{
 			// The profile is replaced with a fresh one that keeps only its name, which clears all
 			// stats for that slot.
-			PlayerProfile pP = GameSettings.Instance.Status.Profiles [currentProfile];
-			string name = pP.Name;
+			PlayerProfile profile = GameSettings.Instance.Status.Profiles [currentProfile];
+			string name = profile.Name;
 			GameSettings.Instance.Status.Profiles [currentProfile] = new PlayerProfile ();
 			GameSettings.Instance.Status.Profiles [currentProfile].Name = name;
 			UpdateStatsItems ();

@@ -212,7 +212,7 @@ namespace Throng
 						AdManager.Instance.ForceNextProvider();
 						timeWaitingForAd = 0;						
 					}
-					else if (Input.ButtonDownMapped(1))
+					else if (Input.ButtonDownMapped(Input.ButtonID.Cancel))
 					{
 						// Backing out replaces the dismissal handler so that dismissing the ad
 						// later does not start loading for a screen that has gone.
@@ -240,7 +240,7 @@ namespace Throng
 					break;
 				case LoadingState.Wait:
 				
-					if (Input.ButtonJustDownMapped(0))
+					if (Input.ButtonJustDownMapped(Input.ButtonID.Action))
 					{
 						StartGame();
 					}					
@@ -260,11 +260,11 @@ namespace Throng
 						// Alpha reaches 0 at FadeOutTime; the extra 0.2 s keeps the screen fully
 						// transparent before deactivating. E.g. at time 0.15 with FadeOutTime
 						// 0.30, alpha is 127.
-						byte al = (byte)Math.Max(0, 255 * (FadeOutTime - (time)) / FadeOutTime);
-						BackgroundSprite.Alpha = al;
-						LoadingBar.Alpha = al;
-						LevelImageSprite.Alpha = al;
-						Tip.Alpha = al;
+						byte alpha = (byte)Math.Max(0, 255 * (FadeOutTime - (time)) / FadeOutTime);
+						BackgroundSprite.Alpha = alpha;
+						LoadingBar.Alpha = alpha;
+						LevelImageSprite.Alpha = alpha;
+						Tip.Alpha = alpha;
 					}
 					else
 					{
@@ -319,14 +319,14 @@ namespace Throng
 			else
 				Engine.Instance.GameScreens.GetScreen<PlayingScreen>().ShowTutorial = false;
 			
-			var screen = Engine.Instance.GameScreens.GetScreen<ResumeScreen>();
+			var resumeScreen = Engine.Instance.GameScreens.GetScreen<ResumeScreen>();
 			
-			if (!Engine.Instance.GameScreens.ActiveStates.Contains(screen))
+			if (!Engine.Instance.GameScreens.ActiveStates.Contains(resumeScreen))
 			{
 				// One PlayingScreen update runs before the resume screen is activated and inserts
 				// are processed immediately, so the level is in a valid state before it is drawn.
 				Engine.Instance.GameScreens.GetScreen<PlayingScreen>().Update();
-				screen.Activate(1);
+				resumeScreen.Activate(1);
 				Engine.Instance.GameScreens.ProcessAddRemoveInserts();
 			}
 		}

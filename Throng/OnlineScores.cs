@@ -106,7 +106,7 @@ namespace Throng
 			// On failure the old assets stay, but refreshed is still set and the callback still
 			// fires, so waiters never hang.
 			if (assetResponse.Success) {
-				assets = (assetResponse as Response<IList<Asset>>).Data;
+				assets = assetResponse.Data;
 			}
 			assetsRefreshed = true;
 

@@ -81,19 +81,19 @@ namespace Throng
 			// This assumes PlayerItems has at least as many rows as there are players here. The
 			// rows were sized from GameSettings.Instance.Players.Count in Initialize.
 			for (int i = 0; i < players.Count; i++) {
-				Player pP = players[i];
+				Player player = players[i];
 				// The icon comes from the player's CharacterId rather than the row index, because
 				// sorting reorders the rows. Texture names are 1-based, so CharacterId 0 loads
 				// playerImage1.
-				string image = "Players/playerImage" + (pP.CharacterId + 1).ToString ();
+				string image = "Players/playerImage" + (player.CharacterId + 1).ToString ();
 				if (GameSettings.Instance.DeathMatchScenario == DeathMatchScenarioType.Rounds)
-					PlayerItems [i].Kills.Text = pP.Stats.RoundWins.ToString ();
+					PlayerItems [i].Kills.Text = player.Stats.RoundWins.ToString ();
 				else
-					PlayerItems [i].Kills.Text = pP.Stats.KillScore.ToString ();
+					PlayerItems [i].Kills.Text = player.Stats.KillScore.ToString ();
 				PlayerItems [i].Icon.Texture = Engine.Instance.Content.LoadTextureStream (image);
-				PlayerItems [i].Accuracy.Text = string.Format("{0}%",pP.Stats.GetAccuracy ().ToString ());
+				PlayerItems [i].Accuracy.Text = string.Format("{0}%",player.Stats.GetAccuracy ().ToString ());
 				// Damage is truncated toward zero for display, so 152.9 shows as 152.
-				PlayerItems [i].Damage.Text = ((int)pP.Stats.AllWeapons.DamageDone).ToString ();
+				PlayerItems [i].Damage.Text = ((int)player.Stats.AllWeapons.DamageDone).ToString ();
 						
 			}
 			
@@ -199,7 +199,7 @@ namespace Throng
 			float playerHGap = 0.22222f;
 			float playerItemSize = 0.1f;
 			float textTop = startPosition + textSize;
-			float playerIconTop = -0.39f;
+			float playerIconLeft = -0.39f;
 
 
 			textSettings = new OverlayTextSettings ();
@@ -241,18 +241,18 @@ namespace Throng
 			// One row is built per configured player, and each row is 0.1 below the previous one.
 			// The placeholder texts such as "99" and "9999" are overwritten in OnActivate.
 			for (int i = 0; i < numPlayers; i++) {
-				PlayerRoundItems pI = new PlayerRoundItems ();
-				PlayerItems.Add (pI);
-				OverlayImageSettings pIS = new OverlayImageSettings ();
+				PlayerRoundItems row = new PlayerRoundItems ();
+				PlayerItems.Add (row);
+				OverlayImageSettings iconSettings = new OverlayImageSettings ();
 			
 				// This is a provisional icon by slot. OnActivate replaces it with the image for
 				// the player's CharacterId.
-				pIS.TextureName = "Players/playerImage" + (i + 1).ToString ();
-				pIS.Size = new Vector2 (playerItemSize, playerItemSize);
-				pIS.Position = new Vector2 (playerIconTop, textY);
-				pIS.Pivot = Vector2.Zero;
-				pI.Icon = (Component2DSprite)pIS.CreateComponent (this);
-				AddComponent (pI.Icon);
+				iconSettings.TextureName = "Players/playerImage" + (i + 1).ToString ();
+				iconSettings.Size = new Vector2 (playerItemSize, playerItemSize);
+				iconSettings.Position = new Vector2 (playerIconLeft, textY);
+				iconSettings.Pivot = Vector2.Zero;
+				row.Icon = (Component2DSprite)iconSettings.CreateComponent (this);
+				AddComponent (row.Icon);
 
 				textSettings = new OverlayTextSettings ();
 				textSettings.Position = new Vector2 (playerPosition, textY + kY);
@@ -260,24 +260,24 @@ namespace Throng
 				textSettings.FontName = "UI\\ScottsFont";
 				textSettings.Text = "99";
 
-				pI.Kills = (Component2DText)textSettings.CreateComponent (this);
-				AddComponent (pI.Kills);
+				row.Kills = (Component2DText)textSettings.CreateComponent (this);
+				AddComponent (row.Kills);
 				
 				textSettings = new OverlayTextSettings ();
 				textSettings.Position = new Vector2 (playerPosition + playerHGap, textY + kY);
 				textSettings.FontScreenHeight = new Vector2 (textSize);
 				textSettings.FontName = "UI\\ScottsFont";
 				textSettings.Text = "99%";
-				pI.Accuracy = (Component2DText)textSettings.CreateComponent (this);
-				AddComponent (pI.Accuracy);
+				row.Accuracy = (Component2DText)textSettings.CreateComponent (this);
+				AddComponent (row.Accuracy);
 				
 				textSettings = new OverlayTextSettings ();
 				textSettings.Position = new Vector2 (playerPosition + playerHGap * 2, textY + kY);
 				textSettings.FontScreenHeight = new Vector2 (textSize);
 				textSettings.FontName = "UI\\ScottsFont";
 				textSettings.Text = "9999";
-				pI.Damage = (Component2DText)textSettings.CreateComponent (this);
-				AddComponent (pI.Damage);
+				row.Damage = (Component2DText)textSettings.CreateComponent (this);
+				AddComponent (row.Damage);
 				
 				
 				textY += playerItemSize;

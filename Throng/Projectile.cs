@@ -134,7 +134,7 @@ namespace Throng
 
             // Activation comes before the emitters and physics setup so that IsActivated is
             // already true when the first collision callback runs.
-            base.Activate((Arands.GameState.GameScreen)Manager.Screen);
+            base.Activate(Manager.Screen);
 
             foreach (ComponentParticleEmitter emitter in TrailEmitters)
             {
@@ -148,7 +148,7 @@ namespace Throng
                 {
                     // An emitter still fading out from a previous shot is re-enabled in place;
                     // only an inactive one is activated afresh.
-                    emitter.Activate((GameScreen)this.Screen);
+                    emitter.Activate(this.Screen);
                 }
             }
 

@@ -287,7 +287,7 @@ namespace Throng
             }
             else if (Settings.CanBounce)
             {
-                if (((int)geom2.CollisionCategories & 1) != 0)
+                if ((geom2.CollisionCategories & CollisionCategory.Cat1) != 0)
                 {
                     // Bounce sounds are limited to one every 0.2 seconds, and only for hits that
                     // are not glancing.

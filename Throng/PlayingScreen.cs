@@ -382,10 +382,10 @@ namespace Throng
 						
 						AveragePlayerPos += curr;
 						
-						posMin.X = (float)Math.Min(posMin.X, curr.X - cameraBorder);
-						posMin.Y = (float)Math.Min(posMin.Y, curr.Y - cameraBorder);
-						posMax.X = (float)Math.Max(posMax.X, curr.X + cameraBorder);
-						posMax.Y = (float)Math.Max(posMax.Y, curr.Y + cameraBorder);
+						posMin.X = Math.Min(posMin.X, curr.X - cameraBorder);
+						posMin.Y = Math.Min(posMin.Y, curr.Y - cameraBorder);
+						posMax.X = Math.Max(posMax.X, curr.X + cameraBorder);
+						posMax.Y = Math.Max(posMax.Y, curr.Y + cameraBorder);
 					}
 					
 					AveragePlayerPos /= Players.Count;
@@ -402,7 +402,7 @@ namespace Throng
 
 						enemiesOffScreenLeft++;
 						
-						closest = (float)Math.Max(ScreenMin.X, curr.X - cameraBorder);
+						closest = Math.Max(ScreenMin.X, curr.X - cameraBorder);
 						
 						if (closest < posMin.X)
 						{
@@ -410,7 +410,7 @@ namespace Throng
 							playerAtLeft = false;
 						}
 						
-						closest = (float)Math.Max(ScreenMin.Y, curr.Y - cameraBorder);
+						closest = Math.Max(ScreenMin.Y, curr.Y - cameraBorder);
 						
 						if (closest < posMin.Y)
 						{
@@ -418,7 +418,7 @@ namespace Throng
 							playerAtBottom = false;
 						}
 						
-						closest = (float)Math.Min(ScreenMax.X, curr.X + cameraBorder);
+						closest = Math.Min(ScreenMax.X, curr.X + cameraBorder);
 						
 						if (closest > posMax.X)
 						{
@@ -426,7 +426,7 @@ namespace Throng
 							playerAtRight = false;
 						}
 						
-						closest = (float)Math.Min(ScreenMax.Y, curr.Y + cameraBorder);
+						closest = Math.Min(ScreenMax.Y, curr.Y + cameraBorder);
 						
 						if (closest > posMax.Y)
 						{
@@ -497,7 +497,7 @@ namespace Throng
 					// aspect ratio.
 					float distForVertFOV = widthHeight.Y * 0.5f / cam.AspectRatio / (float)Math.Tan(cam.FieldOfView * 0.5f / cam.AspectRatio);
 					// Camera depth is clamped to the range ScreenDepthMin to ScreenDepthMax.
-					float dist = (float)Math.Min(Math.Max(Math.Max(distForHorizFOV, distForVertFOV), LevelSettings.ScreenDepthMin), LevelSettings.ScreenDepthMax);
+					float dist = Math.Min(Math.Max(Math.Max(distForHorizFOV, distForVertFOV), LevelSettings.ScreenDepthMin), LevelSettings.ScreenDepthMax);
 					
 					bool shouldBeZoomedOut = (enemiesOffScreenLeft > 0 || enemiesOffScreenRight > 0) && dist > LevelSettings.ScreenDepthMin;
 					

@@ -93,10 +93,10 @@ namespace Throng
 				Engine.Instance.Audio.PlaySong(LevelSettings.SongId, 1);
 			}
 			
-			var pl = GameSettings.Instance.Status.LevelLists[GameSettings.Instance.Mode];
+			var levels = GameSettings.Instance.Status.LevelLists[GameSettings.Instance.Mode];
 			// Saving is needed when a suspended level is being cleared or this level is played for
 			// the first time.
-			var changedStatus = GameSettings.Instance.Status.InProgressLevel != null || !pl[GameSettings.Instance.CurrentLevelId].Played;
+			var changedStatus = GameSettings.Instance.Status.InProgressLevel != null || !levels[GameSettings.Instance.CurrentLevelId].Played;
 
 			if (GameSettings.Instance.Mode == ThrongGameMode.Campaign && GameSettings.Instance.Status.InProgressLevel != null)
 			{
@@ -124,7 +124,7 @@ namespace Throng
 				
 			// Cleared in every mode, so a suspended coop level is resumed at most once.
 			GameSettings.Instance.Status.InProgressLevel = null;
-			pl[GameSettings.Instance.CurrentLevelId].Played = true;
+			levels[GameSettings.Instance.CurrentLevelId].Played = true;
 			
 			if (changedStatus)
 				MainMenuScreen.SaveStatus();
@@ -138,16 +138,16 @@ namespace Throng
 			TotalTimeInLevel = 0;
 			EndTime = 0.1;
 
-			foreach (var workaround in LevelSettings.PlayerSpawns)
+			foreach (var spawn in LevelSettings.PlayerSpawns)
 			{
-				workaround.LastRespawnTime = 0;
-				workaround.ClosestPlayerDist = 0;
+				spawn.LastRespawnTime = 0;
+				spawn.ClosestPlayerDist = 0;
 			}
 
-			var cs = Get<CrateSpawner>();
-			if (cs != null)
+			var crateSpawner = Get<CrateSpawner>();
+			if (crateSpawner != null)
 			{
-				cs.Reset();
+				crateSpawner.Reset();
 			}
 		}
 		
@@ -341,10 +341,10 @@ namespace Throng
 					}
 				}
 				
-				// Despite the names, these count decoys and visible points within range of the
-				// players, which decides whether the camera zooms out.
-				int enemiesOffScreenLeft = 0;
-				int enemiesOffScreenRight = 0;
+				// These count decoys and visible points within range of the players, which decides
+				// whether the camera zooms out.
+				int decoysInRange = 0;
+				int visiblePointsInRange = 0;
 				
 				float cameraBorder = 4;
 				
@@ -400,7 +400,7 @@ namespace Throng
 						if (Vector2.DistanceSquared(AveragePlayerPos, curr) > maxCameraZoomDistSqr)
 							continue;
 
-						enemiesOffScreenLeft++;
+						decoysInRange++;
 						
 						closest = Math.Max(ScreenMin.X, curr.X - cameraBorder);
 						
@@ -446,7 +446,7 @@ namespace Throng
 						    Vector2.DistanceSquared(AveragePlayerPos, chainPos) > maxCameraZoomDistSqr)
 							continue;
 
-						enemiesOffScreenRight++;
+						visiblePointsInRange++;
 						
 						closest = Math.Max(ScreenMin.X, chainPos.X - cameraBorder);
 						
@@ -482,7 +482,7 @@ namespace Throng
 					}
 				}
 				
-				if (Players.Count == 1 && enemiesOffScreenLeft == 0 && enemiesOffScreenRight == 0)
+				if (Players.Count == 1 && decoysInRange == 0 && visiblePointsInRange == 0)
 				{
 					Engine.Instance.Camera.TargetPos = new Vector3(AveragePlayerPos, LevelSettings.ScreenDepthMin);
 				}
@@ -499,7 +499,7 @@ namespace Throng
 					// Camera depth is clamped to the range ScreenDepthMin to ScreenDepthMax.
 					float dist = Math.Min(Math.Max(Math.Max(distForHorizFOV, distForVertFOV), LevelSettings.ScreenDepthMin), LevelSettings.ScreenDepthMax);
 					
-					bool shouldBeZoomedOut = (enemiesOffScreenLeft > 0 || enemiesOffScreenRight > 0) && dist > LevelSettings.ScreenDepthMin;
+					bool shouldBeZoomedOut = (decoysInRange > 0 || visiblePointsInRange > 0) && dist > LevelSettings.ScreenDepthMin;
 					
 					// Zoom mode changes at most once every 2 seconds to avoid flicker; between
 					// changes dist still follows the framing.
@@ -770,18 +770,18 @@ namespace Throng
 				p.Stats.MaxCoopRound = CurrentRound + 1;
 			}
 
-			var pl = GameSettings.Instance.Status.LevelLists[ThrongGameMode.Campaign];
+			var levels = GameSettings.Instance.Status.LevelLists[ThrongGameMode.Campaign];
 			
 			// Finishing the last coop level completes the game: after the fade, the credits and
 			// the ending story are shown over level select.
-			if (GameSettings.Instance.CurrentLevelId == pl.Count - 1)
+			if (GameSettings.Instance.CurrentLevelId == levels.Count - 1)
 			{
 				OnGameComplete();
 
-				var mddScreen = Engine.Instance.GameScreens.GetScreen<FadeScreen>();
+				var fadeScreen = Engine.Instance.GameScreens.GetScreen<FadeScreen>();
 
-				mddScreen.ScreenToFadeTo = null;
-				mddScreen.ActionToRunAtEnd = null;
+				fadeScreen.ScreenToFadeTo = null;
+				fadeScreen.ActionToRunAtEnd = null;
 
 				Action act = () =>
 				{
@@ -802,9 +802,9 @@ namespace Throng
 					Engine.Instance.GameScreens.GetScreen<StoryScreen>("StoryEnd1").Activate(1.0f);
 				};
 
-				mddScreen.ActionToRunAtMiddle = act;
+				fadeScreen.ActionToRunAtMiddle = act;
 
-				mddScreen.Activate();
+				fadeScreen.Activate();
 			}
 			else
 			{

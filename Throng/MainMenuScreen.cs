@@ -239,7 +239,7 @@ namespace Throng
             // zero over the first half second.
             this.titleSprite.Offset = new Vector2(this.titleSpritePos.X, this.titleSpritePos.Y - messageSpeedDefault);
             // Moves the decal down 300 units to start; Update then keeps its vertical offset at
-            // its stored position plus d2.
+            // its stored position plus decalOffsetY.
             this.decalSprite.Offset = new Vector2(this.decalSpritePos.X, this.decalSpritePos.Y + 300);
 
             // A receipt found on the device restores the full version even if the saved status
@@ -455,12 +455,12 @@ namespace Throng
             this.animTime += Engine.Instance.TimeDelta;
 
             // Triangle wave from 0 to 1 to 0 with a period of 10 s (0.2 Hz), smoothed, then moved
-            // down into -10..0; d swings the decal sideways by up to 10 units.
-            float d = 1f + (MathHelper.SmoothStep(0f, 1f,
+            // down into -10..0; decalOffsetX swings the decal sideways by up to 10 units.
+            float decalOffsetX = 1f + (MathHelper.SmoothStep(0f, 1f,
                 (float)Math.Abs(((animTime * 0.2) % 2) - 1)) - 1f) * 10f;
-            // Same shape as d with a 4 s period and half a period of phase offset; it moves the
-            // decal up and down.
-            float d2 = 1f + (MathHelper.SmoothStep(0f, 1f,
+            // Same shape as decalOffsetX with a 4 s period and half a period of phase offset; it
+            // moves the decal up and down.
+            float decalOffsetY = 1f + (MathHelper.SmoothStep(0f, 1f,
                 (float)Math.Abs(((animTime * 0.5 + 1) % 2) - 1)) - 1f) * 10f;
 
             double aniStepTime = (animTime - activateTime);
@@ -468,24 +468,24 @@ namespace Throng
             // aniStepTime*2 maps 0–0.5 s to 0–1.
             if (aniStepTime < 0.5)
             {
-                d += MathHelper.SmoothStep(300f, 0f, (float)aniStepTime * 2f);
+                decalOffsetX += MathHelper.SmoothStep(300f, 0f, (float)aniStepTime * 2f);
             }
             this.decalSprite.Offset =
-                new Vector2(this.decalSpritePos.X + d,
-                    this.decalSpritePos.Y + d2);
+                new Vector2(this.decalSpritePos.X + decalOffsetX,
+                    this.decalSpritePos.Y + decalOffsetY);
 
             if (aniStepTime < 7)
             {
                 // Wobble strength for the title that fades out within about 7 s of activation,
                 // which matches the aniStepTime < 7 check.
-                float t = (float)Math.Sin(Math.Pow(4 - Math.Sqrt(aniStepTime) * 1.3, 3.6477) * 0.02) * 0.25f;
-                float d3 = MathHelper.SmoothStep(0f, 1f,
+                float wobble = (float)Math.Sin(Math.Pow(4 - Math.Sqrt(aniStepTime) * 1.3, 3.6477) * 0.02) * 0.25f;
+                float wobbleX = MathHelper.SmoothStep(0f, 1f,
                     (float)Math.Abs(((animTime * 3) % 2) - 1)) - 1f;
                 // The 0.75 phase offset makes the vertical scale change out of step with the
                 // horizontal one, so the title wobbles instead of only growing and shrinking.
-                float d4 = MathHelper.SmoothStep(0, 1f,
+                float wobbleY = MathHelper.SmoothStep(0, 1f,
                     (float)Math.Abs(((animTime * 3 + 0.75) % 2) - 1)) - 1f;
-                this.titleSprite.Scale = new Vector2(this.titleSpriteScale.X + d3 * t, this.titleSpriteScale.Y + d4 * t);
+                this.titleSprite.Scale = new Vector2(this.titleSpriteScale.X + wobbleX * wobble, this.titleSpriteScale.Y + wobbleY * wobble);
 
                 if (aniStepTime < 1)
                 {
@@ -493,34 +493,34 @@ namespace Throng
                     {
                         // Each item starts 0.125 s after the one before it (0.25 / 2) and takes
                         // 0.5 s to arrive; item 3 moves from 0.375 s to 0.875 s.
-                        float ld = MathHelper.Clamp(
+                        float slideAmount = MathHelper.Clamp(
                             (float)aniStepTime * 2 - i * 0.25f, 0, 1);
-                        float x1 = 0;
+                        float startX = 0;
                         // Items in the left half of the screen slide in from past the left edge;
                         // the others slide in from the right edge.
                         if (this.textItemLeft[i] < Engine.Instance.ScreenWidth / 2)
                         {
-                            x1 = -textItemWidth[i] - this.textItemLeft[i];
+                            startX = -textItemWidth[i] - this.textItemLeft[i];
                         }
                         else
                         {
-                            x1 = Engine.Instance.ScreenWidth;
+                            startX = Engine.Instance.ScreenWidth;
                         }
 
-                        float lx = MathHelper.SmoothStep(
-                            x1,
-                           0, ld);
+                        float slideX = MathHelper.SmoothStep(
+                            startX,
+                           0, slideAmount);
 
-                        Component2DText ct = this.Items[i].TextObj;
-                        Vector2 v = ct.Position;
-                        ct.Position = new Vector2(this.textItemLeft[i] + lx, v.Y);
+                        Component2DText textObj = this.Items[i].TextObj;
+                        Vector2 pos = textObj.Position;
+                        textObj.Position = new Vector2(this.textItemLeft[i] + slideX, pos.Y);
                     }
 
                     if (aniStepTime < 0.5)
                     {
-                        float lt = MathHelper.SmoothStep(-100f, 0f, (float)aniStepTime * 2f);
+                        float titleOffsetY = MathHelper.SmoothStep(-100f, 0f, (float)aniStepTime * 2f);
                         this.titleSprite.Offset =
-                            new Vector2(this.titleSpritePos.X, this.titleSpritePos.Y + lt);
+                            new Vector2(this.titleSpritePos.X, this.titleSpritePos.Y + titleOffsetY);
                     }
                 }
             }

@@ -287,11 +287,11 @@ namespace Throng
             item = this.GetMenuItemEndsWith("_Play");
             item.OnItemSelected = PlayClicked;
 
-            MenuScreen.Item oi = base.GetMenuItemEndsWith("_Options");
-            oi.TargetState = Engine.Instance.GameScreens["Options"];
+            MenuScreen.Item optionsItem = base.GetMenuItemEndsWith("_Options");
+            optionsItem.TargetState = Engine.Instance.GameScreens["Options"];
 
-            MenuScreen.Item xi = base.GetMenuItemEndsWith("_Extras");
-            xi.TargetState = Engine.Instance.GameScreens["StatsAndHelp"];
+            MenuScreen.Item extrasItem = base.GetMenuItemEndsWith("_Extras");
+            extrasItem.TargetState = Engine.Instance.GameScreens["StatsAndHelp"];
 
             item = this.GetMenuItemEndsWith("_FullVersion");
             item.OnItemSelected = FullVersionClicked;
@@ -1011,19 +1011,19 @@ namespace Throng
             if (loadingScreen != null)
             {
                 loadingScreen.LoadLevel = LoadCurrentLevel;
-                var fs = Engine.Instance.GameScreens.GetScreen<FadeScreen>();
-                fs.ScreenToFadeTo = "LoadingScreen";
-                fs.ActionToRunAtMiddle = middleAction;
-                fs.ActionToRunAtEnd = null;
-                fs.Activate();
+                var fadeScreen = Engine.Instance.GameScreens.GetScreen<FadeScreen>();
+                fadeScreen.ScreenToFadeTo = "LoadingScreen";
+                fadeScreen.ActionToRunAtMiddle = middleAction;
+                fadeScreen.ActionToRunAtEnd = null;
+                fadeScreen.Activate();
             }
             else
             {
                 LoadCurrentLevel();
-                var ps = Engine.Instance.GameScreens.GetScreen<PlayingScreen>();
-                if (ps != null)
+                var playingScreen = Engine.Instance.GameScreens.GetScreen<PlayingScreen>();
+                if (playingScreen != null)
                 {
-                    ps.InitiateLevel();
+                    playingScreen.InitiateLevel();
                 }
             }
         }
@@ -1044,13 +1044,13 @@ namespace Throng
             s.Start();
 
             // Sort out which level we're meant to be loading
-            int nextId = (GameSettings.Instance.Mode == ThrongGameMode.DeathMatch) ? 
+            int levelId = (GameSettings.Instance.Mode == ThrongGameMode.DeathMatch) ? 
                 GameSettings.Instance.CurrentLevelIdDM : GameSettings.Instance.CurrentLevelId;
             var lvls = GameSettings.Instance.Status.LevelLists[GameSettings.Instance.Mode];
-            LevelStatus lvlStat = lvls[nextId];
+            LevelStatus lvlStat = lvls[levelId];
 
             // Determine the path, name, and settings of the level
-            var lvlPath = Path.Combine("Levels", lvls[nextId].LevelPath);
+            var lvlPath = Path.Combine("Levels", lvls[levelId].LevelPath);
             var lvlName = Engine.Instance.Resources.GetString(lvlStat.LevelName);
             var lvlSettings = Engine.Instance.Content.LoadFromData<LevelSettings>(
                 Path.Combine(lvlPath, lvlStat.LevelSettingsFile));

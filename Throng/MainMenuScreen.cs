@@ -952,8 +952,7 @@ namespace Throng
                 }
                 catch (Exception)
                 {
-                    string msg = "SaveStatusMethod: Failed to save GameStatus.bin";
-                    OnlineScores.Mogade.LogError(msg, "");
+                    OnlineScores.Mogade.LogError("SaveStatusMethod: Failed to save GameStatus.bin", "");
                 }
             }
         }

@@ -185,7 +185,7 @@ namespace Throng
                     {
                         // Confirm is only read after the fade finishes; pressing it hides this
                         // medal and lets the next one dequeue on the following update.
-                        if (Input.ButtonJustDownMapped(0))
+                        if (Input.ButtonJustDownMapped(Input.ButtonID.Action))
                         {
                             foreach (var component in EndGameComponents)
                             {

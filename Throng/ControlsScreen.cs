@@ -172,17 +172,17 @@ namespace Throng
         {
             base.Update();
 
-            // Button 0 continues, 1 goes back and 7 toggles the mode; only the first one pressed
-            // in a frame counts.
-            if (Input.ButtonJustDownMapped(0))
+            // Action continues, Cancel goes back and Start toggles the mode; only the first one
+            // pressed in a frame counts.
+            if (Input.ButtonJustDownMapped(Input.ButtonID.Action))
             {
                 ForwardClicked(Vector2.Zero);
             }
-            else if (Input.ButtonJustDownMapped(1))
+            else if (Input.ButtonJustDownMapped(Input.ButtonID.Cancel))
             {
                 BackClicked(Vector2.Zero);
             }
-            else if (Input.ButtonJustDownMapped(7))
+            else if (Input.ButtonJustDownMapped(Input.ButtonID.Start))
             {
                 ModeClicked(Vector2.Zero);
             }

@@ -383,13 +383,13 @@ namespace Throng
                   // long hold, which speeds up the scroll, from also closing it when released.
                   // Close is tested before speed-up, so a press that closes does not also speed up
                   // this frame.
-                  if (Input.ButtonJustDownMapped(1) ||
+                  if (Input.ButtonJustDownMapped(Input.ButtonID.Cancel) ||
                      Input.ButtonJustDownGeneric(ButtonGeneric.Back) ||
                      (TouchTwinStick.JustTapped && TouchTwinStick.LastTapTime < 1.0))
                   {
                      CloseCredits();
                   }
-                  else if (Input.ButtonDownMapped(0) || TouchTwinStick.TouchCount > 0)
+                  else if (Input.ButtonDownMapped(Input.ButtonID.Action) || TouchTwinStick.TouchCount > 0)
                   {
                      // Speed up the scrolling if the button is pressed
                      scrollSpeedCurrent = ScrollSpeed * 3;

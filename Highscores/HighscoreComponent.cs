@@ -24,7 +24,7 @@ namespace Highscores
 		private const int MaxScoresPerTable = 10;
 		private const byte Version = 1;
 		
-		private static int CURRENT_VERSION = (int)Version;
+		private static int CURRENT_VERSION = Version;
 		
 		private bool hasReadFile_;
 		private bool saveSoon_;

@@ -138,7 +138,7 @@ namespace Throng
             if (distortEmitter != null)
             {
                 distortEmitter.Position = new Vector3(body.Position, 0.0f);
-                distortEmitter.Activate((GameScreen)null);
+                distortEmitter.Activate(null);
                 distortEmitter.EmitBurstTime = 0.5f;
                 distortEmitter.Deactivate(1.1f);
                 Screen.AddParticleDistorter(distortEmitter);
@@ -146,7 +146,7 @@ namespace Throng
             Screen.Decoys.Remove(this);
             Screen.VisiblePoints.Add(new LevelScreen.VisiblePoint(body.Position, Screen.TotalTimeInLevel + 2.0));
 
-            float dealtDmg = (float)Settings.Damage;
+            float dealtDmg = Settings.Damage;
             if (GameSettings.Instance.Mode == ThrongGameMode.DeathMatch)
             {
                 // Death-match mode reduces bomb damage to 65%.

@@ -178,7 +178,7 @@ namespace Throng
                         byte alpha = (byte)MathHelper.Clamp(255 * (1 - 2 * challengeTimer), 0, 255);
                         foreach (var component in EndGameComponents)
                         {
-                            (component as IDrawable2D).Alpha = alpha;
+                            component.Alpha = alpha;
                         }
                     }
                     else

@@ -430,7 +430,7 @@ namespace Throng
                   if (time < (FadeOutTime + 0.2f))
                   {
                      // Fade down the credits background texture
-                     float percentage = (float)Math.Min(255d, 255 * (FadeOutTime + 0.2 - time) / (double)FadeOutTime);
+                     float percentage = (float)Math.Min(255d, 255 * (FadeOutTime + 0.2 - time) / FadeOutTime);
                      Sprite.Alpha = (byte)percentage;
 
                      foreach (CreditsItem item in Items)

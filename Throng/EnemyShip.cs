@@ -447,7 +447,7 @@ namespace Throng
 				PhysicsObject.Elements[0].Body.MomentOfInertia = float.MaxValue;
 				PhysicsObject.Elements[0].Enabled = true;
 
-				(HealthBar as Arands.Core.Component2DSprite).Offset = new Microsoft.Xna.Framework.Vector2(-2000, 0);
+				HealthBar.Offset = new Microsoft.Xna.Framework.Vector2(-2000, 0);
 				HealthBar.Activate(hudScreen);
 			}
 		}

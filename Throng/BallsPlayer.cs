@@ -311,13 +311,11 @@ namespace Throng {
 			hitSprite.Screen = Screen;
 			hitSprite.Initialize();
 
-			var x = new ParticleEmitterSettings("Particles/JetpackThrust").CreateComponent(ParentScreen) as ComponentParticleEmitter;
-			emitJetSmoke = x;
+			emitJetSmoke = new ParticleEmitterSettings("Particles/JetpackThrust").CreateComponent(ParentScreen) as ComponentParticleEmitter;
 			emitJetSmoke.Initialize();
 			emitRateJet = emitJetSmoke.emitter.EmitRate;
 			
-			var z = new ParticleEmitterSettings("Particles/JetpackFire").CreateComponent(ParentScreen) as ComponentParticleEmitter;
-			emitRocketFire = z;
+			emitRocketFire = new ParticleEmitterSettings("Particles/JetpackFire").CreateComponent(ParentScreen) as ComponentParticleEmitter;
 			emitRocketFire.Initialize();
 			emitRateFire = emitRocketFire.emitter.EmitRate;
 			

@@ -92,7 +92,6 @@ namespace Throng
                 {
                 }
             }
-            return;
 
         }
         

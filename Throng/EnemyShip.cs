@@ -141,7 +141,7 @@ namespace Throng
 
 			particleSettings = new Arands.Core.ParticleEmitterSettings(Settings.ParticlesSpawnShip);
 			particleSettings.UseScaleAsRegion = true;
-			particleSettings.Scale = new Microsoft.Xna.Framework.Vector3(2f, 2f, 0f); ;
+			particleSettings.Scale = new Microsoft.Xna.Framework.Vector3(2f, 2f, 0f);
 
 			SpawnEmitter = particleSettings.CreateComponent(ParentScreen) as Arands.Core.ComponentParticleEmitter;
 			SpawnEmitter.Initialize();

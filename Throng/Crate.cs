@@ -83,14 +83,14 @@ namespace Throng
         {
 			// The result of base.DoDamage is passed through unchanged. The hit sound plays only
 			// when it returns false.
-			bool j = base.DoDamage(hitPoints, damager);
+			bool killed = base.DoDamage(hitPoints, damager);
 
-			if (!j)
+			if (!killed)
 			{
 				Engine.Instance.Audio.Play("crate_hit");
 			}
 
-			return j;
+			return killed;
         }
 
         public override void Kill()

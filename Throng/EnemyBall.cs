@@ -75,9 +75,9 @@ namespace Throng
             {
                 if (HitAnims.Count > 0)
                 {
-                    int rnum = screen.Rand.Next(HitAnims.Count);
+                    int hitAnimIndex = screen.Rand.Next(HitAnims.Count);
 
-                    character.CurrentAnim = HitAnims[rnum];
+                    character.CurrentAnim = HitAnims[hitAnimIndex];
                     character.CurrentAnim.Play();
                 }
                 dead = base.DoDamage(hitPoints, damager);
@@ -136,15 +136,15 @@ namespace Throng
 
             if (Settings.PickupProbability > 0 && Settings.PossiblePickups.Count > 0)
             {
-                float d = (float)screen.Rand.NextDouble();
+                float roll = (float)screen.Rand.NextDouble();
                 // Extra pickup chance for each player beyond the first. Example: base 0.1, extra
-                // 0.05, three players gives d < 0.2.
+                // 0.05, three players gives roll < 0.2.
                 float extra = (Settings.ExtraPerPlayerPickupProbability) * (GameSettings.Instance.Players.Count - 1);
 
-                if (d < Settings.PickupProbability + extra)
+                if (roll < Settings.PickupProbability + extra)
                 {
-                    int num = screen.Rand.Next(Settings.PossiblePickups.Count);
-                    screen.SpawnPickup(Settings.PossiblePickups[num], position);
+                    int pickupIndex = screen.Rand.Next(Settings.PossiblePickups.Count);
+                    screen.SpawnPickup(Settings.PossiblePickups[pickupIndex], position);
                 }
             }
         }
@@ -541,13 +541,13 @@ namespace Throng
             // Facing right flips the sprite and limits the tilt to ±45°. Facing left mirrors the
             // angle around π, so the tilt stays within 45° of horizontal there too. Y is scaled by
             // 0.3 to flatten the tilt.
-            bool bStop = towardsTarget.X > 0;
-            character.FlipVertically = bStop;
+            bool facingRight = towardsTarget.X > 0;
+            character.FlipVertically = facingRight;
 
             if (towardsTarget.X != 0 || towardsTarget.Y != 0)
             {
                 float orient;
-                if (bStop)
+                if (facingRight)
                     orient = MathHelper.Clamp((float)Math.Atan2(towardsTarget.Y * 0.3f, towardsTarget.X), -MathHelper.PiOver4, MathHelper.PiOver4);
                 else
                 {
@@ -580,7 +580,7 @@ namespace Throng
             if ((geometry1.CollidesWith & geometry2.CollisionCategories) == CollisionCategory.None)
                 return false;
 
-            Vector2 n = Vector2.Zero;
+            Vector2 velAlongNormal = Vector2.Zero;
             // The terrain response is recomputed at most once per awayFromTerrainTime. The push
             // aims toward the target and against the velocity along the contact normal.
             if (geometry2.CollisionCategories == CollisionCategory.Cat1 && screen.TotalTimeInLevel - lastCollideTerrainTime > awayFromTerrainTime)
@@ -588,9 +588,9 @@ namespace Throng
                 lastCollideTerrainTime = screen.TotalTimeInLevel;
                 Vector2 contactNormal = contactList[0].Normal;
 
-                VectorUtils.ProjectVectorOnUnit2D(ref bodyBody.LinearVelocity, ref contactNormal, out n);
+                VectorUtils.ProjectVectorOnUnit2D(ref bodyBody.LinearVelocity, ref contactNormal, out velAlongNormal);
 
-                Vector2 v = settings.MaxSpeed * towardsTarget - n * 1.2f;
+                Vector2 v = settings.MaxSpeed * towardsTarget - velAlongNormal * 1.2f;
                 // The near-zero check avoids normalizing a zero vector.
                 if (v.LengthSquared() > 0.001f)
                     awayFromTerrainForce = Vector2.Normalize(v) * settings.MoveForce;

@@ -63,33 +63,33 @@ namespace Throng
             {
                 Visible = true;
             }
-            Vector2 temp = new Vector2(enemyToTrack.Position.X - Engine.Instance.Camera.Position.X,
+            Vector2 toEnemy = new Vector2(enemyToTrack.Position.X - Engine.Instance.Camera.Position.X,
                 enemyToTrack.Position.Y - Engine.Instance.Camera.Position.Y);
-            float mag = temp.Length();
+            float mag = toEnemy.Length();
             scale = new Vector2(MathHelper.SmoothStep(normalScale * 2f, normalScale, MathHelper.Clamp(mag / 50f, 0f, 1f)));
-            temp = new Vector2(temp.X / mag, -temp.Y / mag);
-            RotRadians = (float)Math.Atan2(temp.Y, temp.X) + (float)Math.PI /2f;
+            toEnemy = new Vector2(toEnemy.X / mag, -toEnemy.Y / mag);
+            RotRadians = (float)Math.Atan2(toEnemy.Y, toEnemy.X) + (float)Math.PI /2f;
             // This uses the edge geometry shared with ShipTracker, with the same side/top/bottom
             // split as there.
-            if (temp.X > ShipTracker.normalizedMaxX)
+            if (toEnemy.X > ShipTracker.normalizedMaxX)
             {
-                float mult = ShipTracker.screenMid.X / temp.X;
-                offset = new Vector2(2 * ShipTracker.screenMid.X, ShipTracker.screenMid.Y + temp.Y * mult);
+                float mult = ShipTracker.screenMid.X / toEnemy.X;
+                offset = new Vector2(2 * ShipTracker.screenMid.X, ShipTracker.screenMid.Y + toEnemy.Y * mult);
             }
-            else if (temp.X < -ShipTracker.normalizedMaxX)
+            else if (toEnemy.X < -ShipTracker.normalizedMaxX)
             {
-                float mult = ShipTracker.screenMid.X / temp.X;
-                offset = new Vector2(0, ShipTracker.screenMid.Y - temp.Y * mult);
+                float mult = ShipTracker.screenMid.X / toEnemy.X;
+                offset = new Vector2(0, ShipTracker.screenMid.Y - toEnemy.Y * mult);
             }
-            else if (temp.Y > 0)
+            else if (toEnemy.Y > 0)
             {
-                float mult = ShipTracker.screenMid.Y / temp.Y;
-                offset = new Vector2(ShipTracker.screenMid.X + temp.X * mult, 2 * ShipTracker.screenMid.Y);
+                float mult = ShipTracker.screenMid.Y / toEnemy.Y;
+                offset = new Vector2(ShipTracker.screenMid.X + toEnemy.X * mult, 2 * ShipTracker.screenMid.Y);
             }
-            else if (temp.Y < 0)
+            else if (toEnemy.Y < 0)
             {
-                float mult = ShipTracker.screenMid.Y / temp.Y;
-                offset = new Vector2(ShipTracker.screenMid.X - temp.X * mult, 0);
+                float mult = ShipTracker.screenMid.Y / toEnemy.Y;
+                offset = new Vector2(ShipTracker.screenMid.X - toEnemy.X * mult, 0);
             }
             base.Update();
         }

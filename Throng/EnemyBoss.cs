@@ -163,9 +163,9 @@ namespace Throng
 				PhysicsObject.Elements[0].Geoms[1].OnCollision = BossBellyCollisionEvent;
 			}
 			
-			AnimEntitySettings S_eye = new AnimEntitySettings();
-            S_eye.CharacterFile = Settings.EyeCharFile;
-            eyeEntity = (AnimEntity)S_eye.CreateComponent(this.ParentScreen);
+			AnimEntitySettings eyeSettings = new AnimEntitySettings();
+            eyeSettings.CharacterFile = Settings.EyeCharFile;
+            eyeEntity = (AnimEntity)eyeSettings.CreateComponent(this.ParentScreen);
 			eyeEntity.Initialize();
 		}
 		

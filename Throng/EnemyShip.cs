@@ -149,8 +149,8 @@ namespace Throng
 
 		bool ShipCollisionEvent(FarseerGames.FarseerPhysics.Collisions.Geom geometry1, FarseerGames.FarseerPhysics.Collisions.Geom geometry2, FarseerGames.FarseerPhysics.Collisions.ContactList contactList)
 		{
-			var obj = geometry2.Tag as Player;
-			if (obj != null)
+			var player = geometry2.Tag as Player;
+			if (player != null)
 			{
 				// Don't cause damage if I've just spawned
 				if (Screen.TotalTimeInLevel - spawnTime < 2)
@@ -158,7 +158,7 @@ namespace Throng
 					return false;
 				}
 
-				obj.DoDamage(Settings.PlayerTouchDamage, this);
+				player.DoDamage(Settings.PlayerTouchDamage, this);
 
 				var rand = (float)Screen.Rand.NextDouble();
 				// Backs off after touching a player only if the last touch was over 0.2 seconds

@@ -173,18 +173,18 @@ namespace Throng
 				if (!willShootBig)
 				{
 					Player nearestPlayer =  null;
-					float nearestDist = float.MaxValue;
+					float nearestDistSqr = float.MaxValue;
 					
 					Vector2 shipPos = this.PhysicsObject.Elements[0].Body.Position;
 					
 					foreach (Player p in Screen.Players)
 					{
-						float dist = Vector2.DistanceSquared(p.bodyBody.Position, shipPos);
+						float distSqr = Vector2.DistanceSquared(p.bodyBody.Position, shipPos);
 						
-						if (dist < nearestDist)
+						if (distSqr < nearestDistSqr)
 						{
 							nearestPlayer = p;
-							nearestDist = dist;
+							nearestDistSqr = distSqr;
 						}
 					}
 					
@@ -193,7 +193,7 @@ namespace Throng
 					// player 3 units away gets 15.
 					impulse.Y += 0.15f;
 					
-					float impulseMag = Math.Min(25, Math.Max(15, (float)Math.Sqrt(nearestDist) + 5));
+					float impulseMag = Math.Min(25, Math.Max(15, (float)Math.Sqrt(nearestDistSqr) + 5));
 					
 					Screen.SpawnEnemyBullet(EnemyBulletType.Nasty, this.PhysicsObject.Elements[0].Body.Position,
 						impulse * impulseMag, null); 

@@ -13,8 +13,8 @@ namespace Throng
 
         public float UpnessThreshold = 0.8f;
         public float GroundNodeHeight = 1.0f;
-        Node tmpFrom;
-        Node tmpTo;
+        Node firstCorner;
+        Node lastCorner;
 
         public EnemyAIManager()
             : base()
@@ -33,7 +33,7 @@ namespace Throng
 
             PathAI mypath = new PathAI();
             // Runs a search between the grid's first and last corners on the graph just built.
-            mypath.Initialize(Graph, tmpFrom, tmpTo);
+            mypath.Initialize(Graph, firstCorner, lastCorner);
             mypath.ContinueSearch();
         }
 
@@ -47,8 +47,8 @@ namespace Throng
             Node prev = null;
             Node cur = null;
 
-            Vector2 up = Vector2.UnitY;
-            Vector2 other = Vector2.Zero;
+            Vector2 normal = Vector2.UnitY;
+            Vector2 prevNormal = Vector2.Zero;
             foreach (var group in level.Platforms)
             {
                 foreach (var geom in group.Geoms)
@@ -60,12 +60,12 @@ namespace Throng
                     prev = null;
                     for (var i = 0; i < verts.Count; i++)
                     {
-                        // other keeps the previous edge's normal so a change in slope can be
+                        // prevNormal keeps the previous edge's normal so a change in slope can be
                         // spotted.
-                        other = up;
-                        up = verts.GetEdgeNormal(i);
+                        prevNormal = normal;
+                        normal = verts.GetEdgeNormal(i);
                         Vector2 next = verts[(i + 1) % verts.Count];
-                        if (up.Y > UpnessThreshold)
+                        if (normal.Y > UpnessThreshold)
                         {
                             // At the start of a run the edge's first vertex is added too; after
                             // that only end vertices are added, so shared corners are not
@@ -92,7 +92,7 @@ namespace Throng
                             // On a non-walkable edge, a lone node goes on the vertex where two
                             // shallow upward slopes facing opposite ways meet. That node is not
                             // linked.
-                            if (up.Y > 0 && other.Y > 0 && other.Y < UpnessThreshold && Math.Sign(up.X) != Math.Sign(other.X))
+                            if (normal.Y > 0 && prevNormal.Y > 0 && prevNormal.Y < UpnessThreshold && Math.Sign(normal.X) != Math.Sign(prevNormal.X))
                             {
                                 Graph.AddNode(new Vector3(next.X, next.Y + GroundNodeHeight, 0));
                             }
@@ -165,11 +165,11 @@ namespace Throng
                     {
                         Node n = Graph.AddNode(new Vector3(v, 0));
                         // Corner nodes are kept only when those corners are unblocked; otherwise
-                        // tmpFrom or tmpTo keep their earlier value, which may be null.
+                        // firstCorner or lastCorner keep their earlier value, which may be null.
                         if (ix == 0 && iy == 0)
-                            tmpFrom = n;
+                            firstCorner = n;
                         else if (ix == nx - 1 && iy == ny - 1)
-                            tmpTo = n;
+                            lastCorner = n;
 
 
                         // Each node links only to neighbours already visited (ix-1 columns, or
@@ -178,32 +178,32 @@ namespace Throng
                         // indices as it was; a blocked neighbour returns null and gets no edge.
                         if (ix > 0 && iy > 0)
                         {
-                            Node n2 = Graph.GetNode(new Vector3(min + new Vector2((ix - 1) * gridSize, (iy - 1) * gridSize), 0));
-                            if (n2 != null)
-                                Graph.AddEdge(n, n2, true);
+                            Node neighbour = Graph.GetNode(new Vector3(min + new Vector2((ix - 1) * gridSize, (iy - 1) * gridSize), 0));
+                            if (neighbour != null)
+                                Graph.AddEdge(n, neighbour, true);
                         }
 
                         if (ix > 0)
                         {
-                            Node n2 = Graph.GetNode(new Vector3(min + new Vector2((ix - 1) * gridSize, iy * gridSize), 0));
-                            if (n2 != null)
-                                Graph.AddEdge(n, n2, true);
+                            Node neighbour = Graph.GetNode(new Vector3(min + new Vector2((ix - 1) * gridSize, iy * gridSize), 0));
+                            if (neighbour != null)
+                                Graph.AddEdge(n, neighbour, true);
                         }
 
                         if (iy > 0)
                         {
-                            Node n2 = Graph.GetNode(new Vector3(min + new Vector2(ix * gridSize, (iy - 1) * gridSize), 0));
-                            if (n2 != null)
-                                Graph.AddEdge(n, n2, true);
+                            Node neighbour = Graph.GetNode(new Vector3(min + new Vector2(ix * gridSize, (iy - 1) * gridSize), 0));
+                            if (neighbour != null)
+                                Graph.AddEdge(n, neighbour, true);
                         }
 
                         // The up-left diagonal completes the pair with the down-left one above, so
                         // both diagonals get covered.
                         if (ix > 0 && iy < ny - 1)
                         {
-                            Node n2 = Graph.GetNode(new Vector3(min + new Vector2((ix - 1) * gridSize, (iy + 1) * gridSize), 0));
-                            if (n2 != null)
-                                Graph.AddEdge(n, n2, true);
+                            Node neighbour = Graph.GetNode(new Vector3(min + new Vector2((ix - 1) * gridSize, (iy + 1) * gridSize), 0));
+                            if (neighbour != null)
+                                Graph.AddEdge(n, neighbour, true);
                         }
 
                     }

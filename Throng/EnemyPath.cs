@@ -201,16 +201,16 @@ namespace Throng
                 return false;
             }
 
-            Vector2 v1 = closestWaypoint.Pos - epos;
-            v1.Normalize();
-            Vector2 v2 = closestWaypoint2.Pos - epos;
-            v2.Normalize();
-            Vector2 v3 = targetPos - epos;
-            v3.Normalize();
+            Vector2 toClosest = closestWaypoint.Pos - epos;
+            toClosest.Normalize();
+            Vector2 toClosest2 = closestWaypoint2.Pos - epos;
+            toClosest2.Normalize();
+            Vector2 toTarget = targetPos - epos;
+            toTarget.Normalize();
 
             // If the nearest waypoint lies more toward the target, the entity heads to it;
             // otherwise it heads to the neighbour.
-            if (Vector2.Dot(v1, v3) > Vector2.Dot(v2, v3))
+            if (Vector2.Dot(toClosest, toTarget) > Vector2.Dot(toClosest2, toTarget))
             {
                 foreach (EnemyPathSegment s in closestWaypoint2.Connections)
                 {
@@ -279,9 +279,9 @@ namespace Throng
             if (closestWaypoint != null)
             {
 
-                bool e1 = entity.Zone == closestWaypoint.Zone;
-                bool e2 = entity.Zone == closestWaypoint2.Zone;
-                if (e1 && e2)
+                bool closestInZone = entity.Zone == closestWaypoint.Zone;
+                bool closest2InZone = entity.Zone == closestWaypoint2.Zone;
+                if (closestInZone && closest2InZone)
                 {
                     Vector2 v = closestWaypoint.Pos - closestWaypoint2.Pos;
                     float f;
@@ -311,7 +311,7 @@ namespace Throng
                         }
                     }
                 }
-                else if (e1)
+                else if (closestInZone)
                 {
                     foreach (EnemyPathSegment s in closestWaypoint2.Connections)
                     {
@@ -322,7 +322,7 @@ namespace Throng
                         }
                     }
                 }
-                else if (e2)
+                else if (closest2InZone)
                 {
                     foreach (EnemyPathSegment s in closestWaypoint.Connections)
                     {
@@ -409,8 +409,8 @@ namespace Throng
         {
             // Editor points are given in screen space, so the waypoint is projected through the
             // camera; SetEditablePoint unprojects back.
-            Vector3 tmpVec3 = Engine.Instance.Camera.Project(new Vector3(Settings.Waypoints[i].Pos, 0), Matrix.Identity);
-            return VectorUtils.AsVec2(tmpVec3);
+            Vector3 screenPos = Engine.Instance.Camera.Project(new Vector3(Settings.Waypoints[i].Pos, 0), Matrix.Identity);
+            return VectorUtils.AsVec2(screenPos);
         }
 
         public void SetEditablePoint(int i, Vector2 newPos)

@@ -82,15 +82,15 @@ namespace Throng
                             return;
                         }
 
-                        CacheQueue<ThrongEntity> q;
-                        if (screen.EntityPool.TryGetValue(Settings.EntitySpawnType, out q))
+                        CacheQueue<ThrongEntity> pool;
+                        if (screen.EntityPool.TryGetValue(Settings.EntitySpawnType, out pool))
                         {
                             // An empty pool skips this spawn without counting it.
-                            if (q.Count > 0)
+                            if (pool.Count > 0)
                             {
                                 Vector3 p = GetRandomSpawnPos();
 
-                                ThrongEntity ent = q.Fetch();
+                                ThrongEntity ent = pool.Fetch();
                                 ent.PhysicsObject.ResetDynamics();
                                 ent.PhysicsObject.SetPosition(new Vector2(p.X, p.Y));
                                 ent.Position = p;
@@ -129,10 +129,10 @@ namespace Throng
                         PlayersInZone = 0;
                         foreach (Player p in screen.Players)
                         {
-                            Vector2 pp = p.bodyBody.Position;
+                            Vector2 playerPos = p.bodyBody.Position;
                             // Strict bounds, so a player exactly on an edge counts as outside.
-                            if (pp.X < Settings.Max.X && pp.X > Settings.Min.X &&
-                                pp.Y < Settings.Max.Y && pp.Y > Settings.Min.Y)
+                            if (playerPos.X < Settings.Max.X && playerPos.X > Settings.Min.X &&
+                                playerPos.Y < Settings.Max.Y && playerPos.Y > Settings.Min.Y)
                             {
                                 PlayersInZone++;
                             }
@@ -150,37 +150,37 @@ namespace Throng
                             MinDistToPlayer = float.MaxValue;
                             foreach (Player p in screen.Players)
                             {
-                                Vector2 pp = p.bodyBody.Position;
+                                Vector2 playerPos = p.bodyBody.Position;
                                 // Distance is the smallest gap on one axis to any edge line, not
                                 // true distance to the rectangle; a player at (5, 50) against Min
                                 // (0,0) and Max (10,10) gives 5.
-                                MinDistToPlayer = Math.Min(MinDistToPlayer, Math.Abs(pp.X - Settings.Max.X));
-                                MinDistToPlayer = Math.Min(MinDistToPlayer, Math.Abs(pp.Y - Settings.Max.Y));
-                                MinDistToPlayer = Math.Min(MinDistToPlayer, Math.Abs(pp.X - Settings.Min.X));
-                                MinDistToPlayer = Math.Min(MinDistToPlayer, Math.Abs(pp.Y - Settings.Min.Y));
+                                MinDistToPlayer = Math.Min(MinDistToPlayer, Math.Abs(playerPos.X - Settings.Max.X));
+                                MinDistToPlayer = Math.Min(MinDistToPlayer, Math.Abs(playerPos.Y - Settings.Max.Y));
+                                MinDistToPlayer = Math.Min(MinDistToPlayer, Math.Abs(playerPos.X - Settings.Min.X));
+                                MinDistToPlayer = Math.Min(MinDistToPlayer, Math.Abs(playerPos.Y - Settings.Min.Y));
                             }
                             
                             {
-                                int tmpSpawnerCount = 0;
-                                EnemySpawnZone ez = this;
+                                int activeSpawnerCount = 0;
+                                EnemySpawnZone closestZone = this;
                                 // Looks for the zone with the lowest MinDistToPlayer across all
                                 // zones, whether or not they are enabled.
-                                foreach (EnemySpawnZone espawn in screen.EnemySpawnZones)
+                                foreach (EnemySpawnZone zone in screen.EnemySpawnZones)
                                 {
-                                    if (espawn.Enabled && espawn.IsActivated)
+                                    if (zone.Enabled && zone.IsActivated)
                                     {
-                                        tmpSpawnerCount++;
+                                        activeSpawnerCount++;
                                     }
 
-                                    if (espawn.MinDistToPlayer < ez.MinDistToPlayer)
+                                    if (zone.MinDistToPlayer < closestZone.MinDistToPlayer)
                                     {
-                                        ez = espawn;
+                                        closestZone = zone;
                                     }
                                 }
                                 // This zone turns itself off only when another zone is closer and
                                 // more than one zone is enabled and active, so the last spawner
                                 // never disables itself.
-                                if (tmpSpawnerCount > 1 && ez != this)
+                                if (activeSpawnerCount > 1 && closestZone != this)
                                 {
                                     Enabled = false;
                                 }

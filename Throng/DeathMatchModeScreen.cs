@@ -90,30 +90,30 @@ namespace Throng
             Vector2 pos1 = colOnePos;
             Vector2 pos2 = colTwoPos;
 
-            OverlayTextSettings item1 = new OverlayTextSettings();
-            item1.ClassName = typeof(ClickableAnimatedText).FullName;
-            item1.FontName = @"UI\ScottsFont";
-            item1.Text = "To the Death";
-            item1.Position = pos1;
-            item1.FontScreenHeight = new Vector2(optionMenuFontSize);
+            OverlayTextSettings roundsLabel = new OverlayTextSettings();
+            roundsLabel.ClassName = typeof(ClickableAnimatedText).FullName;
+            roundsLabel.FontName = @"UI\ScottsFont";
+            roundsLabel.Text = "To the Death";
+            roundsLabel.Position = pos1;
+            roundsLabel.FontScreenHeight = new Vector2(optionMenuFontSize);
 
-            OverlayTextSettings item2 = new OverlayTextSettings();
-            item2.ClassName = typeof(ClickableAnimatedText).FullName;
-            item2.FontName = @"UI\ScottsFont";
+            OverlayTextSettings roundsValue = new OverlayTextSettings();
+            roundsValue.ClassName = typeof(ClickableAnimatedText).FullName;
+            roundsValue.FontName = @"UI\ScottsFont";
             // The initial text always uses the plural. HandleOptionChanged applies the singular
             // form once the value is changed.
-            item2.Text = string.Format("{0} rounds", GameSettings.Instance.Status.DeathMatchRounds);
-            item2.Position = pos2;
-            item2.Tint = Color.Gold;
-            item2.FontScreenHeight = new Vector2(optionMenuFontSize);
+            roundsValue.Text = string.Format("{0} rounds", GameSettings.Instance.Status.DeathMatchRounds);
+            roundsValue.Position = pos2;
+            roundsValue.Tint = Color.Gold;
+            roundsValue.FontScreenHeight = new Vector2(optionMenuFontSize);
 
             // Each Item pairs a label with its value text. Left/right calls OnOptionChanged to
             // adjust the limit, and selecting calls OnItemSelected and then moves to TargetState.
             Item item = new Item();
-            item.Text = item1.Text;
+            item.Text = roundsLabel.Text;
             item.Data = DeathMatchScenarioType.Rounds;
-            item.TextObj = item1.CreateComponent(this) as Component2DText;
-            item.OptionObj = item2.CreateComponent(this) as Component2DText;
+            item.TextObj = roundsLabel.CreateComponent(this) as Component2DText;
+            item.OptionObj = roundsValue.CreateComponent(this) as Component2DText;
             (item.TextObj as ClickableAnimatedText).DrawButtonBorder = false;
             (item.OptionObj as ClickableAnimatedText).DrawButtonBorder = false;
             item.OnOptionChanged = (i, increment) =>
@@ -136,26 +136,26 @@ namespace Throng
             pos1 += paddingBetweenItems;
             pos2 += paddingBetweenItems;
 
-            OverlayTextSettings item4 = new OverlayTextSettings();
-            item4.ClassName = typeof(ClickableAnimatedText).FullName;
-            item4.FontName = @"UI\ScottsFont";
-            item4.Text = "Frag Race";
-            item4.Position = pos1;
-            item4.FontScreenHeight = new Vector2(optionMenuFontSize);
+            OverlayTextSettings killsLabel = new OverlayTextSettings();
+            killsLabel.ClassName = typeof(ClickableAnimatedText).FullName;
+            killsLabel.FontName = @"UI\ScottsFont";
+            killsLabel.Text = "Frag Race";
+            killsLabel.Position = pos1;
+            killsLabel.FontScreenHeight = new Vector2(optionMenuFontSize);
 
-            OverlayTextSettings item5 = new OverlayTextSettings();
-            item5.ClassName = typeof(ClickableAnimatedText).FullName;
-            item5.FontName = @"UI\ScottsFont";
-            item5.Text = string.Format("{0} kills", GameSettings.Instance.Status.DeathMatchKillLimit);
-            item5.Position = pos2;
-            item5.Tint = Color.Gold;
-            item5.FontScreenHeight = new Vector2(optionMenuFontSize);
+            OverlayTextSettings killsValue = new OverlayTextSettings();
+            killsValue.ClassName = typeof(ClickableAnimatedText).FullName;
+            killsValue.FontName = @"UI\ScottsFont";
+            killsValue.Text = string.Format("{0} kills", GameSettings.Instance.Status.DeathMatchKillLimit);
+            killsValue.Position = pos2;
+            killsValue.Tint = Color.Gold;
+            killsValue.FontScreenHeight = new Vector2(optionMenuFontSize);
 
             item = new Item();
-            item.Text = item4.Text;
+            item.Text = killsLabel.Text;
             item.Data = DeathMatchScenarioType.Rounds;
-            item.TextObj = item4.CreateComponent(this) as Component2DText;
-            item.OptionObj = item5.CreateComponent(this) as Component2DText;
+            item.TextObj = killsLabel.CreateComponent(this) as Component2DText;
+            item.OptionObj = killsValue.CreateComponent(this) as Component2DText;
             (item.TextObj as ClickableAnimatedText).DrawButtonBorder = false;
             (item.OptionObj as ClickableAnimatedText).DrawButtonBorder = false;
             item.OnOptionChanged = (i, increment) =>
@@ -172,27 +172,27 @@ namespace Throng
             pos1 += paddingBetweenItems;
             pos2 += paddingBetweenItems;
 
-            OverlayTextSettings item3 = new OverlayTextSettings();
-            item3.ClassName = typeof(ClickableAnimatedText).FullName;
-            item3.FontName = @"UI\ScottsFont";
-            item3.Text = "Time Limit";
-            item3.Position = pos1;
-            item3.FontScreenHeight = new Vector2(optionMenuFontSize);
+            OverlayTextSettings timeLabel = new OverlayTextSettings();
+            timeLabel.ClassName = typeof(ClickableAnimatedText).FullName;
+            timeLabel.FontName = @"UI\ScottsFont";
+            timeLabel.Text = "Time Limit";
+            timeLabel.Position = pos1;
+            timeLabel.FontScreenHeight = new Vector2(optionMenuFontSize);
 
-            OverlayTextSettings item6 = new OverlayTextSettings();
-            item6.ClassName = typeof(ClickableAnimatedText).FullName;
-            item6.FontName = @"UI\ScottsFont";
+            OverlayTextSettings timeValue = new OverlayTextSettings();
+            timeValue.ClassName = typeof(ClickableAnimatedText).FullName;
+            timeValue.FontName = @"UI\ScottsFont";
             // Unlike rounds and kills, this text is already singular or plural at build time.
-            item6.Text = string.Format("{0} min{1}", GameSettings.Instance.Status.DeathMatchTimeLimit, GameSettings.Instance.Status.DeathMatchTimeLimit == 1 ? "" : "s");
-            item6.Position = pos2;
-            item6.Tint = Color.Gold;
-            item6.FontScreenHeight = new Vector2(optionMenuFontSize);
+            timeValue.Text = string.Format("{0} min{1}", GameSettings.Instance.Status.DeathMatchTimeLimit, GameSettings.Instance.Status.DeathMatchTimeLimit == 1 ? "" : "s");
+            timeValue.Position = pos2;
+            timeValue.Tint = Color.Gold;
+            timeValue.FontScreenHeight = new Vector2(optionMenuFontSize);
 
             item = new Item();
-            item.Text = item3.Text;
+            item.Text = timeLabel.Text;
             item.Data = DeathMatchScenarioType.Rounds;
-            item.TextObj = item3.CreateComponent(this) as Component2DText;
-            item.OptionObj = item6.CreateComponent(this) as Component2DText;
+            item.TextObj = timeLabel.CreateComponent(this) as Component2DText;
+            item.OptionObj = timeValue.CreateComponent(this) as Component2DText;
             (item.TextObj as ClickableAnimatedText).DrawButtonBorder = false;
             (item.OptionObj as ClickableAnimatedText).DrawButtonBorder = false;
             item.OnOptionChanged = (i, increment) =>

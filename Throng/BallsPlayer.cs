@@ -1089,11 +1089,11 @@ namespace Throng {
 				{
 					// The fire curve uses the same scheme: upness 0.3 gives 0.5^1.4, about 0.38.
 					float power = specialSpeedEnabled ? 1.1f : 1.4f;
-					float rast = (float)Math.Pow(upness + 0.2f, power);
-					emitRocketFire.emitter.EmitRate = emitRateFire * rast;
+					float rateScale = (float)Math.Pow(upness + 0.2f, power);
+					emitRocketFire.emitter.EmitRate = emitRateFire * rateScale;
 					if (emitDistortion != null)
 					{
-						emitDistortion.emitter.EmitRate = emitRateDistort * rast;
+						emitDistortion.emitter.EmitRate = emitRateDistort * rateScale;
 					}
 				}
 				else
@@ -1540,34 +1540,34 @@ namespace Throng {
 				{
 					// Keeps the player this margin away from the edge of the screen the flags
 					// select; velocity on that axis is zeroed.
-					var x = Engine.Instance.Camera.AspectRatio * 2;
-					var y = 2;
+					var marginX = Engine.Instance.Camera.AspectRatio * 2;
+					var marginY = 2;
 					var bodyVel = player.bodyBody.LinearVelocity;
                     var bodyPos = player.bodyBody.position;
-					if (player.screen.playerAtLeft && (bodyPos.X > player.screen.ScreenMax.X - x))
+					if (player.screen.playerAtLeft && (bodyPos.X > player.screen.ScreenMax.X - marginX))
 					{
 						moveDirn.X = Math.Min(moveDirn.X, 0);
 						player.bodyBody.LinearVelocity = new Vector2(0, bodyVel.Y);
-						player.bodyBody.Position = new Vector2(player.screen.ScreenMax.X - x, bodyPos.Y);
+						player.bodyBody.Position = new Vector2(player.screen.ScreenMax.X - marginX, bodyPos.Y);
 					}
-					else if (player.screen.playerAtRight && (bodyPos.X < player.screen.ScreenMin.X + x))
+					else if (player.screen.playerAtRight && (bodyPos.X < player.screen.ScreenMin.X + marginX))
 					{
 						moveDirn.X = Math.Max(moveDirn.X, 0);
 						player.bodyBody.LinearVelocity = new Vector2(0, bodyVel.Y);
-						player.bodyBody.Position = new Vector2(player.screen.ScreenMin.X + x, bodyPos.Y);
+						player.bodyBody.Position = new Vector2(player.screen.ScreenMin.X + marginX, bodyPos.Y);
 					}
 					
-					if (player.screen.playerAtBottom && (bodyPos.Y > player.screen.ScreenMax.Y - y))
+					if (player.screen.playerAtBottom && (bodyPos.Y > player.screen.ScreenMax.Y - marginY))
 					{
 						moveDirn.Y = Math.Min(moveDirn.Y, 0);
 						player.bodyBody.LinearVelocity = new Vector2(bodyVel.X, 0);
-						player.bodyBody.Position = new Vector2(bodyPos.X, player.screen.ScreenMax.Y - y);
+						player.bodyBody.Position = new Vector2(bodyPos.X, player.screen.ScreenMax.Y - marginY);
 					}
-					else if (player.screen.playerAtTop && (bodyPos.Y < player.screen.ScreenMin.Y + y))
+					else if (player.screen.playerAtTop && (bodyPos.Y < player.screen.ScreenMin.Y + marginY))
 					{
 						moveDirn.Y = Math.Max(moveDirn.Y, 0);
 						player.bodyBody.LinearVelocity = new Vector2(bodyVel.X, 0);
-						player.bodyBody.Position = new Vector2(bodyPos.X, player.screen.ScreenMin.Y + y);
+						player.bodyBody.Position = new Vector2(bodyPos.X, player.screen.ScreenMin.Y + marginY);
 					}
 				}
 

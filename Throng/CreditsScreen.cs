@@ -430,12 +430,12 @@ namespace Throng
                   if (time < (FadeOutTime + 0.2f))
                   {
                      // Fade down the credits background texture
-                     float percentage = (float)Math.Min(255d, 255 * (FadeOutTime + 0.2 - time) / FadeOutTime);
-                     Sprite.Alpha = (byte)percentage;
+                     float alpha = (float)Math.Min(255d, 255 * (FadeOutTime + 0.2 - time) / FadeOutTime);
+                     Sprite.Alpha = (byte)alpha;
 
                      foreach (CreditsItem item in Items)
                      {
-                        item.Item.Alpha = (byte)percentage;
+                        item.Item.Alpha = (byte)alpha;
                      }
                   }
                }

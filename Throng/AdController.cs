@@ -13,27 +13,27 @@ namespace Throng
 		{
 			add
 			{
-				Action<bool> action = AdController.m_CanShowAdsChanged;
-				Action<bool> action2;
+				Action<bool> current = AdController.m_CanShowAdsChanged;
+				Action<bool> expected;
 				do
 				{
-					action2 = action;
-					Action<bool> value2 = (Action<bool>)Delegate.Combine(action2, value);
-					action = System.Threading.Interlocked.CompareExchange<Action<bool>>(ref AdController.m_CanShowAdsChanged, value2, action2);
+					expected = current;
+					Action<bool> updated = (Action<bool>)Delegate.Combine(expected, value);
+					current = System.Threading.Interlocked.CompareExchange<Action<bool>>(ref AdController.m_CanShowAdsChanged, updated, expected);
 				}
-				while (action != action2);
+				while (current != expected);
 			}
 			remove
 			{
-				Action<bool> action = AdController.m_CanShowAdsChanged;
-				Action<bool> action2;
+				Action<bool> current = AdController.m_CanShowAdsChanged;
+				Action<bool> expected;
 				do
 				{
-					action2 = action;
-					Action<bool> value2 = (Action<bool>)Delegate.Remove(action2, value);
-					action = System.Threading.Interlocked.CompareExchange<Action<bool>>(ref AdController.m_CanShowAdsChanged, value2, action2);
+					expected = current;
+					Action<bool> updated = (Action<bool>)Delegate.Remove(expected, value);
+					current = System.Threading.Interlocked.CompareExchange<Action<bool>>(ref AdController.m_CanShowAdsChanged, updated, expected);
 				}
-				while (action != action2);
+				while (current != expected);
 			}
 		}
 

@@ -7,9 +7,7 @@
 
 using System;
 using System.Collections.Generic;
-using Android.App;
 using Arands.Core;
-using Java.Lang;
 
 namespace Throng
 {

@@ -1,7 +1,3 @@
-using System.Security.Cryptography;
-using System.Xml.Serialization;
-using System.Runtime.Serialization.Json;
-
 namespace Throng {
 /// <summary>
 /// Identifiers for the ad networks the game can select.

@@ -2,13 +2,8 @@
 
 namespace Throng
 {
-    using System;
     using Arands.Core;
-    using Arands.Editor;
-    using Arands.Util;
     using FarseerGames.FarseerPhysics.Collisions;
-    using FarseerGames.FarseerPhysics.Dynamics;
-    using FarseerGames.FarseerPhysics.Factories;
     using Microsoft.Xna.Framework;
     using Arands.Physics;
 

@@ -1,18 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using FarseerGames.FarseerPhysics;
-using FarseerGames.FarseerPhysics.Dynamics;
 using FarseerGames.FarseerPhysics.Collisions;
-using FarseerGames.FarseerPhysics.Factories;
-using Arands;
 using Arands.Core;
 using Arands.GameState;
-using Arands.Graphics;
-using Arands.Util;
 using Arands.Fsm;
 
 namespace Throng {

@@ -1,10 +1,5 @@
 using System;
-using FarseerGames.FarseerPhysics.Dynamics;
-using FarseerGames.FarseerPhysics.Factories;
-using FarseerGames.FarseerPhysics.Collisions;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
-using Arands;
 using Arands.Core;
 using Arands.GameState;
 

@@ -1,8 +1,3 @@
-using Arands.Core;
-using Arands.Core.Settings;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Content;
-
 namespace Throng
 {
     /// <summary>

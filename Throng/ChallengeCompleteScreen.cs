@@ -1,8 +1,6 @@
 using Arands.Core;
 using Arands.GameState;
-using Arands.Util;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Media;
 using System;
 using System.Collections.Generic;
 namespace Throng

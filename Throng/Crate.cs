@@ -2,16 +2,8 @@ namespace Throng
 {
     using System;
     using Arands.Core;
-    using Arands.Diagnostics;
-    using Arands.Editor;
-    using Arands.Input;
 
-    using FarseerGames.FarseerPhysics;
-    using FarseerGames.FarseerPhysics.Collisions;
-    using FarseerGames.FarseerPhysics.Factories;
     using Microsoft.Xna.Framework;
-    using Microsoft.Xna.Framework.Graphics;
-    using Microsoft.Xna.Framework.Input;
 
     /// <summary>
     /// A breakable prop that CrateSpawner reuses. It is deactivated when killed and activated again

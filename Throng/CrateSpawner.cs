@@ -1,10 +1,8 @@
 namespace Throng
 {
     using Arands.Core;
-    using Arands.Util;
     using System;
     using System.Collections.Generic;
-    using System.Linq;
     #if PSM
     #endif
     using Microsoft.Xna.Framework;

@@ -1,7 +1,5 @@
 using Arands.Core;
-using Arands.GameState;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 
 namespace Throng
 {

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Arands.Core;
-using Arands.Util;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 

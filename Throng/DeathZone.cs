@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework;
 
 using Arands.Core;
-using Arands.Physics;
-using Arands.GameState;
 
 namespace Throng
 {

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 
 using Arands.Core;
 using Arands.GameState;
-using Arands.Content;
 
 namespace Throng
 {

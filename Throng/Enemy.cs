@@ -1,14 +1,8 @@
 namespace Throng
 {
     using Arands.Core;
-    using Arands.Editor;
-    using Microsoft.Xna.Framework;
-    using FarseerGames.FarseerPhysics;
     using FarseerGames.FarseerPhysics.Collisions;
     using FarseerGames.FarseerPhysics.Dynamics;
-    using Arands.Diagnostics;
-    using FarseerGames.FarseerPhysics.Factories;
-    using Microsoft.Xna.Framework.Graphics;
 
     /// <summary>
     /// An enemy. Stores game specific settings about enemies, such as movement speed and AI references.

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Arands.AI;
 using Arands.Core;
 using Microsoft.Xna.Framework;

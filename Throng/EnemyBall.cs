@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Arands.Core;
 using Microsoft.Xna.Framework;
-using FarseerGames.FarseerPhysics.Factories;
 using FarseerGames.FarseerPhysics.Collisions;
-using FarseerGames.FarseerPhysics;
-using Arands.Util;
-using Arands;
 
 namespace Throng
 {

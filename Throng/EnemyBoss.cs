@@ -1,11 +1,7 @@
 using System;
-using System.Linq;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Content;
 using Arands.Core;
-using Arands.AI;
 using Arands.GameState;
-using Arands.Util;
 using Arands.Physics;
 using FarseerGames.FarseerPhysics.Collisions;
 

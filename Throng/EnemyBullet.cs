@@ -1,8 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Content;
 using Arands.Core;
-using Arands.GameState;
 using FarseerGames.FarseerPhysics.Collisions;
 using Arands.Physics;
 

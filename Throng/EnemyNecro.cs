@@ -1,12 +1,7 @@
 using System;
-using System.Linq;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Content;
 using Arands.Core;
-using Arands.GameState;
-using Arands.Physics;
 using Arands.AI;
-using Arands.Util;
 
 namespace Throng
 {

@@ -4,11 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using Arands.Core;
-using Arands.Content;
 using Arands.Diagnostics;
-using Arands.Util;
-
-using Throng;
 
 namespace Throng
 {

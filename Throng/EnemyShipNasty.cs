@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Content;
 using Arands.Core;
-using Arands.AI;
 using Arands.GameState;
-using Arands.Util;
 
 namespace Throng
 {

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 
 using Arands.Core;
 using Arands.GameState;
-using Arands.Content;
 using Arands.Diagnostics;
 
 

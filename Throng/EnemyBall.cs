@@ -193,8 +193,8 @@ namespace Throng
             geomBody.FrictionCoefficient = 1;
             geomBody.OnCollision = EnemyCollisionEvent;
 
-            float friction = 0.0001f;
-            bodyBody.LinearDragCoefficient = friction;
+            float drag = 0.0001f;
+            bodyBody.LinearDragCoefficient = drag;
             float angle = (float)screen.Rand.NextDouble() * MathHelper.TwoPi;
             towardsTarget = new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle));
         }

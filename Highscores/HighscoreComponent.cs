@@ -356,8 +356,7 @@ namespace Highscores
 					{
 						if (userWantsToLoad_)
 						{
-							string filename;
-							filename = "local_scores.dat";
+							string filename = "local_scores.dat";
 
 							// The load runs before the save in the same frame, so the file is read
 							// before this session's scores are written over it.

@@ -77,8 +77,7 @@ namespace Throng
 			
 			if (hasShield)
 			{
-				// Parks the shield bar far off to the left at activation; the shown code never
-				// moves it back.
+				// Parks the shield bar far off to the left at activation.
 				ShieldBar.Offset = new Vector2(-2000, 0);
 				this.ShieldBar.Activate(hudScreen);
 	

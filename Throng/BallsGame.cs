@@ -1,20 +1,16 @@
 using System;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 
 using Arands.Core;
 using Arands.GameState;
-using Arands.Util;
 using System.Threading;
 using Microsoft.Xna.Framework.Input.Touch;
 using EasyStorage;
 using System.IO.IsolatedStorage;
-using Arands.Audio;
 using Highscores;
 
 namespace Throng

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 using Android.App;
 using Android.Content;
@@ -12,7 +11,6 @@ using Arands.Core;
 using System.Threading.Tasks;
 
 using play.billing.v3;
-using Android.Util;
 
 
 namespace SquareOffGame.Android

@@ -1,5 +1,4 @@
 using Arands.GameState;
-using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using System;
 using Arands.Core;

@@ -1,8 +1,6 @@
 using Arands.GameState;
-using Arands.Util;
 using Microsoft.Xna.Framework;
 using System;
-using System.Linq;
 using System.Text;
 using Arands.Core;
 

@@ -1,12 +1,8 @@
-using System;
 using Arands.Core;
-using Arands.Core.Details;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Arands.GameState;
-using Arands;
 using Highscores;
-using Arands.Core.UI;
 using System.Globalization;
 
 namespace Throng

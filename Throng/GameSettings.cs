@@ -1,12 +1,9 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework.Content;
 using System.Xml.Serialization;
-using Arands.Core.Settings;
 using System;
-using Arands.Gamer;
 using Arands.Core;
 using System.IO;
-using Arands.Input;
 
 namespace Throng
 {

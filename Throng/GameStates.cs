@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using System.Collections.Generic;
 using Arands.GameState;
 using Arands.Core;
-using Arands.Util;
 using System.IO;
 
 namespace Throng

@@ -1,9 +1,7 @@
-using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 
 using Arands.Core;
-using Arands.GameState;
 using Arands.Diagnostics;
 
 using Throng;

@@ -1,13 +1,10 @@
 namespace Throng
 {
 	using System;
-	using Arands.Content;
 	using Arands.Core;
-	using Arands.Graphics;
 	using Arands.GameState;
 	using Arands.Util;
 	using Microsoft.Xna.Framework;
-	using Microsoft.Xna.Framework.Audio;
 	using Microsoft.Xna.Framework.Graphics;
 	using Microsoft.Xna.Framework.Input.Touch;
 	using FarseerGames.FarseerPhysics;

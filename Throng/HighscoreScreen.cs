@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
 using Arands.Core;
 using Arands.GameState;
-using Microsoft.Xna.Framework.Input.Touch;
 using Arands.Util;
 using Highscores;
 using Mogade;

@@ -1,7 +1,5 @@
 using Arands.Core;
-using Arands.Util;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using System;
 using System.Collections.Generic;

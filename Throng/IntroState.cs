@@ -1,8 +1,3 @@
-using Arands.Graphics;
-using Arands.Input;
-using Arands.Screens;
-using Arands.Sprites;
-using Arands.Touch;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;

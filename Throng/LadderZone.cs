@@ -1,5 +1,4 @@
 using Arands.Core;
-using FarseerGames.FarseerPhysics;
 using FarseerGames.FarseerPhysics.Collisions;
 using Microsoft.Xna.Framework;
 

@@ -1,6 +1,5 @@
 using Arands.Core;
 using Arands.GameState;
-using Microsoft.Xna.Framework;
 using System;
 
 namespace Throng

@@ -1,7 +1,5 @@
 using Microsoft.Xna.Framework;
 using Arands.Core;
-using Arands.Util;
-using Arands.Debug;
 
 namespace Throng
 {

@@ -4,7 +4,6 @@ using System.Threading;
 using Microsoft.Xna.Framework;
 using Arands.Core;
 using Arands.GameState;
-using Arands.Util;
 namespace Throng
 {
 	/// <summary>

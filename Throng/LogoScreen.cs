@@ -1,7 +1,6 @@
 using System;
 using Arands.Core;
 using Arands.GameState;
-using Arands.Util;
 using Microsoft.Xna.Framework;
 
 namespace Throng

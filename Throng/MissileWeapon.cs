@@ -1,12 +1,10 @@
 using System;
 using Microsoft.Xna.Framework;
-using FarseerGames.FarseerPhysics.Dynamics;
 using FarseerGames.FarseerPhysics.Factories;
 using FarseerGames.FarseerPhysics.Collisions;
 using Arands;
 using Arands.GameState;
 using Arands.Core;
-using Arands.Util;
 
 namespace Throng
 {

@@ -3,7 +3,6 @@ namespace Throng
 	using System;
 	using System.Collections.Generic;
 	using System.Threading;
-	using Microsoft.Xna.Framework;
 	using Arands.Core;
 
 	using Mogade;

@@ -1,4 +1,3 @@
-using System;
 using Arands.Core;
 using Arands.GameState;
 

@@ -1,9 +1,7 @@
 using System;
-using FarseerGames.FarseerPhysics;
 using FarseerGames.FarseerPhysics.Collisions;
 using Arands.Core;
 using Arands.GameState;
-using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Throng

@@ -3,18 +3,13 @@
 
 namespace Throng
 {
-    using System;
     using System.Collections.Generic;
     using Arands.Core;
-    using Arands.Editor;
     using FarseerGames.FarseerPhysics.Dynamics;
     using FarseerGames.FarseerPhysics.Factories;
     using Microsoft.Xna.Framework;
-    using Arands.Diagnostics;
     using Microsoft.Xna.Framework.Graphics;
-    using Arands.Sound;
     using FarseerGames.FarseerPhysics.Collisions;
-    using Arands.Input;
 
     using Vertices = System.Collections.Generic.List<Microsoft.Xna.Framework.Vector2[]>;
 

@@ -3,15 +3,11 @@ namespace Throng
     using System;
     using System.Collections.Generic;
     using Arands.Core;
-    using Arands.Editor;
     using Arands.Diagnostics;
     using Microsoft.Xna.Framework;
-    using FarseerGames.FarseerPhysics;
     using FarseerGames.FarseerPhysics.Dynamics;
     using FarseerGames.FarseerPhysics.Collisions;
     using FarseerGames.FarseerPhysics.Factories;
-    using Arands.Util;
-    using Arands.Sound;
     using Microsoft.Xna.Framework.Graphics;
 
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Arands.Core;
-using FarseerGames.FarseerPhysics;
 using FarseerGames.FarseerPhysics.Dynamics;
 using FarseerGames.FarseerPhysics.Collisions;
 using Microsoft.Xna.Framework;

@@ -1,7 +1,5 @@
 using System;
-using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
-using Arands.Input;
 
 namespace Throng
 {

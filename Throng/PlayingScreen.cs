@@ -3,11 +3,9 @@ using System.Collections.Generic;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Graphics;
 
 using Arands.Core;
 using Arands.GameState;
-using Arands.Util;
 
 namespace Throng
 {

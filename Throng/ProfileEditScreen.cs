@@ -1,12 +1,10 @@
 using System;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.GamerServices;
 
 using Arands.Core;
 using Arands.GameState;
-using Arands.Util;
 
 namespace Throng
 {

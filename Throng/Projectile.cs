@@ -1,12 +1,9 @@
 using System;
 using Microsoft.Xna.Framework;
-using FarseerGames.FarseerPhysics;
 using FarseerGames.FarseerPhysics.Dynamics;
 using FarseerGames.FarseerPhysics.Factories;
 using FarseerGames.FarseerPhysics.Collisions;
-using Arands;
 using Arands.Core;
-using Arands.GameState;
 using Arands.Util;
 using System.Collections.Generic;
 

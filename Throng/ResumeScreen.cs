@@ -5,7 +5,6 @@ using Arands.GameState;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 
-using Microsoft.Xna.Framework.Graphics;
 
 namespace Throng
 {

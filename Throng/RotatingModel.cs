@@ -3,7 +3,6 @@
 namespace Throng
 {
     using Arands.Core;
-    using Arands.Editor;
     using Microsoft.Xna.Framework;
 
     /// <summary>

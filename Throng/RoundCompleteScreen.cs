@@ -1,9 +1,7 @@
-using System;
 using Arands.GameState;
 using Arands.Core;
 using Arands.Util;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using System.Collections.Generic;
 
 

@@ -3,14 +3,11 @@ using System.Collections.Generic;
 
 using Microsoft.Xna.Framework;
 
-using FarseerGames.FarseerPhysics;
 using FarseerGames.FarseerPhysics.Dynamics;
 using FarseerGames.FarseerPhysics.Collisions;
 using FarseerGames.FarseerPhysics.Factories;
 
-using Arands;
 using Arands.Core;
-using Arands.Physics;
 using Arands.GameState;
 
 

@@ -1,7 +1,5 @@
 using System;
-using System.Linq;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 using Arands.Core;
 
 namespace Throng

@@ -1,14 +1,9 @@
 namespace Throng
 {
 	using System;
-	using System.Collections.Generic;
-	using Arands.Content;
 	using Arands.Core;
-	using Arands.Graphics;
 	using Arands.GameState;
-	using Arands.Util;
 	using Microsoft.Xna.Framework;
-	using Microsoft.Xna.Framework.Graphics;
 	using FarseerGames.FarseerPhysics;
 	using FarseerGames.FarseerPhysics.Dynamics;
 	using FarseerGames.FarseerPhysics.Collisions;

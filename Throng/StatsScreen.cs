@@ -1,10 +1,8 @@
 using System;
 using Arands.GameState;
 using Arands.Core;
-using Arands.Util;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
-using play.billing.v3;
 
 
 namespace Throng

@@ -1,10 +1,7 @@
 using Arands.GameState;
 using Microsoft.Xna.Framework;
 using Arands.Core;
-using Arands.Fsm;
 using Microsoft.Xna.Framework.Graphics;
-using Arands.Audio;
-using Arands.Input;
 
 namespace Throng
 {

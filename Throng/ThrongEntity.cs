@@ -1,12 +1,7 @@
-using System;
 using Arands.GameState;
-using Arands.Util;
 using Arands.Core;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 using Arands.Physics;
-using Arands.Audio;
-using Arands.Input;
 using FarseerGames.FarseerPhysics.Collisions;
 using FarseerGames.FarseerPhysics.Dynamics;
 

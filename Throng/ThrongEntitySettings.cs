@@ -1,8 +1,6 @@
 namespace Throng
 {
-    using Arands.Core;
     using Arands.Diagnostics;
-    using Arands.Editor;
     using FarseerGames.FarseerPhysics.Collisions;
     using FarseerGames.FarseerPhysics.Dynamics;
     using FarseerGames.FarseerPhysics.Factories;

@@ -1,4 +1,3 @@
-using Arands;
 using Arands.Core;
 using Arands.GameState;
 

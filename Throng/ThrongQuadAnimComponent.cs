@@ -1,8 +1,6 @@
-using System;
 using Arands.Core;
 using Arands.GameState;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 
 namespace Throng
 {

@@ -1,8 +1,6 @@
 using System;
-using System.Linq;
 
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 
 using FarseerGames.FarseerPhysics;

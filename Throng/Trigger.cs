@@ -5,15 +5,11 @@ namespace Throng
 {
     using System;
     using Arands.Core;
-    using Arands.Editor;
     using FarseerGames.FarseerPhysics.Dynamics;
     using FarseerGames.FarseerPhysics.Factories;
     using Microsoft.Xna.Framework;
-    using Arands.Diagnostics;
     using Microsoft.Xna.Framework.Graphics;
-    using Arands.Sound;
     using FarseerGames.FarseerPhysics.Collisions;
-    using Arands.Input;
 
     /// <summary>
     /// Controls the behaviour and display of a trigger.

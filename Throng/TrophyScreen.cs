@@ -1,10 +1,6 @@
 using System.Collections.Generic;
-using System.Linq;
 using Arands.Core;
-using Arands.Gamer;
 using Arands.GameState;
-using Arands.Input;
-using Arands.Ui;
 
 namespace Throng
 {

@@ -1,7 +1,6 @@
 using Arands.GameState;
 using Microsoft.Xna.Framework;
 using Arands.Core;
-using Arands.Fsm;
 
 namespace Throng
 {

@@ -1,10 +1,7 @@
 using Arands.Core;
-using Arands.Gamer;
 using Arands.GameState;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Arands.Input;
-using Arands.Ui;
 
 namespace Throng
 {

@@ -4,15 +4,12 @@ namespace Throng
 {
     using System.Collections.Generic;
     using Arands.Core;
-    using Arands.Editor;
     using FarseerGames.FarseerPhysics.Dynamics;
     using FarseerGames.FarseerPhysics.Factories;
     using Microsoft.Xna.Framework;
     using Arands.Diagnostics;
     using Microsoft.Xna.Framework.Graphics;
-    using Arands.Sound;
     using FarseerGames.FarseerPhysics.Collisions;
-    using Arands.Input;
 
     /// <summary>
     /// Holds the visibility zones of a level, and lets them be drawn and edited as diagnostics.

@@ -3,15 +3,11 @@
 namespace Throng
 {
     using Arands.Core;
-    using Arands.Editor;
     using FarseerGames.FarseerPhysics.Dynamics;
     using FarseerGames.FarseerPhysics.Factories;
     using Microsoft.Xna.Framework;
-    using Arands.Diagnostics;
     using Microsoft.Xna.Framework.Graphics;
-    using Arands.Sound;
     using FarseerGames.FarseerPhysics.Collisions;
-    using Arands.Input;
     
     /// <summary>
     /// A trigger that also shows a particle emitter and a warp distortion while it is active.

@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Arands.Core;
-using Microsoft.Xna.Framework.Input.Touch;
 
 namespace Throng
 {

@@ -1,6 +1,4 @@
-using Arands.Core;
 using Arands.GameState;
-using Arands.Util;
 
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework;
